@@ -240,7 +240,7 @@ namespace EvriRen.Modules.LanraVexNews
                                 // the tax type. TaxPercentage is omitted when the type is None.
                                 paymentXML.Root.Add(new XElement("PayedBy", NewsPortalSettings().PaymentTaxType.ToString().ToLower()));
 
-                                if (NewsPortalSettings().PaymentTaxType != PaymentTaxType.None)
+                                if (NewsPortalSettings().PaymentTaxType != DataAccess.LanraVexNewsSettings.PaymentTaxType.None)
                                 {
                                     // A whole-number rate is written without decimals, and any
                                     // other rate is written with invariant formatting. For

@@ -617,7 +617,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  // null in that case, so the time box below stays empty too.
                                  if (DateTime.TryParse(txtDate.Text, out dInDB))
                                  {
-                                     dateTimeSelected = CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC(dInDB, PortalSettings, articlePageIndex);
+                                     dateTimeSelected = CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC(dInDB, PortalSettings, pageSizeOverride);
                                      // Only the date part is shown here. The hour and minute of
                                      // the same converted value go into the separate time box
                                      // further down.
@@ -851,7 +851,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          string[] arrayParentID2 = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                                          // For each parent, the first saved entry that has an
                                          // element ID counts as that parent's selection. It is
-                                         // recorded in hfCustomFieldsParent and in
+                                         // recorded in parentHiddenFields and in
                                          // TriggeredByItems, and appended to a ";"-terminated
                                          // list. For example, parent selections 7 and 9 give
                                          // "7;9;".
@@ -874,8 +874,8 @@ namespace EvriRen.Modules.LanraVexNews
                                                      // The Contains checks guard against adding the same
                                                      // parent twice when the form is rebuilt. They depend
                                                      // on how those types define equality.
-                                                     if (!hfCustomFieldsParent.Contains(hiddenfieldSaved))
-                                                         hfCustomFieldsParent.Add(hiddenfieldSaved);
+                                                     if (!parentHiddenFields.Contains(hiddenfieldSaved))
+                                                         parentHiddenFields.Add(hiddenfieldSaved);
 
                                                      CFLastTriggerdByList hiddenfieldTrigger = new CFLastTriggerdByList();
                                                      hiddenfieldTrigger.TriggerdByCustomFieldID = Convert.ToInt32(parentAll);
@@ -971,7 +971,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  // On the single-parent path the saved parent entry
                                                  // is added without a Contains check, unlike the
                                                  // multi-parent path and the trigger list below.
-                                                 hfCustomFieldsParent.Add(hiddenfieldSaved);
+                                                 parentHiddenFields.Add(hiddenfieldSaved);
 
                                                  // This will fill the LAST TRIGGERED BY FIELD
                                                  CFLastTriggerdByList hiddenfieldTrigger = new CFLastTriggerdByList();
@@ -1535,8 +1535,8 @@ namespace EvriRen.Modules.LanraVexNews
                                                      hiddenfieldSaved.SelectedValues = strIDCsv;
                                                      hiddenfieldSaved.CustomFieldTypeID = (int)CFControlType.CheckboxList;
 
-                                                     if (!hfCustomFieldsParent.Contains(hiddenfieldSaved))
-                                                         hfCustomFieldsParent.Add(hiddenfieldSaved);
+                                                     if (!parentHiddenFields.Contains(hiddenfieldSaved))
+                                                         parentHiddenFields.Add(hiddenfieldSaved);
 
                                                      CFLastTriggerdByList hiddenfieldTrigger = new CFLastTriggerdByList();
                                                      hiddenfieldTrigger.TriggerdByCustomFieldID = Convert.ToInt32(parent);
@@ -1629,8 +1629,8 @@ namespace EvriRen.Modules.LanraVexNews
                                                  hiddenfieldSaved.SelectedValues = strIDCsv;
                                                  hiddenfieldSaved.CustomFieldTypeID = (int)CFControlType.CheckboxList;
 
-                                                 if (!hfCustomFieldsParent.Contains(hiddenfieldSaved))
-                                                     hfCustomFieldsParent.Add(hiddenfieldSaved);
+                                                 if (!parentHiddenFields.Contains(hiddenfieldSaved))
+                                                     parentHiddenFields.Add(hiddenfieldSaved);
 
                                                  // This will fill the LAST TRIGGERED BY FIELD
                                                  CFLastTriggerdByList hiddenfieldTrigger = new CFLastTriggerdByList();

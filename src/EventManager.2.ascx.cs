@@ -43,18 +43,18 @@ namespace EvriRen.Modules.LanraVexNews
 																// the list is filtered by portal. Otherwise it is
 																// filtered by article, and also by recurring date
 																// when there is one.
-																if (GetArticleRecurring().ArticleID == 0)
+																if (CurrentArticleInfo().ArticleID == 0)
 																{
 																				odsGetPostSettings.SelectParameters[0].DefaultValue = PortalId.ToString();
 																}
 																else
 																{
-																				odsGetPostSettings.SelectParameters[1].DefaultValue = GetArticleRecurring().ArticleID.ToString();
+																				odsGetPostSettings.SelectParameters[1].DefaultValue = CurrentArticleInfo().ArticleID.ToString();
 																				// With no RecurringID, parameter 2 keeps its markup
 																				// default, so the list covers the whole article
 																				// rather than a single date.
-																				if (GetArticleRecurring().RecurringID != null) // Recurring
-																								odsGetPostSettings.SelectParameters[2].DefaultValue = GetArticleRecurring().RecurringID.ToString();
+																				if (CurrentArticleInfo().RecurringID != null) // Recurring
+																								odsGetPostSettings.SelectParameters[2].DefaultValue = CurrentArticleInfo().RecurringID.ToString();
 																}
 																#endregion
 																// Parameters are set by position (0 portal, 1
@@ -136,7 +136,7 @@ namespace EvriRen.Modules.LanraVexNews
 																				// The text is the bare file name. The value is the
 																				// path from "/EmailNotifications/" onward, and that
 																				// value is what the load button passes to
-																				// LoadEmailTemplate.
+																				// GetEmailTemplate.
 																				ddlAwaitingRegistrationApprovalEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Substring(templateFile.IndexOf("/EmailNotifications/"))));
 																}
 																// The load button is enabled only when at least one
@@ -155,7 +155,7 @@ namespace EvriRen.Modules.LanraVexNews
 								{
 												// Replaces any edits in the content box with the
 												// file's text.
-												tbxAwaitingRegistrationApprovalEmailTemplateContent.Text = LoadEmailTemplate(ddlAwaitingRegistrationApprovalEmailTemplate.SelectedValue);
+												tbxAwaitingRegistrationApprovalEmailTemplateContent.Text = GetEmailTemplate(ddlAwaitingRegistrationApprovalEmailTemplate.SelectedValue);
 								}
 
 
@@ -193,7 +193,7 @@ namespace EvriRen.Modules.LanraVexNews
 								}
 								protected void RejectRegistrationEmailTemplate_Click(object sender, EventArgs e)
 								{
-												tbxrejectRegistrationEmailTemplateContent.Text = LoadEmailTemplate(ddlrejectRegistrationEmailTemplate.SelectedValue);
+												tbxrejectRegistrationEmailTemplateContent.Text = GetEmailTemplate(ddlrejectRegistrationEmailTemplate.SelectedValue);
 								}
 
 								protected void ConfirmRegistrationEmailTemplateTheme_SelectedIndexChanged(object sender, EventArgs e)
@@ -230,7 +230,7 @@ namespace EvriRen.Modules.LanraVexNews
 								}
 								protected void ConfirmRegistrationEmailTemplate_Click(object sender, EventArgs e)
 								{
-												tbxconfirmRegistrationEmailTemplateContent.Text = LoadEmailTemplate(ddlconfirmRegistrationEmailTemplate.SelectedValue);
+												tbxconfirmRegistrationEmailTemplateContent.Text = GetEmailTemplate(ddlconfirmRegistrationEmailTemplate.SelectedValue);
 								}
 
 								protected void PaymentRequestTemplateTheme_SelectedIndexChanged(object sender, EventArgs e)
@@ -267,7 +267,7 @@ namespace EvriRen.Modules.LanraVexNews
 								}
 								protected void PaymentRequestEmailTemplate_Click(object sender, EventArgs e)
 								{
-												tbxpaymentRequestTemplateContent.Text = LoadEmailTemplate(ddlpaymentRequestEmailTemplate.SelectedValue);
+												tbxpaymentRequestTemplateContent.Text = GetEmailTemplate(ddlpaymentRequestEmailTemplate.SelectedValue);
 								}
 
 								protected void UnregisterNotificationTemplateTheme_SelectedIndexChanged(object sender, EventArgs e)
@@ -304,7 +304,7 @@ namespace EvriRen.Modules.LanraVexNews
 								}
 								protected void UnregisterNotificationEmailTemplate_Click(object sender, EventArgs e)
 								{
-												tbxUnregisterNotificationTemplateContent.Text = LoadEmailTemplate(ddlUnregisterNotificationEmailTemplate.SelectedValue);
+												tbxUnregisterNotificationTemplateContent.Text = GetEmailTemplate(ddlUnregisterNotificationEmailTemplate.SelectedValue);
 								}
 
 								#endregion

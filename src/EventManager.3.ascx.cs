@@ -22,18 +22,12 @@ namespace EvriRen.Modules.LanraVexNews
 
         protected string openIn;
 
-        private string ArticleFilter;
-        private bool CanAccess = true;
-        private string ItemKey;
         private int articleId = 0;
         private int? recurringId;
         private int PageNumber = 0;
         private int DisplayMode = 0;
         private Dictionary<string, string> QueryParams = null;
-        private bool ShowAllItems = false;
         private int SelectedCategoryId = 0;
-        private ArrayList SelectedIds;
-        private List<ListItem> CategoryItems;
             protected PlaceHolder pnlDinamicTreeView;
 
         /// <summary>

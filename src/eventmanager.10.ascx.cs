@@ -33,7 +33,7 @@ namespace EvriRen.Modules.LanraVexNews
             if (gvArticleList.Rows.Count > 0)
             {
                 // select the selected item if present
-                if (GetSelectedArticle().ArticleID != 0)
+                if (CurrentArticleInfo().ArticleID != 0)
                 {
                     // go through rows to find the appropriate row
                     foreach (GridViewRow gvr in gvArticleList.Rows)
@@ -41,18 +41,18 @@ namespace EvriRen.Modules.LanraVexNews
                         var hf = (HiddenField) gvr.FindControl("hfArticleId");
                         if (hf != null)
                         {
-                            if (hf.Value == GetSelectedArticle().ArticleID.ToString())
+                            if (hf.Value == CurrentArticleInfo().ArticleID.ToString())
                             {
                                 // A recurring occurrence shares its ArticleID with the other
                                 // occurrences, so the row must also match on RecurringID. A
                                 // non-recurring selection takes the first row with the same
                                 // ArticleID.
-                                if (GetSelectedArticle().RecurringID.HasValue)
+                                if (CurrentArticleInfo().RecurringID.HasValue)
                                 {
                                     var hfRecurring = (HiddenField) gvr.FindControl("hfRecurringId");
                                     if (hfRecurring != null && !string.IsNullOrEmpty(hfRecurring.Value) &&
                                         hfRecurring.Value ==
-                                        GetSelectedArticle().RecurringID.ToString())
+                                        CurrentArticleInfo().RecurringID.ToString())
                                     {
                                         // Only one row is put into edit state; the break stops a
                                         // later occurrence with the same ids from being marked

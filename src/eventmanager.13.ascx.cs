@@ -56,7 +56,7 @@ namespace EvriRen.Modules.LanraVexNews
                         hfLastSelectedIndexChanged.Value != "" && Convert.ToInt32(hfLastSelectedIndexChanged.Value) == CustomFieldID)
                         if (String.IsNullOrEmpty(ddl.SelectedValue) || ddl.SelectedValue == "0")
                         {
-                            System.Data.DataRow[] dr = userDataSet.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
                             if (dr.Length > 0)
                             {
                                 foreach (System.Data.DataRow row in dr)
@@ -156,14 +156,14 @@ namespace EvriRen.Modules.LanraVexNews
                                                 dn.SelectedValue = selectedValue;
                                             }
                                         }
-                                        for (int x = 0; x < triggeredByFields.Count; x++)
+                                        for (int x = 0; x < TriggeredByItems.Count; x++)
                                         {
                                             // Drops the earlier record for this trigger/triggered
                                             // pair, first match only, so the one added below
                                             // carries the current selected value.
-                                            if (triggeredByFields[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.SelectField && triggeredByFields[x].TriggerdByCustomFieldID == CustomFieldID && triggeredByFields[x].TriggeredCustomFieldID == element.CustomFieldID)
+                                            if (TriggeredByItems[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.SelectField && TriggeredByItems[x].TriggerdByCustomFieldID == CustomFieldID && TriggeredByItems[x].TriggeredCustomFieldID == element.CustomFieldID)
                                             {
-                                                triggeredByFields.RemoveAt(x);
+                                                TriggeredByItems.RemoveAt(x);
                                                 break;
                                             }
                                         }
@@ -172,9 +172,9 @@ namespace EvriRen.Modules.LanraVexNews
                                         ctbsl.TriggerdBySelectedValue = Convert.ToInt32(ddl.SelectedValue);
                                         ctbsl.TriggeredCustomFieldID = element.CustomFieldID;
                                         ctbsl.CustomFieldTypeID = (int)CustomFieldTypeEnum.SelectField;
-                                        if (!triggeredByFields.Contains(ctbsl))
+                                        if (!TriggeredByItems.Contains(ctbsl))
                                         {
-                                            triggeredByFields.Add(ctbsl);
+                                            TriggeredByItems.Add(ctbsl);
                                         }
                                         // When the refilled dropdown ends up with no real
                                         // selection, its own dependents are reset. The removal
@@ -182,7 +182,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         // above.
                                         if (String.IsNullOrEmpty(dn.SelectedValue) || dn.SelectedValue == "0")
                                         {
-                                            System.Data.DataRow[] dr = userDataSet.Tables[0].Select("TriggerdByCustomFieldID=" + element.CustomFieldID + " AND TriggeredCustomFieldID=" + element.CustomFieldID);
+                                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + element.CustomFieldID + " AND TriggeredCustomFieldID=" + element.CustomFieldID);
                                             if (dr.Length > 0)
                                             {
                                                 foreach (System.Data.DataRow row in dr)
@@ -204,11 +204,11 @@ namespace EvriRen.Modules.LanraVexNews
                                                             dp.Items.Add(new ListItem("None", "0"));
                                                         }
                                                         dp.Enabled = false;
-                                                        for (int x = 0; x < triggeredByFields.Count; x++)
+                                                        for (int x = 0; x < TriggeredByItems.Count; x++)
                                                         {
-                                                            if (triggeredByFields[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.SelectField && triggeredByFields[x].TriggerdByCustomFieldID == CustomFieldID && triggeredByFields[x].TriggeredCustomFieldID == element.CustomFieldID)
+                                                            if (TriggeredByItems[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.SelectField && TriggeredByItems[x].TriggerdByCustomFieldID == CustomFieldID && TriggeredByItems[x].TriggeredCustomFieldID == element.CustomFieldID)
                                                             {
-                                                                triggeredByFields.RemoveAt(x);
+                                                                TriggeredByItems.RemoveAt(x);
                                                                 break;
                                                             }
                                                         }
@@ -223,7 +223,7 @@ namespace EvriRen.Modules.LanraVexNews
                             else
                             {
                                 //there aren't triggered elements
-                                System.Data.DataRow[] dr = userDataSet.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                                System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
                                 if (dr.Length > 0)
                                 {
                                     foreach (System.Data.DataRow row in dr)
@@ -379,11 +379,11 @@ namespace EvriRen.Modules.LanraVexNews
                                                 divLoading.Style["display"] = "";
                                             }
                                         }
-                                        for (int x = 0; x < triggeredByFields.Count; x++)
+                                        for (int x = 0; x < TriggeredByItems.Count; x++)
                                         {
-                                            if (triggeredByFields[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.Checkbox && triggeredByFields[x].TriggerdByCustomFieldID == CustomFieldID && triggeredByFields[x].TriggeredCustomFieldID == element.CustomFieldID)
+                                            if (TriggeredByItems[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.Checkbox && TriggeredByItems[x].TriggerdByCustomFieldID == CustomFieldID && TriggeredByItems[x].TriggeredCustomFieldID == element.CustomFieldID)
                                             {
-                                                triggeredByFields.RemoveAt(x);
+                                                TriggeredByItems.RemoveAt(x);
                                                 break;
                                             }
                                         }
@@ -394,9 +394,9 @@ namespace EvriRen.Modules.LanraVexNews
                                         ctbsl.TriggerdBySelectedValues = selectedValue;
                                         ctbsl.TriggeredCustomFieldID = element.CustomFieldID;
                                         ctbsl.CustomFieldTypeID = (int)CustomFieldTypeEnum.Checkbox;
-                                        if (!triggeredByFields.Contains(ctbsl))
+                                        if (!TriggeredByItems.Contains(ctbsl))
                                         {
-                                            triggeredByFields.Add(ctbsl);
+                                            TriggeredByItems.Add(ctbsl);
                                         }
                                     }
                                 }
@@ -404,7 +404,7 @@ namespace EvriRen.Modules.LanraVexNews
                             else
                             {
                                 //there aren't triggered elements
-                                System.Data.DataRow[] dr = userDataSet.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                                System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
                                 if (dr.Length > 0)
                                 {
                                     foreach (System.Data.DataRow row in dr)
@@ -432,7 +432,7 @@ namespace EvriRen.Modules.LanraVexNews
                         {
                             // Same reset as the no-results branch above, applied when every box
                             // has been unchecked.
-                            System.Data.DataRow[] dr = userDataSet.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
                             if (dr.Length > 0)
                             {
                                 foreach (System.Data.DataRow row in dr)
@@ -476,7 +476,7 @@ namespace EvriRen.Modules.LanraVexNews
             // item when present, while check box lists are emptied and their loading element
             // hidden. All are disabled and their trigger record removed. CustomFieldTypeTriggered
             // picks the control kind; any other value does nothing.
-            System.Data.DataRow[] dr = userDataSet.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
             if (dr.Length > 0)
             {
                 foreach (System.Data.DataRow row in dr)
@@ -502,14 +502,14 @@ namespace EvriRen.Modules.LanraVexNews
                                     dn.Items.Clear();
                                     dn.Enabled = false;
                                 }
-                                for (int x = 0; x < triggeredByFields.Count; x++)
+                                for (int x = 0; x < TriggeredByItems.Count; x++)
                                 {
                                     // Removes the first record whose trigger is CustomFieldID and
                                     // whose triggered field is this row's field; later duplicates
                                     // stay.
-                                    if (triggeredByFields[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.SelectField && triggeredByFields[x].TriggerdByCustomFieldID == CustomFieldID && triggeredByFields[x].TriggeredCustomFieldID == System.Convert.ToInt32(row["TriggeredCustomFieldID"]))
+                                    if (TriggeredByItems[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.SelectField && TriggeredByItems[x].TriggerdByCustomFieldID == CustomFieldID && TriggeredByItems[x].TriggeredCustomFieldID == System.Convert.ToInt32(row["TriggeredCustomFieldID"]))
                                     {
-                                        triggeredByFields.RemoveAt(x);
+                                        TriggeredByItems.RemoveAt(x);
                                         break;
                                     }
                                 }
@@ -527,11 +527,11 @@ namespace EvriRen.Modules.LanraVexNews
                                 }
                                 cbl.Items.Clear();
                                 cbl.Enabled = false;
-                                for (int x = 0; x < triggeredByFields.Count; x++)
+                                for (int x = 0; x < TriggeredByItems.Count; x++)
                                 {
-                                    if (triggeredByFields[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.Checkbox && triggeredByFields[x].TriggerdByCustomFieldID == CustomFieldID && triggeredByFields[x].TriggeredCustomFieldID == System.Convert.ToInt32(row["TriggeredCustomFieldID"]))
+                                    if (TriggeredByItems[x].CustomFieldTypeID == (int)CustomFieldTypeEnum.Checkbox && TriggeredByItems[x].TriggerdByCustomFieldID == CustomFieldID && TriggeredByItems[x].TriggeredCustomFieldID == System.Convert.ToInt32(row["TriggeredCustomFieldID"]))
                                     {
-                                        triggeredByFields.RemoveAt(x);
+                                        TriggeredByItems.RemoveAt(x);
                                         break;
                                     }
                                 }

@@ -45,7 +45,7 @@ namespace EvriRen.Modules.LanraVexNews
         protected void gvPostSettingsList_PreRender(object sender, EventArgs e)
         {
             // An ArticleID of 0 means no article is selected, so no row is put in edit mode.
-            if (gvPostSettingsList.Rows.Count > 0 && GetPostAdditinalParameters().ArticleID != 0)
+            if (gvPostSettingsList.Rows.Count > 0 && CurrentArticleInfo().ArticleID != 0)
             {
                 foreach (GridViewRow row in gvPostSettingsList.Rows)
                 {
@@ -53,16 +53,16 @@ namespace EvriRen.Modules.LanraVexNews
 
                     if (hfPostArticleID != null)
                     {
-                        if (hfPostArticleID.Value == GetPostAdditinalParameters().ArticleID.ToString())
+                        if (hfPostArticleID.Value == CurrentArticleInfo().ArticleID.ToString())
                         {
 
-                            if (GetPostAdditinalParameters().RecurringID != null)
+                            if (CurrentArticleInfo().RecurringID != null)
                             {
                                 HiddenField hfPostRecurringID = (HiddenField)row.FindControl("hfPostRecurringID") as HiddenField;
 
                                 // An empty hidden RecurringID never matches, so rows of
                                 // non-recurring posts are skipped when a recurrence is requested.
-                                if (hfPostRecurringID != null && !string.IsNullOrEmpty(hfPostRecurringID.Value) && hfPostRecurringID.Value == GetPostAdditinalParameters().RecurringID.ToString())
+                                if (hfPostRecurringID != null && !string.IsNullOrEmpty(hfPostRecurringID.Value) && hfPostRecurringID.Value == CurrentArticleInfo().RecurringID.ToString())
                                 {
                                     row.RowState = DataControlRowState.Edit;
                                     break;

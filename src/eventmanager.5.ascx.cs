@@ -62,9 +62,9 @@ namespace EvriRen.Modules.LanraVexNews
 
                 if (!IsPostBack)
                 {
-                    if (this.Ek0CN4OldX.Count > 0)
+                    if (this.parentHiddenFields.Count > 0)
                     {
-						foreach (CustomFieldsParentHiddenField cfparenthiddenfield in Ek0CN4OldX)
+						foreach (CustomFieldsParentHiddenField cfparenthiddenfield in parentHiddenFields)
 						{
 							if (cfparenthiddenfield.CustomFieldTypeID == (int)CustomFieldTypes.MultipleChoice)
 							{
@@ -135,10 +135,10 @@ namespace EvriRen.Modules.LanraVexNews
                     this.includeRegistrationDatePickerJS = this.includeRegistrationDatePickerJS + "var prm = Sys.WebForms.PageRequestManager.getInstance(); prm.add_endRequest(function() { var uploadfieldstate = document.getElementById('" + this.hfUploadFieldState.ClientID + "').value; var keydataarray = uploadfieldstate.split('^'); for(i=0; i<keydataarray.length; i++) { if(keydataarray[i] != '' && keydataarray[i].indexOf('=') != -1) { var tempkeydata = keydataarray[i].split('='); var showspanclientid = tempkeydata[0] + 'show' + 'td'; if ((document.getElementById(showspanclientid) != null)){ var datacontainerclientid = tempkeydata[0] + 'data' + 'td';  var fuclientid = tempkeydata[0] + 'fu' + 'td'; $('#' + showspanclientid).attr('onclick', \"js:simulatebuttonfunc('\" + tempkeydata[0] + \"fu'+'td'" + ") ; \"); if (tempkeydata[1] != '') { $('#' + datacontainerclientid).show(); $('#' + fuclientid).hide(); } else { $('#' + datacontainerclientid).hide(); $('#' + fuclientid).show();} } }} var hfcffunoarray = $('#" + this.hfUploadFieldState.ClientID + "').val().split('^'); for(j = 0; j < hfcffunoarray.length; j++){ if(hfcffunoarray[j] != '' && hfcffunoarray[j].indexOf('=') != -1) { var tempkeydata1 = hfcffunoarray[j].split('='); if ((document.getElementById(tempkeydata1[0] + 'fu' + 'td') != null)){ if ($('#'+tempkeydata1[0] + 'data' + 'td').is(':hidden')) { var hfindexfuvalue = $('#" + this.hfUploadFieldState.ClientID + "').val().indexOf(tempkeydata1[0]+ '=')+2+tempkeydata1[0].length; var substrhfvalue = $('#" + this.hfUploadFieldState.ClientID + "').val().substring(hfindexfuvalue); if(substrhfvalue.indexOf('^') != -1){substrhfvalue = substrhfvalue.substring(0, substrhfvalue.indexOf('^'));} if(substrhfvalue == ''){ $('#' + tempkeydata1[0] + 'show' + 'td').hide(); $('#' + tempkeydata1[0] + 'fu' + 'td').show();} else { $('#' + tempkeydata1[0] + 'show' + 'td').show(); $('#' + tempkeydata1[0] + 'fu' + 'td').hide();}} else { $('#' + tempkeydata1[0] + 'show' + 'td').hide(); $('#' + tempkeydata1[0] + 'fu' + 'td').show();} } } } });";
 					foreach (NameValuePair uploadfield in this.UploadFields)
 					{
-						HtmlInputButton registrationshowbtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.FBeX50shyt + "show" + "td");
-						HtmlInputButton registrationdeletebtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.FBeX50shyt + "hide" + "td");
-						Panel registrationdataplaceholder = (Panel)phCustomFields.FindControl(uploadfield.FBeX50shyt + "data" + "td");
-						Panel registrationshowplaceholder = (Panel)phCustomFields.FindControl(uploadfield.FBeX50shyt + "fu" + "td");
+						HtmlInputButton registrationshowbtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.Value + "show" + "td");
+						HtmlInputButton registrationdeletebtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.Value + "hide" + "td");
+						Panel registrationdataplaceholder = (Panel)phCustomFields.FindControl(uploadfield.Value + "data" + "td");
+						Panel registrationshowplaceholder = (Panel)phCustomFields.FindControl(uploadfield.Value + "fu" + "td");
 						if (registrationshowbtn != null && registrationdeletebtn != null && registrationdataplaceholder != null && registrationshowplaceholder != null)
 						{
 							registrationshowbtn.Attributes.Add("onclick", "js:simulatebuttonfunc('" + uploadfield.Key + "', '" + registrationshowplaceholder.ClientID + "', '" + registrationdataplaceholder.ClientID + "');");
@@ -311,14 +311,14 @@ namespace EvriRen.Modules.LanraVexNews
 					tempnumberofrowsint = 10;	
 				}
 
-                if (pQsCPinG4W().ArticleID != 0)
+                if (CurrentArticleInfo().ArticleID != 0)
                 {
-                    tempdatatosave = tempdatatosave + "ArticleID" + pQsCPinG4W().ArticleID.ToString();
+                    tempdatatosave = tempdatatosave + "ArticleID" + CurrentArticleInfo().ArticleID.ToString();
                 }
 
-                if (pQsCPinG4W().RecurringID.HasValue)
+                if (CurrentArticleInfo().RecurringID.HasValue)
                 {
-                    tempdatatosave = tempdatatosave + "RecurringID" + pQsCPinG4W().RecurringID.ToString();
+                    tempdatatosave = tempdatatosave + "RecurringID" + CurrentArticleInfo().RecurringID.ToString();
                 }
 
 				tempdatatosave = tempdatatosave + "NumberOfRows" + tempnumberofrowsint.ToString();

@@ -11,8 +11,6 @@ using System.Xml.XPath;
 using LanraVexnewsUtilities;
 using DotNetNuke.Framework;
 using EvriRen.Modules.LanraVexnews.Library;
-using EvriRen.Modules.LanraVexNews.SettingsController;
-using EvriRen.Modules.LanraVexNews.PermissionsController;
 using EvriRen.Modules.LanraVexNews.Events;
 using EvriRen.Modules.LanraVexNews.CustomFields;
 using DotNetNuke.Entities.Users;
@@ -117,7 +115,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                 if (eventData.RegistrationCFtemplateID.HasValue)
                 {
-                    CustomFields.Validate cfValidate = new CustomFields.Validate(PortalSettings, UserPermissions(), ModuleSettings(), phCustomFields, userDataSet, true, hfUploadFieldState.Value,
+                    CustomFields.Validate cfValidate = new CustomFields.Validate(PortalSettings, UserPermissions(), ModuleSettings(), phCustomFields, customFieldsData, true, hfUploadFieldState.Value,
                         eventData.RegistrationCFtemplateID.Value, finalUserId, CommonCssControlNames.EventRegistrationCustomFields);
 
                     if (!cfValidate.IsValid)
@@ -228,7 +226,7 @@ namespace EvriRen.Modules.LanraVexNews
 
             if (registrationID > 0)
                 if (eventData.RegistrationCFtemplateID.HasValue)
-                    SaveRegistrationCustomFields(userDataSet, registrationID, eventData.RegistrationCFtemplateID.Value);
+                    SaveRegistrationCustomFields(customFieldsData, registrationID, eventData.RegistrationCFtemplateID.Value);
 
             if (updatePaymentDetails)
             {
@@ -253,7 +251,7 @@ namespace EvriRen.Modules.LanraVexNews
             lblregistrationUserDataUpdateInfo.Text = Localization.GetString(GeneralLocalization.UserDataUpdatedSuccess, LocalResourceFile);
         }
         
-        private void FilterData(string pFilter, string pFilterCatOthers, string pFilterCatStatus, string pSortExpression, string pSearch, string pFilterCatFeatured, 
+        private void ConfigureArticleQuery(string pFilter, string pFilterCatOthers, string pFilterCatStatus, string pSortExpression, string pSearch, string pFilterCatFeatured, 
             string pFilterCatFeaturedStart, string pFilterCatFeaturedExp, string pFilterCatFeaturedMain, string pFilterCatLatest,
             string pFilterCatMostRead, int pShowTop, int pPageSize, bool pRefreshPageSize, DateTime pDaylightSavingTime)
         {
@@ -334,13 +332,13 @@ namespace EvriRen.Modules.LanraVexNews
                         parameters.Add(selectedEventName);
                         parameters.Add(EditControlNames.UserAdmin);
                         parameters.Add(EditControlNames.ArticleID + articleID);
-                        parameters.Add((GetAdminEventIdentifer().RecurringID != null) ? EditControlNames.RecurringID + GetAdminEventIdentifer().RecurringID : string.Empty);
+                        parameters.Add((CurrentArticleInfo().RecurringID != null) ? EditControlNames.RecurringID + CurrentArticleInfo().RecurringID : string.Empty);
 
                         Redirect(UrlResolve.GetUrl(tabID, moduleId, view, useNoSkin, parameters));
                     }
                     else
                     {
-                        GetAdminEventIdentifer().ArticleID = 0;
+                        CurrentArticleInfo().ArticleID = 0;
                     }
                 }
             }

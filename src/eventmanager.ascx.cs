@@ -14,7 +14,6 @@ using DotNetNuke.Security.Roles;
 using EvriRen.Modules.LanraVexNews.Categories;
 using EvriRen.Modules.LanraVexNews.Categories.Controllers;
 using EvriRen.Modules.LanraVexNews.Categories.DataTypes;
-using EvriRen.Modules.LanraVexNews.Category.DataTypes;
 using EvriRen.Modules.LanraVexNews.Controllers;
 using EvriRen.Modules.LanraVexNews.Customer;
 using EvriRen.Modules.LanraVexNews.DataAccessLayer.DataProvider;
@@ -474,7 +473,7 @@ namespace EvriRen.Modules.LanraVexNews
         {
             // The selected value is the template path relative to the module root, starting at
             // "email-templates/".
-            tbxapprovalNeededEmailTemplateContent.Text = LoadEmailTemplate(ddlapprovalNeededEmailTemplate.SelectedValue);
+            tbxapprovalNeededEmailTemplateContent.Text = GetEmailTemplate(ddlapprovalNeededEmailTemplate.SelectedValue);
         }
 
         /// <summary>
@@ -514,7 +513,7 @@ namespace EvriRen.Modules.LanraVexNews
         protected void NewEventRegistrationEmailTemplate_Click(object sender, EventArgs e)
         {
             // The selected template is loaded into the content box for new registrations.
-            tbxnewEventRegistrationEmailTemplateContent.Text = LoadEmailTemplate(ddlnewEventRegistrationEmailTemplate.SelectedValue);
+            tbxnewEventRegistrationEmailTemplateContent.Text = GetEmailTemplate(ddlnewEventRegistrationEmailTemplate.SelectedValue);
         }
 
         /// <summary>
@@ -554,7 +553,7 @@ namespace EvriRen.Modules.LanraVexNews
         protected void VerifyingRegistrationForUnregisteredUsersEmailTemplate_Click(object sender, EventArgs e)
         {
             // The selected verification template is loaded into its own content box.
-            tbxverifyingRegistrationForUnregisteredUsersEmailTemplateContent.Text = LoadEmailTemplate(ddlverifyingRegistrationForUnregisteredUsersEmailTemplate.SelectedValue);
+            tbxverifyingRegistrationForUnregisteredUsersEmailTemplateContent.Text = GetEmailTemplate(ddlverifyingRegistrationForUnregisteredUsersEmailTemplate.SelectedValue);
         }
 
     }

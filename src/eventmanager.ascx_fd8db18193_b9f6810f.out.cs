@@ -27,26 +27,24 @@ namespace EvriRen.Modules.LanraVexNews {
         /// <summary>
         /// Only a setter exists; the page number is stored in view state so it survives postbacks.
         /// </summary>
-        private int SavedNumber {
-            set {
+        private void SavedNumber(int value) {
                 ViewState["Page"] = value;
-            }
         }
 
-        private SettingsController.NewsModuleSettings ModuleSettings {
-            get { return moduleSettings; }
-            set { moduleSettings = value; }
-        }
+        private SettingsController.NewsModuleSettings ModuleSettings() {
+            return moduleSettings; }
+        private void ModuleSettings(SettingsController.NewsModuleSettings value) {
+            moduleSettings = value; }
 
-        private SettingsController.NewsPortalSettings NewsPortalSettings {
-            get { return F0jXP9Csty; }
-            set { F0jXP9Csty = value; }
-        }
+        private SettingsController.NewsPortalSettings NewsPortalSettings() {
+            return F0jXP9Csty; }
+        private void NewsPortalSettings(SettingsController.NewsPortalSettings value) {
+            F0jXP9Csty = value; }
 
-        private PermissionsController.Permissions UserPermissions {
-            get { return currentPermissions; }
-            set { currentPermissions = value; }
-        }
+        private PermissionsController.Permissions UserPermissions() {
+            return currentPermissions; }
+        private void UserPermissions(PermissionsController.Permissions value) {
+            currentPermissions = value; }
 
         protected string GetFormatedDate(DateTime dateTime) {
             // The stored value is treated as UTC and shifted to the site's time zone before any

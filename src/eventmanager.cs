@@ -401,7 +401,7 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     // After the reload the first listed template is selected, not the one just
                     // saved, and its content fills the box.
-                    tbxEmailTemplateContent.Text = LoadEmailTemplate(ddlEmailTemplate.SelectedValue);
+                    tbxEmailTemplateContent.Text = GetEmailTemplate(ddlEmailTemplate.SelectedValue);
                 }
             }
         }

@@ -546,7 +546,7 @@ namespace EvriRen.Modules.LanraVexNews
                                             pnlPostSettings.Visible = true;
                                             pnlEmailSettings.Visible = true;
                                             pnlListOfEventsWithEnabledRegistration.Visible = false;
-                                            gareraKIy(PortalId);
+                                            LoadCategoryTreeMode(PortalId);
                                             BindEmailTemplateThemes();
 
                                             cbEnableLogFile.Checked = NewsPortalSettings().CreatePostLogFile;
@@ -881,7 +881,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         pnlPostSettings.Visible = true;
                                         pnlEmailSettings.Visible = true;
                                         pnlListOfEventsWithEnabledRegistration.Visible = false;
-                                        gareraKIy(PortalId);
+                                        LoadCategoryTreeMode(PortalId);
                                     }
                                 }
                                 break;

@@ -1,0 +1,22 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Xml.Linq;
+using DotNetNuke.Entities.Portals;
+using DotNetNuke.Entities.Users;
+using DotNetNuke.Services.Scheduling;
+namespace EvriRen.Modules.LanraVexNews.Common.Settings
+{
+    public static class CommonSettings
+    {
+        public static void GetNewsModuleInstance(List<ListItem> target, int portalId, object filter, ListItem firstItem)
+        {
+        }
+    }
+}

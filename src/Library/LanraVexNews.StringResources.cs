@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Xml.Linq;
+using DotNetNuke.Entities.Portals;
+using DotNetNuke.Entities.Users;
+using DotNetNuke.Services.Scheduling;
+namespace EvriRen.Modules.LanraVexNews.StringResources
+{
+    public static class StringLookup
+    {
+        public static string GetString(int offset)
+        {
+            throw new NotImplementedException();
+        }
+        public static string XTeXSOS9RL(int offset)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,207 @@
+// Stand-in for DNN's lists, roles, localization and scheduler services: only the members the EventManager
+// files call, kept in the site's database (see Data.cs) and in the .resx files beside the controls.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Xml.Linq;
+using DotNetNuke.Data;
+using DotNetNuke.Entities.Portals;
+using DotNetNuke.Entities.Users;
+
+namespace DotNetNuke.Common.Utilities
+{
+    public static class Null
+    {
+        public static DateTime NullDate
+        {
+            get { return DateTime.MinValue; }
+        }
+    }
+}
+
+namespace DotNetNuke.Common.Lists
+{
+    public class ListEntryInfo
+    {
+        public int EntryID { get; set; }
+        public string Text { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class ListController
+    {
+        public IEnumerable<ListEntryInfo> GetListEntryInfoItems(string listName)
+        {
+            return GetListEntryInfoItems(listName, string.Empty);
+        }
+
+        /// <summary>A child list is asked for by its parent's key, "ListName.Value" (for example "Country.US").</summary>
+        public IEnumerable<ListEntryInfo> GetListEntryInfoItems(string listName, string parentKey)
+        {
+            return Read("ListName = @n AND IFNULL(ParentKey, '') = @k ORDER BY SortOrder, Text", "@n", listName, "@k", parentKey ?? string.Empty);
+        }
+
+        public ListEntryInfo GetListEntryInfo(int entryId)
+        {
+            return Read("EntryID = @id", "@id", entryId).FirstOrDefault();
+        }
+
+        private static List<ListEntryInfo> Read(string where, params object[] nameValues)
+        {
+            return SiteDatabase.Query("SELECT EntryID, Value, Text FROM Lists WHERE " + where, nameValues).Rows.Cast<DataRow>()
+                .Select(r => new ListEntryInfo { EntryID = Convert.ToInt32(r["EntryID"]), Value = r["Value"].ToString(), Text = r["Text"].ToString() }).ToList();
+        }
+    }
+}
+
+namespace DotNetNuke.Security.Roles
+{
+    public class RoleInfo
+    {
+        public int RoleID { get; set; }
+        public string RoleName { get; set; }
+    }
+
+    public class RoleController
+    {
+        public RoleInfo GetRole(int roleId, int portalId)
+        {
+            return Read("RoleID = @r AND PortalID = @p", "@r", roleId, "@p", portalId).Cast<RoleInfo>().FirstOrDefault();
+        }
+
+        public ArrayList GetPortalRoles(int portalId)
+        {
+            return Read("PortalID = @p ORDER BY RoleName", "@p", portalId);
+        }
+
+        public static void AddUserRole(UserInfo user, RoleInfo role, PortalSettings portalSettings, DateTime effectiveDate, DateTime expiryDate, int createdByUserId, bool notifyUser)
+        {
+            SiteDatabase.Execute("DELETE FROM UserRoles WHERE UserID = @u AND RoleID = @r", "@u", user.UserID, "@r", role.RoleID);
+            SiteDatabase.Execute("INSERT INTO UserRoles (UserID, RoleID, EffectiveDate, ExpiryDate, CreatedByUserID) VALUES (@u, @r, @e, @x, @c)",
+                "@u", user.UserID, "@r", role.RoleID, "@e", NullIfMin(effectiveDate), "@x", NullIfMin(expiryDate), "@c", createdByUserId);
+        }
+
+        /// <summary>The portal's administrators keep their role; every other membership may be removed.</summary>
+        public static bool CanRemoveUserFromRole(PortalSettings portalSettings, int userId, int roleId)
+        {
+            object name = SiteDatabase.Scalar("SELECT RoleName FROM Roles WHERE RoleID = @r", "@r", roleId);
+            return !string.Equals(Convert.ToString(name), portalSettings.AdministratorRoleName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static bool DeleteUserRole(UserInfo user, RoleInfo role, PortalSettings portalSettings, bool notifyUser)
+        {
+            if (!CanRemoveUserFromRole(portalSettings, user.UserID, role.RoleID))
+            {
+                return false;
+            }
+            return SiteDatabase.Execute("DELETE FROM UserRoles WHERE UserID = @u AND RoleID = @r", "@u", user.UserID, "@r", role.RoleID) > 0;
+        }
+
+        private static object NullIfMin(DateTime date)
+        {
+            return date == DateTime.MinValue ? (object)null : date;
+        }
+
+        private static ArrayList Read(string where, params object[] nameValues)
+        {
+            return new ArrayList(SiteDatabase.Query("SELECT RoleID, RoleName FROM Roles WHERE " + where, nameValues).Rows.Cast<DataRow>()
+                .Select(r => new RoleInfo { RoleID = Convert.ToInt32(r["RoleID"]), RoleName = r["RoleName"].ToString() }).ToList());
+        }
+    }
+}
+
+namespace DotNetNuke.Services.Localization
+{
+    public class Localization
+    {
+        private static readonly ConcurrentDictionary<string, Dictionary<string, string>> files = new ConcurrentDictionary<string, Dictionary<string, string>>();
+
+        /// <summary>Reads a key from the .resx file named by the resource file root; a key without a dot is read as "key.Text".</summary>
+        public static string GetString(string key, string resourceFileRoot)
+        {
+            if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(resourceFileRoot))
+            {
+                return null;
+            }
+            string path = resourceFileRoot.EndsWith(".resx", StringComparison.OrdinalIgnoreCase) ? resourceFileRoot : resourceFileRoot + ".resx";
+            string file = HttpContext.Current != null ? HttpContext.Current.Server.MapPath(path) : path;
+            Dictionary<string, string> entries = files.GetOrAdd(file, Load);
+            string value;
+            return entries.TryGetValue(key.Contains(".") ? key : key + ".Text", out value) ? value : null;
+        }
+
+        private static Dictionary<string, string> Load(string file)
+        {
+            Dictionary<string, string> entries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            if (File.Exists(file))
+            {
+                foreach (XElement data in XDocument.Load(file).Root.Elements("data"))
+                {
+                    entries[(string)data.Attribute("name")] = (string)data.Element("value") ?? string.Empty;
+                }
+            }
+            return entries;
+        }
+    }
+}
+
+namespace DotNetNuke.Services.Scheduling
+{
+    public class ScheduleItem
+    {
+        public int ScheduleID { get; set; }
+        public string FriendlyName { get; set; }
+        public string TypeFullName { get; set; }
+        public int TimeLapse { get; set; }
+        public string TimeLapseMeasurement { get; set; }
+        public int RetryTimeLapse { get; set; }
+        public string RetryTimeLapseMeasurement { get; set; }
+        public bool Enabled { get; set; }
+    }
+
+    public abstract class SchedulingProvider
+    {
+        private static readonly SchedulingProvider instance = new DatabaseSchedulingProvider();
+
+        public static SchedulingProvider Instance()
+        {
+            return instance;
+        }
+
+        public abstract ArrayList GetSchedule();
+
+        public abstract int AddSchedule(ScheduleItem scheduleItem);
+
+        /// <summary>Keeps the schedule in the site's Schedule table; the stand-in registers tasks but runs none.</summary>
+        private sealed class DatabaseSchedulingProvider : SchedulingProvider
+        {
+            public override ArrayList GetSchedule()
+            {
+                return new ArrayList(SiteDatabase.Query("SELECT * FROM Schedule ORDER BY ScheduleID").Rows.Cast<DataRow>().Select(r => new ScheduleItem
+                {
+                    ScheduleID = Convert.ToInt32(r["ScheduleID"]),
+                    FriendlyName = r["FriendlyName"].ToString(),
+                    TypeFullName = r["TypeFullName"].ToString(),
+                    TimeLapse = Convert.ToInt32(r["TimeLapse"]),
+                    TimeLapseMeasurement = r["TimeLapseMeasurement"].ToString(),
+                    RetryTimeLapse = Convert.ToInt32(r["RetryTimeLapse"]),
+                    RetryTimeLapseMeasurement = r["RetryTimeLapseMeasurement"].ToString(),
+                    Enabled = Convert.ToInt32(r["Enabled"]) != 0
+                }).ToList());
+            }
+
+            public override int AddSchedule(ScheduleItem item)
+            {
+                return Convert.ToInt32(SiteDatabase.Scalar("INSERT INTO Schedule (FriendlyName, TypeFullName, TimeLapse, TimeLapseMeasurement, RetryTimeLapse, RetryTimeLapseMeasurement, Enabled) " +
+                    "VALUES (@f, @t, @l, @lm, @r, @rm, @e); SELECT last_insert_rowid();",
+                    "@f", item.FriendlyName, "@t", item.TypeFullName, "@l", item.TimeLapse, "@lm", item.TimeLapseMeasurement,
+                    "@r", item.RetryTimeLapse, "@rm", item.RetryTimeLapseMeasurement, "@e", item.Enabled ? 1 : 0));
+            }
+        }
+    }
+}
