@@ -181,15 +181,15 @@ namespace EvriRen.Modules.LanraVexNews
                 NameValueCollection query = HttpUtility.ParseQueryString(Request.QueryString.ToString());
                 // ParseQueryString merges keys that differ only in case, so Add never receives a
                 // duplicate key.
-                this.QueryParams = new Dictionary<string, string>(query.Count);
+                this.QueryParams = new Dictionary<string, string>(query.Count, StringComparer.OrdinalIgnoreCase);
                 foreach (string key in query.AllKeys)
                 {
                     // A query part without "=" is stored under a null key. Such parts are skipped.
                     if (key == null)
                         continue;
-                    // Keys and values are lowercased here, so every later lookup has to use the
-                    // lowercase form.
-                    this.QueryParams.Add(key.ToLower(), query.Get(key).ToLower());
+                    // Keys are looked up in any case; values are kept as given, so they compare
+                    // with the mixed-case command names.
+                    this.QueryParams.Add(key, query.Get(key));
                 }
 
                 // check the user

@@ -1,20 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
 namespace EvriRen.Modules.LanraVexNews.App_LocalResources
 {
+    /// <summary>Titles of the module's log entries.</summary>
     public static class LogEntryTitles
     {
-        public static string EventManager_Page_Load { get; set; }
+        public static string EventManager_Page_Load
+        {
+            get { return "EventManager Page_Load"; }
+        }
     }
 }

@@ -1,31 +1,28 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
 using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
+
 namespace EvriRen.Modules.LanraVexNews.CommonHelper
 {
+    /// <summary>Converts between stored UTC times and the portal's time zone (or a fixed offset in minutes, when given).</summary>
     public static class DateTimeHelper
     {
         public static DateTime ConvertDateTimeFromUTC(DateTime value, PortalSettings portalSettings)
         {
-            throw new NotImplementedException();
+            return ConvertDateTimeFromUTC(value, portalSettings, null);
         }
+
         public static DateTime ConvertDateTimeFromUTC(DateTime value, PortalSettings portalSettings, int? timeZoneOverride)
         {
-            throw new NotImplementedException();
+            DateTime utc = DateTime.SpecifyKind(value, DateTimeKind.Utc);
+            return timeZoneOverride.HasValue ? DateTime.SpecifyKind(utc.AddMinutes(timeZoneOverride.Value), DateTimeKind.Unspecified)
+                : TimeZoneInfo.ConvertTimeFromUtc(utc, portalSettings.TimeZone ?? TimeZoneInfo.Utc);
         }
+
         public static DateTime ConvertDateTimeToUTC(DateTime value, PortalSettings portalSettings, int? timeZoneOverride)
         {
-            throw new NotImplementedException();
+            DateTime local = DateTime.SpecifyKind(value, DateTimeKind.Unspecified);
+            return timeZoneOverride.HasValue ? DateTime.SpecifyKind(local.AddMinutes(-timeZoneOverride.Value), DateTimeKind.Utc)
+                : TimeZoneInfo.ConvertTimeToUtc(local, portalSettings.TimeZone ?? TimeZoneInfo.Utc);
         }
     }
 }

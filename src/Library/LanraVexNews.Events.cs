@@ -1,39 +1,120 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
 using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
 using System.Xml.Linq;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
+
 namespace EvriRen.Modules.LanraVexNews.Events
 {
+    /// <summary>
+    /// A moderator's decision on a registration. Yes and Approved store as approved, No and
+    /// Disapproved as waiting, Reject as rejected (see EventsController.ApproveStatus).
+    /// </summary>
     public enum ApproveStatus
     {
-        Approved,
-        Disapproved,
-        Yes,
-        No,
-        Reject,
+        Disapproved = 0,
+        No = 0,
+        Approved = 1,
+        Yes = 1,
+        Reject = 2
     }
+
+    public enum IsDeletedStatus : byte
+    {
+        NotDeleted = 0,
+        Deleted = 1,
+        Cancelled = 2,
+        PaymentPending = 3,
+        EventManager = 4,
+        EventUnregisteredWaitingToBeDeleted = 5,
+        EventUnregisteredAprovalNeeded = 6
+    }
+
+    public enum NotificationContentType
+    {
+        UserIsApproved,
+        UserIsUnregistered,
+        Event,
+        EventUnregistration,
+        EventRegistraion
+    }
+
+    public enum payment_status
+    {
+        AfterEvent_Pending,
+        Completed,
+        Partial_Complete,
+        Cancellation_Reversal,
+        PendingOffline,
+        Refunded
+    }
+
+    public enum PaymentByType
+    {
+        FixedPrice = 0,
+        AttendeeCost = 1,
+        DateRelative = 2
+    }
+
+    public enum PaymentTaxType
+    {
+        None = 0,
+        HomeCountry = 1,
+        HomeState = 2,
+        SalesTaxTable = 3
+    }
+
+    public enum PaymentType
+    {
+        None = 0,
+        Paypal = 1
+    }
+
+    /// <summary>Names and delimiters of the pairs stored in the list-state cookie.</summary>
+    public static class EventConstants
+    {
+        public const string FilterDelimiter = "|";
+        public const string FilterTypeDelimiter = "=";
+        public const string FilterUserId = "LanraVexnews";
+        public const string FilterCategory = "Category";
+        public const string FilterGroupOrAuthor = "GroupOrUser";
+        public const string FilterValueUser = "A_";
+        public const string FilterValueGroup = "G_";
+        public const string FilterPublished = "Publish";
+        public const string FilterPermissionsState = "Permissions";
+        public const string FilterIsFeatured = "Featured";
+        public const string FilterIsPayed = "Payed";
+        public const string FilterGridColumns = "OrderBy";
+        public const string FilterBoolOrder = "OrderType";
+        public const string FilterGridColumns2nd = "OrderBySecond";
+        public const string FilterBoolOrder2nd = "OrderTypeSecond";
+        public const string FilterStartDate = "StartDate";
+        public const string FilterNewestEvents = "StartDate DESC";
+        public const string OrderListArticleIDKey = "ArticleID";
+        public const string OrderListRecurringIDKey = "RecurringID";
+        public const string OrderListPageSizeKey = "NumberOfRows";
+        public const string OrderListCurrentPageIndex = "Page";
+    }
+
+    [Serializable]
+    public class EventIdentifier
+    {
+        public int ArticleID { get; set; }
+        public int? RecurringID { get; set; }
+    }
+
     public class ArticleEvent
     {
+        public int EventType { get; set; }
         public bool PaymentEnabled { get; set; }
         public int? EventRegistrationRole { get; set; }
         public int? RegistrationCFtemplateID { get; set; }
-        public int EventType { get; set; }
     }
+
+    /// <summary>An event (or one occurrence of a recurring event) as the admin views show it.</summary>
     public class ArticleEventShortData
     {
-        public DateRestrictionPayment DateRestrictionPayment(PortalSettings portalSettings, UserInfo userInfo, SettingsController.NewsPortalSettings newsPortalSettings, string resourceFile)
-        {
-            throw new NotImplementedException();
-        }
+        public int ArticleID { get; set; }
         public int? RecurringID { get; set; }
         public DateTime StartDate { get; set; }
         public int EventType { get; set; }
@@ -43,86 +124,81 @@ namespace EvriRen.Modules.LanraVexNews.Events
         public PaymentByType PaymentByType { get; set; }
         public decimal FixedPrice { get; set; }
         public XElement CostsPerAttendeeXML { get; set; }
+        public string DateRestrictionXML { get; set; }
         public int? EventRegisterMinTickets { get; set; }
         public int? EventRegisterMaxTickets { get; set; }
         public int? RegistrationCFtemplateID { get; set; }
         public int MaxNumberOfTickets { get; set; }
         public int TicketsCount { get; set; }
+
+        public DateRestrictionPayment DateRestrictionPayment(PortalSettings portalSettings, UserInfo userInfo, SettingsController.NewsPortalSettings newsPortalSettings, string resourceFile)
+        {
+            return new DateRestrictionPayment(portalSettings, userInfo, newsPortalSettings, DateRestrictionXML, resourceFile);
+        }
     }
+
     public class DateRestrictionPayment
     {
         public DateRestrictionPayment(PortalSettings portalSettings, UserInfo userInfo, SettingsController.NewsPortalSettings newsPortalSettings, string xml, string resourceFile)
         {
+            throw new NotImplementedException();
         }
+
+        public decimal LowestPrice { get; set; }
+
         public void ConvertToViewSpecificData()
         {
         }
+
         public string PaymentInfo(CultureInfo formatCulture)
         {
             throw new NotImplementedException();
         }
-        public decimal LowestPrice { get; set; }
     }
+
     public class EmailNotifications
     {
+        public const string EMAILTEMPLATES_SPECIAL_PATH = "email-templates/";
+
         public EmailNotifications(PortalSettings portalSettings, int userOrRegistrationId, int moduleId, int tabId, NotificationContentType type)
         {
+            throw new NotImplementedException();
         }
+
         public EmailNotifications(PortalSettings portalSettings, int registrationId, NotificationContentType type)
         {
+            throw new NotImplementedException();
         }
+
         public void SendPaymentRequest()
         {
         }
+
         public void SendConfirm()
         {
         }
+
         public void SendConfirm(EventPayment payment)
         {
         }
+
         public void SendEventRegistration()
         {
         }
+
         public void SendEventRegistration(EventPayment payment, payment_status status)
         {
         }
+
         public void SendReject(string reason)
         {
         }
+
         public void SendUnregisterUser()
         {
         }
-        public const string EMAILTEMPLATES_SPECIAL_PATH = "EMAILTEMPLATES_SPECIAL_PATH";
     }
-    public static class EventConstants
-    {
-        public const string FilterDelimiter = "FilterDelimiter";
-        public const string FilterTypeDelimiter = "FilterTypeDelimiter";
-        public const string FilterUserId = "FilterUserId";
-        public const string FilterCategory = "FilterCategory";
-        public const string FilterGroupOrAuthor = "FilterGroupOrAuthor";
-        public const string FilterValueUser = "FilterValueUser";
-        public const string FilterValueGroup = "FilterValueGroup";
-        public const string FilterPublished = "FilterPublished";
-        public const string FilterPermissionsState = "FilterPermissionsState";
-        public const string FilterIsFeatured = "FilterIsFeatured";
-        public const string FilterIsPayed = "FilterIsPayed";
-        public const string FilterGridColumns = "FilterGridColumns";
-        public const string FilterBoolOrder = "FilterBoolOrder";
-        public const string FilterGridColumns2nd = "FilterGridColumns2nd";
-        public const string FilterBoolOrder2nd = "FilterBoolOrder2nd";
-        public const string FilterStartDate = "FilterStartDate";
-        public const string FilterNewestEvents = "FilterNewestEvents";
-        public const string OrderListArticleIDKey = "OrderListArticleIDKey";
-        public const string OrderListRecurringIDKey = "OrderListRecurringIDKey";
-        public const string OrderListPageSizeKey = "OrderListPageSizeKey";
-        public const string OrderListCurrentPageIndex = "OrderListCurrentPageIndex";
-    }
-    public class EventIdentifier
-    {
-        public int ArticleID { get; set; }
-        public int? RecurringID { get; set; }
-    }
+
     public class EventPayment
     {
         public int EventUserItemID { get; set; }
@@ -134,6 +210,8 @@ namespace EvriRen.Modules.LanraVexNews.Events
         public payment_status PaymentStatus { get; set; }
         public XDocument PaymentXML { get; set; }
     }
+
+    /// <summary>The portal's registration mail settings, as the e-mail settings form stores them.</summary>
     public class EventPostEmailSettings
     {
         public int PortalID { get; set; }
@@ -163,8 +241,11 @@ namespace EvriRen.Modules.LanraVexNews.Events
         public bool EventRegistrationTermsAndConditionsAgreement { get; set; }
         public bool EventRegistrationEmailUseAgreement { get; set; }
     }
+
+    /// <summary>A scheduled invitation or reminder mail.</summary>
     public class EventPostSettings
     {
+        public int Id { get; set; }
         public string Name { get; set; }
         public bool SendToEventAtendees { get; set; }
         public bool Active { get; set; }
@@ -173,118 +254,23 @@ namespace EvriRen.Modules.LanraVexNews.Events
         public int SendType { get; set; }
         public int? SendIntervalValue { get; set; }
     }
+
     public class EventRegistrationInfo
     {
         public EventUserItem EventUserItem { get; set; }
         public ArticleEvent ArticleEvent { get; set; }
     }
-    public static class EventsDataDB
-    {
-        public static ArticleEventShortData GetArticleEventViewData(int articleId, int? recurringId, string culture)
-        {
-            throw new NotImplementedException();
-        }
-        public static ArticleEvent GetArticleEventDataSettings(int articleId)
-        {
-            throw new NotImplementedException();
-        }
-        public static int AddRegistratedUserToEvent(int userId, EventUserItem item)
-        {
-            throw new NotImplementedException();
-        }
-        public static bool AddPaymentData(EventPayment payment)
-        {
-            throw new NotImplementedException();
-        }
-        public static int InsertUsersFromRoleToEventItems(int roleId, int articleId, int? recurringId)
-        {
-            throw new NotImplementedException();
-        }
-        public static byte EventUserApproval(int articleId, int? recurringId, int eventUserId, int moduleOrUserId, ApproveStatus status)
-        {
-            throw new NotImplementedException();
-        }
-        public static byte UnregisterEventUser(int articleId, int? recurringId, int eventUserId, int moduleOrUserId, IsDeletedStatus status, bool flag)
-        {
-            throw new NotImplementedException();
-        }
-        public static void DeleteUserEventRegistration(int articleId, int? recurringId, int eventUserId, int moduleOrUserId)
-        {
-        }
-        public static int? GetRegistratedUserIDByEventUserID(int eventUserId)
-        {
-            throw new NotImplementedException();
-        }
-        public static EventUser GetEventUser(int eventUserId)
-        {
-            throw new NotImplementedException();
-        }
-        public static EventRegistrationInfo GetRegistratedEventUserInfo(int articleId, int? recurringId, int moduleOrEventUserId)
-        {
-            throw new NotImplementedException();
-        }
-        public static int GetRegistredUserToEventItemID(int articleId, int? recurringId, int eventUserId)
-        {
-            throw new NotImplementedException();
-        }
-        public static void UpdateRegisterUserToEvent(EventUserItem item)
-        {
-        }
-        public static EventPayment GetEventPayment(int registrationId)
-        {
-            throw new NotImplementedException();
-        }
-        public static bool UpdatePaymentStatusByRegistrationID(int registrationId, payment_status status)
-        {
-            throw new NotImplementedException();
-        }
-        public static void UpdateEventUserPaymentDetails(EventPayment payment)
-        {
-        }
-        public static DataSet GetRegistratedUsersData(int articleId, int? recurringId, bool includeRegistration, bool includePayment)
-        {
-            throw new NotImplementedException();
-        }
-        public static DataSet GetPortalEventTaxes(int portalId)
-        {
-            throw new NotImplementedException();
-        }
-        public static void InsertEventTaxToPortal(int portalId, string country, string region, decimal taxRate)
-        {
-        }
-        public static void DeletePortalEventTaxe(int portalId, string country, string region)
-        {
-        }
-        public static void DeletePostCategories(int portalId)
-        {
-        }
-        public static void InsertPortalPostCategory(int portalId, int categoryId, int categoryValue, int parentCategoryId)
-        {
-        }
-        public static DataSet GetPortalPostCategories(int portalId)
-        {
-            throw new NotImplementedException();
-        }
-        public static EventPostSettings GetEventPostSettings(int eventPostSettingsId)
-        {
-            throw new NotImplementedException();
-        }
-        public static DataSet GetPostSettingsRoles(int eventPostSettingsId)
-        {
-            throw new NotImplementedException();
-        }
-        public static DataSet GetPostSettingsUsers(int eventPostSettingsId)
-        {
-            throw new NotImplementedException();
-        }
-    }
+
     public class EventUser
     {
+        public int EventUserID { get; set; }
         public int? DNNUserID { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Email { get; set; }
     }
+
+    /// <summary>One registration of an event user to an event or occurrence.</summary>
     public class EventUserItem
     {
         public int Id { get; set; }
@@ -295,50 +281,5 @@ namespace EvriRen.Modules.LanraVexNews.Events
         public short NumberOfTickets { get; set; }
         public string Message { get; set; }
         public byte UserStatus { get; set; }
-    }
-    public enum IsDeletedStatus
-    {
-        NotDeleted,
-        Deleted,
-        Cancelled,
-        PaymentPending,
-        EventManager,
-        EventUnregisteredWaitingToBeDeleted,
-        EventUnregisteredAprovalNeeded,
-    }
-    public enum NotificationContentType
-    {
-        UserIsApproved,
-        UserIsUnregistered,
-        Event,
-        EventUnregistration,
-        EventRegistraion,
-    }
-    public enum payment_status
-    {
-        AfterEvent_Pending,
-        Completed,
-        Partial_Complete,
-        Cancellation_Reversal,
-        PendingOffline,
-        Refunded,
-    }
-    public enum PaymentByType
-    {
-        FixedPrice,
-        AttendeeCost,
-        DateRelative,
-    }
-    public enum PaymentTaxType
-    {
-        None,
-        HomeCountry,
-        HomeState,
-        SalesTaxTable,
-    }
-    public enum PaymentType
-    {
-        None,
-        Paypal,
     }
 }

@@ -1,23 +1,25 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
 using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
+using System.Web;
+
 namespace EvriRen.Modules.LanraVexNews.FrameworkHelpers
 {
     public static class LocalizationHelper
     {
+        /// <summary>
+        /// The resource file to read: the same file name in the custom resource folder when one is
+        /// set and holds it, otherwise the control's own resource file.
+        /// </summary>
         public static string GetResxFile(string localResourceFile, string customResxFolder)
         {
-            throw new NotImplementedException();
+            if (!string.IsNullOrEmpty(customResxFolder))
+            {
+                string custom = VirtualPathUtility.AppendTrailingSlash(customResxFolder) + Path.GetFileName(localResourceFile);
+                if (File.Exists(HttpContext.Current.Server.MapPath(custom + ".resx")))
+                {
+                    return custom;
+                }
+            }
+            return localResourceFile;
         }
     }
 }

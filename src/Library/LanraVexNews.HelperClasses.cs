@@ -1,33 +1,27 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
 namespace EvriRen.Modules.LanraVexNews.HelperClasses
 {
+    /// <summary>Column names of the custom-field element rows.</summary>
     public static class AbaCfVhd
     {
         public const string FieldElementWebserviceID = "FieldElementWebserviceID";
     }
+
+    /// <summary>Column names of the custom-field rows.</summary>
     public static class CustomFieldColNames
     {
         public const string CFParentId = "CFParentId";
         public const string FElement = "FElement";
         public const string SetFocus = "SetFocus";
     }
+
+    /// <summary>Localized column names of the custom-field rows.</summary>
     public static class FLoc
     {
         public const string ErrorMessage = "ErrorMessage";
         public const string Title = "Title";
     }
+
+    /// <summary>Localized column names of the custom-field element rows.</summary>
     public static class MsLoc
     {
         public const string Selected = "Selected";

@@ -1,45 +1,59 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
-using System.IO;
 using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
+using System.Web;
+
 namespace EvriRen.Modules.LanraVexNews.LinkManager
 {
+    /// <summary>
+    /// Query-string parts of the module's links. A key ending in "=" is followed by its value; the
+    /// others are whole "name=value" parts.
+    /// </summary>
     public static class KeyManager
     {
-        public const string RecurringUrlKey = "RecurringUrlKey";
-        public const string EditNewsUrlKey = "EditNewsUrlKey";
-        public const string RegisterPostUrlKey = "RegisterPostUrlKey";
-        public const string ArticleIDUrlKey = "ArticleIDUrlKey";
-        public const string EventUserIDUrlKey = "EventUserIDUrlKey";
-        public const string EventUserItemIDUrlKey = "EventUserItemIDUrlKey";
-        public const string EditItemUrlKey = "EditItemUrlKey";
-        public const string ItemIDUrlKey = "ItemIDUrlKey";
-        public const string EditEventUrlKey = "EditEventUrlKey";
-        public const string ManageRegistrationsUrlKey = "ManageRegistrationsUrlKey";
-        public const string SendInvitationsUrlKey = "SendInvitationsUrlKey";
-        public const string SendRemindersUrlKey = "SendRemindersUrlKey";
-        public const string AddAttendeeUrlKey = "AddAttendeeUrlKey";
+        public const string EditNewsUrlKey = "EditNews";
+        public const string ArticleIDUrlKey = "newsid=";
+        public const string RecurringUrlKey = "detailid=";
+        public const string ManageRegistrationsUrlKey = "causalcommand=registerEvent";
+        public const string RegisterPostUrlKey = "causalcommand=editUser";
+        public const string EventUserIDUrlKey = "detailid=";
+        public const string EventUserItemIDUrlKey = "categoryid=";
+        public const string EditItemUrlKey = "causalcommand=editPostSettings";
+        public const string EditEventUrlKey = "causalcommand=editPostSettings";
+        public const string ItemIDUrlKey = "EditEventPostSettingsID=";
+        public const string SendInvitationsUrlKey = "causalcommand=sendInvitations";
+        public const string SendRemindersUrlKey = "causalcommand=sendReminders";
+        public const string AddAttendeeUrlKey = "causalcommand=addUserToEvent";
     }
+
     public static class KeyWord
     {
-        public const string Ctl = "Ctl";
-        public const string AtSign = "AtSign";
+        public const string Ctl = "ctl";
+        public const string AtSign = "@";
         public const string NoSkin = "NoSkin";
     }
+
     public static class UrlResolve
     {
+        /// <summary>
+        /// Builds the link to the module's page, as DNN's ~/Default.aspx?tabid=..&amp;mid=.. form. Every
+        /// control key of the module opens this one screen, so the key itself is not written. Each
+        /// non-empty parameter is appended; a parameter without "=" names the control view to open
+        /// ("ctl=...").
+        /// </summary>
         public static string GetUrl(int tabId, int moduleId, string controlKey, bool forceNoSkin, List<string> parameters)
         {
-            throw new NotImplementedException();
+            StringBuilder url = new StringBuilder(VirtualPathUtility.ToAbsolute("~/Default.aspx"));
+            url.Append("?tabid=").Append(tabId).Append("&mid=").Append(moduleId);
+            foreach (string parameter in parameters ?? new List<string>())
+            {
+                string part = (parameter ?? string.Empty).Trim().TrimStart('&', '?');
+                if (part.Length == 0)
+                {
+                    continue;
+                }
+                url.Append('&').Append(part.Contains("=") ? part : KeyWord.Ctl + "=" + part);
+            }
+            return url.ToString();
         }
     }
 }

@@ -1,27 +1,19 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
 namespace EvriRen.Modules.LanraVexNews.StringResources
 {
+    /// <summary>
+    /// The code's hidden strings. They are not decoded: each lookup gives the letter "s" followed by
+    /// its number (for example "s864"), distinct for each number.
+    /// </summary>
     public static class StringLookup
     {
         public static string GetString(int offset)
         {
-            throw new NotImplementedException();
+            return "s" + offset;
         }
+
         public static string XTeXSOS9RL(int offset)
         {
-            throw new NotImplementedException();
+            return "s" + offset;
         }
     }
 }

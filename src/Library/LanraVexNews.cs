@@ -1,71 +1,188 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Text;
-using System.Web.UI;
+using System.Linq;
+using System.Reflection;
+using System.Web;
 using System.Web.UI.WebControls;
-using System.Xml.Linq;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
+using DotNetNuke.Services.Localization;
 using EvriRen.Modules.LanraVexNews.Events;
+using Mono.Data.Sqlite;
+
 namespace EvriRen.Modules.LanraVexNews
 {
+    /// <summary>
+    /// The module's data access: parameterised SQL on the site's database (connection string
+    /// "SiteSqlServer"), and the module's log under App_Data.
+    /// </summary>
     public class DataAccess
     {
-        public static void LogException(Exception ex, string message, int userId, PortalSettings portalSettings)
-        {
-        }
-        public static void LogMessage(string source, string message, int userId, int moduleId, PortalSettings portalSettings)
-        {
-        }
-        public static DataSet GetAllCategoriesByPortalAndSortByParent(int portalId)
-        {
-            throw new NotImplementedException();
-        }
         public class LanraVexNewsSettings
         {
             public enum PaymentTaxType
             {
-                None,
-                Flat,
-                State,
-                VATEU,
+                None = 0,
+                Flat = 1,
+                State = 2,
+                VATEU = 3
             }
+
             public enum PaymentType
             {
-                Offline,
-                PayPal,
+                Offline = 0,
+                PayPal = 1
+            }
+        }
+
+        public static void LogException(Exception ex, string message, int userId, PortalSettings portalSettings)
+        {
+            WriteLog("ERROR", message + Environment.NewLine + ex, userId, portalSettings);
+        }
+
+        public static void LogMessage(string source, string message, int userId, int moduleId, PortalSettings portalSettings)
+        {
+            WriteLog("INFO", source + " (module " + moduleId + "): " + message, userId, portalSettings);
+        }
+
+        public static DataSet GetAllCategoriesByPortalAndSortByParent(int portalId)
+        {
+            return ExecuteDataSet("SELECT * FROM Categories WHERE PortalID = @PortalID ORDER BY IFNULL(ParentCategoryID, 0), Position, CategoryName", "@PortalID", portalId);
+        }
+
+        private static void WriteLog(string level, string text, int userId, PortalSettings portalSettings)
+        {
+            string folder = Path.Combine(HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory, "App_Data");
+            Directory.CreateDirectory(folder);
+            File.AppendAllText(Path.Combine(folder, "EventManager.log"), string.Format(CultureInfo.InvariantCulture, "{0:u} {1} portal {2} user {3}: {4}{5}",
+                DateTime.UtcNow, level, portalSettings != null ? portalSettings.PortalId : -1, userId, text, Environment.NewLine));
+        }
+
+        internal static SqliteConnection OpenConnection()
+        {
+            string connection = ConfigurationManager.ConnectionStrings["SiteSqlServer"].ConnectionString;
+            connection = connection.Replace("|DataDirectory|", Path.Combine(HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory, "App_Data") + Path.DirectorySeparatorChar);
+            SqliteConnection con = new SqliteConnection(connection);
+            con.Open();
+            return con;
+        }
+
+        private static SqliteCommand CreateCommand(SqliteConnection con, string sql, object[] nameValues)
+        {
+            SqliteCommand cmd = new SqliteCommand(sql, con);
+            for (int i = 0; i + 1 < nameValues.Length; i += 2)
+            {
+                object value = nameValues[i + 1];
+                cmd.Parameters.AddWithValue((string)nameValues[i], value == null ? DBNull.Value : value is Enum ? Convert.ToInt32(value) : value);
+            }
+            return cmd;
+        }
+
+        /// <summary>Runs a query; the parameters are given as name, value pairs.</summary>
+        internal static DataTable ExecuteTable(string sql, params object[] nameValues)
+        {
+            using (SqliteConnection con = OpenConnection())
+            using (SqliteCommand cmd = CreateCommand(con, sql, nameValues))
+            using (IDataReader reader = cmd.ExecuteReader())
+            {
+                DataTable table = new DataTable("Table");
+                table.Load(reader);
+                return table;
+            }
+        }
+
+        internal static DataSet ExecuteDataSet(string sql, params object[] nameValues)
+        {
+            DataSet set = new DataSet();
+            set.Tables.Add(ExecuteTable(sql, nameValues));
+            return set;
+        }
+
+        internal static int ExecuteNonQuery(string sql, params object[] nameValues)
+        {
+            using (SqliteConnection con = OpenConnection())
+            using (SqliteCommand cmd = CreateCommand(con, sql, nameValues))
+            {
+                return cmd.ExecuteNonQuery();
+            }
+        }
+
+        internal static object ExecuteScalar(string sql, params object[] nameValues)
+        {
+            using (SqliteConnection con = OpenConnection())
+            using (SqliteCommand cmd = CreateCommand(con, sql, nameValues))
+            {
+                object value = cmd.ExecuteScalar();
+                return value is DBNull ? null : value;
+            }
+        }
+
+        /// <summary>Runs an INSERT and returns the new row's id.</summary>
+        internal static int ExecuteInsert(string sql, params object[] nameValues)
+        {
+            return Convert.ToInt32(ExecuteScalar(sql + "; SELECT last_insert_rowid();", nameValues));
+        }
+
+        /// <summary>Fills the settable properties of an object from name/value rows, by property name.</summary>
+        internal static void FillFromSettings(object target, DataTable settings)
+        {
+            foreach (DataRow row in settings.Rows)
+            {
+                PropertyInfo property = target.GetType().GetProperty(row["SettingName"].ToString());
+                if (property == null || !property.CanWrite || row["SettingValue"] is DBNull)
+                {
+                    continue;
+                }
+                string value = row["SettingValue"].ToString();
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                property.SetValue(target, type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture), null);
+            }
+        }
+
+        /// <summary>Stores each readable property of an object as a portal setting under its name.</summary>
+        internal static void SavePortalSettings(int portalId, object source, params string[] skip)
+        {
+            foreach (PropertyInfo property in source.GetType().GetProperties().Where(p => p.CanRead && !skip.Contains(p.Name)))
+            {
+                object value = property.GetValue(source, null);
+                ExecuteNonQuery("INSERT OR REPLACE INTO NewsPortalSettings (PortalID, SettingName, SettingValue) VALUES (@PortalID, @Name, @Value)",
+                    "@PortalID", portalId, "@Name", property.Name, "@Value", value == null ? null : value is Enum ? value.ToString() : Convert.ToString(value, CultureInfo.InvariantCulture));
             }
         }
     }
+
     public class EventsController
     {
+        /// <summary>How a registration stands with the moderator: 0 is still waiting.</summary>
         public enum ApproveStatus
         {
-            Approved,
-            Rejacted,
+            Approved = 1,
+            Rejacted = 2
         }
     }
+
     public static class GridViewHelper
     {
+        /// <summary>Replaces each column's header text, a resource key, by the resource "key.Header" when there is one.</summary>
         public static void LocalizeHeaderColumns(GridView grid, string resourceFile)
         {
+            foreach (DataControlField column in grid.Columns)
+            {
+                string text = string.IsNullOrEmpty(column.HeaderText) ? null : Localization.GetString(column.HeaderText + ".Header", resourceFile);
+                if (!string.IsNullOrEmpty(text))
+                {
+                    column.HeaderText = text;
+                }
+            }
         }
     }
+
     public class PermissionsController
     {
-        public PermissionsController.Permissions GetPermissions(PortalSettings portalSettings, UserInfo userInfo, SettingsController.NewsModuleSettings moduleSettings)
-        {
-            throw new NotImplementedException();
-        }
-        public bool HasUserEditPermissionsByArticleID(int portalId, int moduleId, int userId, int articleId, bool addEditCategories, bool isAdmin, bool userCanEditOnlyTheirArticles, int permissionsPMSource)
-        {
-            throw new NotImplementedException();
-        }
         public class Permissions
         {
             public bool AddArticleToAll { get; set; }
@@ -75,32 +192,64 @@ namespace EvriRen.Modules.LanraVexNews
             public bool ShowAllCategories { get; set; }
             public bool EventRegistration { get; set; }
         }
+
+        /// <summary>
+        /// Superusers and the portal's administrators hold every permission; anyone else holds those
+        /// granted to one of their roles on the module.
+        /// </summary>
+        public PermissionsController.Permissions GetPermissions(PortalSettings portalSettings, UserInfo userInfo, SettingsController.NewsModuleSettings moduleSettings)
+        {
+            Permissions permissions = new Permissions();
+            bool isAdmin = userInfo.IsSuperUser || userInfo.IsInRole(portalSettings.AdministratorRoleName);
+            HashSet<string> granted = new HashSet<string>(DataAccess.ExecuteTable(
+                "SELECT mp.PermissionKey FROM ModulePermissions mp JOIN UserRoles ur ON ur.RoleID = mp.RoleID WHERE mp.ModuleID = @ModuleID AND ur.UserID = @UserID",
+                "@ModuleID", moduleSettings.ModuleID, "@UserID", userInfo.UserID).Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            foreach (PropertyInfo property in typeof(Permissions).GetProperties())
+            {
+                property.SetValue(permissions, isAdmin || granted.Contains(property.Name), null);
+            }
+            return permissions;
+        }
+
+        /// <summary>
+        /// Administrators may edit every event. A user limited to their own articles may edit only
+        /// those they wrote; anyone else may edit an event in a category they may edit.
+        /// </summary>
+        public bool HasUserEditPermissionsByArticleID(int portalId, int moduleId, int userId, int articleId, bool addEditCategories, bool isAdmin, bool userCanEditOnlyTheirArticles, int permissionsPMSource)
+        {
+            if (isAdmin)
+            {
+                return true;
+            }
+            if (userCanEditOnlyTheirArticles)
+            {
+                return DataAccess.ExecuteScalar("SELECT 1 FROM Articles WHERE ArticleID = @ArticleID AND PortalID = @PortalID AND UserID = @UserID",
+                    "@ArticleID", articleId, "@PortalID", portalId, "@UserID", userId) != null;
+            }
+            return DataAccess.ExecuteScalar("SELECT 1 FROM ArticleCategories ac JOIN (" + EvriRen.Modules.LanraVexnews.Library.PermissionsDB.EditCategoriesSql + ") e ON e.CategoryID = ac.CategoryID WHERE ac.ArticleID = @ArticleID",
+                "@ArticleID", articleId, "@PortalID", portalId, "@UserID", userId, "@Now", DateTime.UtcNow) != null;
+        }
     }
+
+    /// <summary>The portal's and the module's settings, kept as name/value rows.</summary>
     public class SettingsController
     {
-        public SettingsController.NewsPortalSettings GetPortalSettings(int portalId)
+        public class NewsSettings
         {
-            throw new NotImplementedException();
+            public bool UserCanEditOnlyTheirArticles { get; set; }
+            public string CustomResxFolder { get; set; }
         }
-        public SettingsController.NewsModuleSettings GetModuleSettings(SettingsController.NewsPortalSettings portalSettings, int moduleId)
+
+        public class NewsModuleSettings : NewsSettings
         {
-            throw new NotImplementedException();
-        }
-        public class NewsModuleSettings : EvriRen.Modules.LanraVexNews.SettingsController.NewsSettings
-        {
+            public int ModuleID { get; set; }
             public int PermissionsPMSource { get; set; }
             public string TemplatesFolderDetails { get; set; }
         }
-        public class NewsPortalSettings : EvriRen.Modules.LanraVexNews.SettingsController.NewsSettings
+
+        public class NewsPortalSettings : NewsSettings
         {
-            public SettingsController.TaxInfo GetPortalTaxInfo(UserInfo user, bool isVersion733OrGreater, bool isRegisteredUser)
-            {
-                throw new NotImplementedException();
-            }
-            public SettingsController.UserLocationInfo GetUserLocationInfo(UserInfo user, bool isVersion733OrGreater)
-            {
-                throw new NotImplementedException();
-            }
+            public int PortalID { get; set; }
             public bool PaymentEnabled { get; set; }
             public string PaymentCurrency { get; set; }
             public DataAccess.LanraVexNewsSettings.PaymentType PaymentType { get; set; }
@@ -139,12 +288,18 @@ namespace EvriRen.Modules.LanraVexNews
             public bool DoubleOptInUserVerification { get; set; }
             public bool EventRegistrationTermsAndConditionsAgreement { get; set; }
             public bool EventRegistrationEmailUseAgreement { get; set; }
+
+            public SettingsController.TaxInfo GetPortalTaxInfo(UserInfo user, bool isVersion733OrGreater, bool isRegisteredUser)
+            {
+                throw new NotImplementedException();
+            }
+
+            public SettingsController.UserLocationInfo GetUserLocationInfo(UserInfo user, bool isVersion733OrGreater)
+            {
+                throw new NotImplementedException();
+            }
         }
-        public class NewsSettings
-        {
-            public bool UserCanEditOnlyTheirArticles { get; set; }
-            public string CustomResxFolder { get; set; }
-        }
+
         public class PaymentSettings
         {
             public int PortalID { get; set; }
@@ -160,12 +315,14 @@ namespace EvriRen.Modules.LanraVexNews
             public string HomeState { get; set; }
             public decimal TaxValue { get; set; }
         }
+
         public class TaxInfo
         {
             public bool IsValid { get; set; }
             public bool TaxExists { get; set; }
             public decimal TaxValue { get; set; }
         }
+
         public class UserLocationInfo
         {
             public bool Exists { get; set; }
@@ -173,6 +330,27 @@ namespace EvriRen.Modules.LanraVexNews
             public string CountryName { get; set; }
             public string RegionKey { get; set; }
             public string RegionName { get; set; }
+        }
+
+        public SettingsController.NewsPortalSettings GetPortalSettings(int portalId)
+        {
+            NewsPortalSettings settings = new NewsPortalSettings { PortalID = portalId, PaymentCurrency = "USD" };
+            DataAccess.FillFromSettings(settings, DataAccess.ExecuteTable("SELECT SettingName, SettingValue FROM NewsPortalSettings WHERE PortalID = @PortalID", "@PortalID", portalId));
+            return settings;
+        }
+
+        /// <summary>A module's settings; a setting the module does not set is taken from the portal's.</summary>
+        public SettingsController.NewsModuleSettings GetModuleSettings(SettingsController.NewsPortalSettings portalSettings, int moduleId)
+        {
+            NewsModuleSettings settings = new NewsModuleSettings
+            {
+                ModuleID = moduleId,
+                UserCanEditOnlyTheirArticles = portalSettings.UserCanEditOnlyTheirArticles,
+                CustomResxFolder = portalSettings.CustomResxFolder,
+                TemplatesFolderDetails = "Templates"
+            };
+            DataAccess.FillFromSettings(settings, DataAccess.ExecuteTable("SELECT SettingName, SettingValue FROM NewsModuleSettings WHERE ModuleID = @ModuleID", "@ModuleID", moduleId));
+            return settings;
         }
     }
 }

@@ -1,23 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
 namespace LanraVexNewsDataManager
 {
     public class Sylano
     {
-        public enum Response
+        /// <summary>Result codes of the registration data methods.</summary>
+        public enum Response : byte
         {
-            Success,
+            Success = 1
         }
     }
 }

@@ -1,16 +1,5 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Globalization;
 using System.IO;
-using System.Text;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Xml.Linq;
-using DotNetNuke.Entities.Portals;
-using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.Scheduling;
+
 namespace LanraVexnewsUtilities
 {
     public static class CommonCssControlNames
@@ -19,28 +8,35 @@ namespace LanraVexnewsUtilities
         public const string ResultsTextSuccess = "ResultsTextSuccess";
         public const string ResultsTextSuccessDark = "ResultsTextSuccessDark";
         public const string EventRegistrationCustomFields = "EventRegistrationCustomFields";
-        public const string BooleanTrue = "BooleanTrue";
-        public const string RegisterButton = "RegisterButton";
-        public const string CommandSeparator = "CommandSeparator";
+        public const string BooleanTrue = "True";
+        public const string RegisterButton = "Register";
+        public const string CommandSeparator = ";";
     }
+
+    /// <summary>Query-string parts that open the attendee list of an event.</summary>
     public static class EditControlNames
     {
-        public const string UserAdmin = "UserAdmin";
-        public const string ArticleID = "ArticleID";
-        public const string RecurringID = "RecurringID";
+        public const string UserAdmin = "useradmin";
+        public const string ArticleID = "newsid=";
+        public const string RecurringID = "detailid=";
     }
-    public enum FeaturedStatus
+
+    public enum FeaturedStatus : byte
     {
-        NotFeatured,
-        Featured,
+        NotFeatured = 0,
+        Featured = 1
     }
+
     public static class FileHelper
     {
+        /// <summary>The file's text, or an empty string when there is no such file.</summary>
         public static string ReadFile(string path)
         {
-            throw new NotImplementedException();
+            return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
         }
     }
+
+    /// <summary>Resource keys of the registration editor's messages.</summary>
     public static class GeneralLocalization
     {
         public const string Security = "Security";
@@ -54,6 +50,8 @@ namespace LanraVexnewsUtilities
         public const string Range = "Range";
         public const string UserDataUpdatedSuccess = "UserDataUpdatedSuccess";
     }
+
+    /// <summary>Values of the event list's footer action list.</summary>
     public static class GridViewFooterActions
     {
         public const string Idle = "Idle";
