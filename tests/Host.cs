@@ -85,6 +85,7 @@ namespace EventManager.Tests
             {
                 Process.Start("kill", "-TERM " + process.Id).WaitForExit();
                 process.WaitForExit(20000);
+                Directory.Delete(Run, true);
             }
             catch (Exception)
             {

@@ -87,10 +87,10 @@ namespace EvriRen.Modules.LanraVexNews
         {
             using (SqliteConnection con = OpenConnection())
             using (SqliteCommand cmd = CreateCommand(con, sql, nameValues))
-            using (IDataReader reader = cmd.ExecuteReader())
+            using (SqliteDataAdapter adapter = new SqliteDataAdapter(cmd))
             {
                 DataTable table = new DataTable("Table");
-                table.Load(reader);
+                adapter.Fill(table);
                 return table;
             }
         }
@@ -139,7 +139,7 @@ namespace EvriRen.Modules.LanraVexNews
                 }
                 string value = row["SettingValue"].ToString();
                 Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                property.SetValue(target, type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture), null);
+                property.SetValue(target, type.IsEnum ? Enum.ToObject(type, int.Parse(value, CultureInfo.InvariantCulture)) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture), null);
             }
         }
 
@@ -150,7 +150,7 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 object value = property.GetValue(source, null);
                 ExecuteNonQuery("INSERT OR REPLACE INTO NewsPortalSettings (PortalID, SettingName, SettingValue) VALUES (@PortalID, @Name, @Value)",
-                    "@PortalID", portalId, "@Name", property.Name, "@Value", value == null ? null : value is Enum ? value.ToString() : Convert.ToString(value, CultureInfo.InvariantCulture));
+                    "@PortalID", portalId, "@Name", property.Name, "@Value", value == null ? null : Convert.ToString(value is Enum ? Convert.ToInt32(value) : value, CultureInfo.InvariantCulture));
             }
         }
     }
@@ -167,13 +167,13 @@ namespace EvriRen.Modules.LanraVexNews
 
     public static class GridViewHelper
     {
-        /// <summary>Replaces each column's header text, a resource key, by the resource "key.Header" when there is one.</summary>
+        /// <summary>Replaces each column's header text, a resource key, by the resource "key.Header" when there is one and it differs.</summary>
         public static void LocalizeHeaderColumns(GridView grid, string resourceFile)
         {
             foreach (DataControlField column in grid.Columns)
             {
                 string text = string.IsNullOrEmpty(column.HeaderText) ? null : Localization.GetString(column.HeaderText + ".Header", resourceFile);
-                if (!string.IsNullOrEmpty(text))
+                if (!string.IsNullOrEmpty(text) && text != column.HeaderText)
                 {
                     column.HeaderText = text;
                 }

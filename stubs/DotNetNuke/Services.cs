@@ -138,7 +138,8 @@ namespace DotNetNuke.Services.Localization
         private static Dictionary<string, string> Load(string file)
         {
             Dictionary<string, string> entries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            if (File.Exists(file))
+            file = FindIgnoringCase(file);
+            if (file != null)
             {
                 foreach (XElement data in XDocument.Load(file).Root.Elements("data"))
                 {
@@ -146,6 +147,26 @@ namespace DotNetNuke.Services.Localization
                 }
             }
             return entries;
+        }
+
+        /// <summary>The file's path with each part matched regardless of case, as on DNN's Windows file system; null when there is none.</summary>
+        private static string FindIgnoringCase(string file)
+        {
+            if (File.Exists(file))
+            {
+                return file;
+            }
+            string path = Path.GetPathRoot(file);
+            foreach (string part in file.Substring(path.Length).Split(Path.DirectorySeparatorChar))
+            {
+                string match = Directory.Exists(path) ? Directory.GetFileSystemEntries(path).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) : null;
+                if (match == null)
+                {
+                    return null;
+                }
+                path = match;
+            }
+            return path;
         }
     }
 }

@@ -21,7 +21,7 @@
         }
         userName = userName ?? Environment.GetEnvironmentVariable("EVENTMANAGER_USER") ?? "admin";
 
-        PortalModuleBase module = (PortalModuleBase)LoadControl("~/DesktopModules/LanraVexNews/EventManager.ascx");
+        PortalModuleBase module = (PortalModuleBase)LoadControl("~/desktopmodules/lanravexnews/EventManager.ascx");
         module.ID = "EventManager";
         module.PortalSettings = new PortalSettings
         {
