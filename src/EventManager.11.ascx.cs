@@ -369,8 +369,8 @@ namespace EvriRen.Modules.LanraVexNews
             var strLogicalOperator = string.Empty;
             var strPermissionsByArticle = string.Empty;
             var strGroup = string.Empty;
-            // Sorting falls back to newest published first when no sort order is chosen. The value
-            // "-1" marks "no choice" in the order lists.
+            // Sorting falls back to newest published first when no sort order is chosen. The empty
+            // value marks "no choice" in the order lists.
             var strOrderBy = "PublishDate desc";
             var strOrderBy2 = string.Empty;
             var strFeatured = string.Empty;
@@ -469,12 +469,12 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 strPayed = ddlFilterByPayed.SelectedValue;
             }
-            if (ddlOrderBy.SelectedValue != "-1")
+            if (ddlOrderBy.SelectedValue != string.Empty)
             {
                 strOrderBy = ddlOrderBy.SelectedValue + " " + ddlOrderType.SelectedValue;
             }
 
-            if (ddlOrderBySecond.SelectedValue != "-1")
+            if (ddlOrderBySecond.SelectedValue != string.Empty)
             {
                 strOrderBy2 = ddlOrderBySecond.SelectedValue + " " + ddlOrderTypeSecond.SelectedValue;
             }

@@ -150,7 +150,9 @@
             <div class="listOptions">
                 Rows per page
                 <asp:DropDownList ID="ddlEventListNumberOfRows" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlEventListNumberOfRows_SelectedIndexChanged">
-                    <asp:ListItem Value="10" Text="10" />
+                    <asp:ListItem Value="1" Text="1" />
+                    <asp:ListItem Value="5" Text="5" />
+                    <asp:ListItem Value="10" Text="10" Selected="True" />
                     <asp:ListItem Value="25" Text="25" />
                     <asp:ListItem Value="50" Text="50" />
                     <asp:ListItem Value="100" Text="100" />
@@ -273,7 +275,9 @@
         <div class="listOptions">
             Rows per page
             <asp:DropDownList ID="gvEventAttendessNumberOfRows" runat="server" AutoPostBack="true" OnSelectedIndexChanged="gvEventAttendessNumberOfRows_SelectedIndexChanged">
-                <asp:ListItem Value="10" Text="10" />
+                <asp:ListItem Value="1" Text="1" />
+                <asp:ListItem Value="5" Text="5" />
+                <asp:ListItem Value="10" Text="10" Selected="True" />
                 <asp:ListItem Value="25" Text="25" />
                 <asp:ListItem Value="50" Text="50" />
                 <asp:ListItem Value="100" Text="100" />

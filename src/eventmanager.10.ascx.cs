@@ -122,7 +122,7 @@ namespace EvriRen.Modules.LanraVexNews
                     // If user is an author only show their articles
                     cbFilterByGroupOrAuthor.Checked = true;
 
-                    // The author list is rebuilt first so that the current user's "u" + UserId
+                    // The author list is rebuilt first so that the current user's "User:" + UserId
                     // entry can be looked up in it.
                     UpdateGroupOrAuthorFilter();
                     try
@@ -132,16 +132,16 @@ namespace EvriRen.Modules.LanraVexNews
                         {
                             // If the current user is not among the listed authors, the list is
                             // emptied rather than left showing other authors.
-                            if (ddlFilterByGroupOrAuthor.Items.FindByValue("u" + UserId.ToString()) != null)
+                            if (ddlFilterByGroupOrAuthor.Items.FindByValue("User:" + UserId.ToString()) != null)
                             {
-                                ddlFilterByGroupOrAuthor.SelectedValue = "u" + UserId.ToString();
+                                ddlFilterByGroupOrAuthor.SelectedValue = "User:" + UserId.ToString();
                                 for (int i = 0; i < ddlCount; i++)
                                 {
                                     // Removing at i shifts later items down, so i and ddlCount are
                                     // both stepped back to re-examine the same index. For example,
-                                    // with items [u1, u7, g3] and UserId 7, u1 goes at i=0, u7 is
-                                    // kept at i=0, then g3 goes at i=1, leaving only u7.
-                                    if (ddlFilterByGroupOrAuthor.Items[i].Value != "u" + UserId.ToString())
+                                    // with items [User:1, User:7, Group:3] and UserId 7, User:1 goes at i=0,
+                                    // User:7 is kept at i=0, then Group:3 goes at i=1, leaving only User:7.
+                                    if (ddlFilterByGroupOrAuthor.Items[i].Value != "User:" + UserId.ToString())
                                     {
                                         ddlFilterByGroupOrAuthor.Items.RemoveAt(i);
                                         i--;

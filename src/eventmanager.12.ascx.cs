@@ -41,7 +41,7 @@ namespace EvriRen.Modules.LanraVexNews
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     // A row with a non-empty group id is a group header, otherwise an author.
-                    // Values are prefixed "G_" or "A_" so groups and authors can be told apart
+                    // Values are prefixed "Group:" or "User:" so groups and authors can be told apart
                     // when the value is read back.
                     if (dr[DataProvider.FieldGroupId].ToString() != "")
                     {
@@ -50,7 +50,7 @@ namespace EvriRen.Modules.LanraVexNews
                         //group indentation
                         ListItem liGroup = new ListItem();
                         liGroup.Text = ":" + dr[DataProvider.FieldGroupName].ToString();
-                        liGroup.Value = "G_" + dr[DataProvider.FieldGroupId].ToString();
+                        liGroup.Value = "Group:" + dr[DataProvider.FieldGroupId].ToString();
 
                         ddlFilterByGroupOrAuthor.Items.Add(liGroup);
                     }
@@ -58,7 +58,7 @@ namespace EvriRen.Modules.LanraVexNews
                     {
                         ListItem liUser = new ListItem();
                         liUser.Text = (groupsFlag ? "" : "-") + dr[DataProvider.FieldDisplayName].ToString();
-                        liUser.Value = "A_" + dr[DataProvider.FieldUserId].ToString();
+                        liUser.Value = "User:" + dr[DataProvider.FieldUserId].ToString();
                         ddlFilterByGroupOrAuthor.Items.Add(liUser);
                     }
 
@@ -375,7 +375,8 @@ namespace EvriRen.Modules.LanraVexNews
                 else
                 {
                     pnlNoArticles.Visible = false;
-                    pnlNoArticlesMatched.Visible = false;
+                    // The no-match message stays while the filter handler keeps the grid hidden.
+                    pnlNoArticlesMatched.Visible = !gvArticleList.Visible;
                 }
             }
         }

@@ -372,7 +372,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         {
                                             if (ddlFilterByGroupOrAuthor.Items.FindByValue(GeneralConstants.USER_ID_FOR_AUTHOR + UserId.ToString()) != null)
                                             {
-                                                ddlFilterByGroupOrAuthor.SelectedValue = UserId.ToString();
+                                                ddlFilterByGroupOrAuthor.SelectedValue = GeneralConstants.USER_ID_FOR_AUTHOR + UserId.ToString();
 
                                                 // RemoveAt shifts the later items down one place.
                                                 // Stepping i back and shrinking _count makes the

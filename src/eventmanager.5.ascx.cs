@@ -205,31 +205,31 @@ namespace EvriRen.Modules.LanraVexNews
                 String tempPropertyValueYouWantInStringFive = String.Empty;
                 String tempPropertyNameSix = String.Empty;
 
-				String tempdatatosave = "LanraVexnews" + this.UserId.ToString();
+				String tempdatatosave = "LanraVexnews=" + this.UserId.ToString();
 
-				if (this.cbFilterByCategory.Checked && ddlFilterCategorySelect.SelectedValue != "All")
+				if (this.cbFilterByCategory.Checked && ddlFilterCategorySelect.SelectedValue != string.Empty)
 				{
 					tempPropertyName = ddlFilterCategorySelect.SelectedValue;
-					tempdatatosave = tempdatatosave + "Category" + tempPropertyName;
+					tempdatatosave = tempdatatosave + "|Category=" + tempPropertyName;
                     this.HasActiveFilters = true;
 				}
-                if (this.cbFilterByGroupOrAuthor.Checked && ddlFilterByGroupOrAuthor.SelectedValue != "All")
+                if (this.cbFilterByGroupOrAuthor.Checked && ddlFilterByGroupOrAuthor.SelectedValue != string.Empty)
                 {
                     tempPropertyNameFive = ddlFilterByGroupOrAuthor.SelectedValue;
-                    tempdatatosave = tempdatatosave + "GroupOrUser" + tempPropertyNameFive;
+                    tempdatatosave = tempdatatosave + "|GroupOrUser=" + tempPropertyNameFive;
                     this.HasActiveFilters = true;
                 }
 				if (this.cbFilterByPublish.Checked)
 				{
 					tempPropertyNameTwo = ddlFilterByPublish.SelectedValue;
-					tempdatatosave = tempdatatosave + "Publish" + tempPropertyNameTwo;
+					tempdatatosave = tempdatatosave + "|Publish=" + tempPropertyNameTwo;
                     this.HasActiveFilters = true;
 				}
 
                 if (this.cbFilterByPermissionsByArticle.Checked)
                 {
                     tempPropertyNameSix = ddlFilterByPermissionsByArticle.SelectedValue;
-                    tempdatatosave = tempdatatosave + "Permissions" + tempPropertyNameSix;
+                    tempdatatosave = tempdatatosave + "|Permissions=" + tempPropertyNameSix;
                     this.HasActiveFilters = true;
                 }
 
@@ -237,33 +237,33 @@ namespace EvriRen.Modules.LanraVexNews
                 if (this.cbFilterByFeatured.Checked)
 				{
 					tempPropertyNameThree = ddlFilterByFeatured.SelectedValue;
-					tempdatatosave = tempdatatosave + "Featured" + tempPropertyNameThree;
+					tempdatatosave = tempdatatosave + "|Featured=" + tempPropertyNameThree;
                     this.HasActiveFilters = true;
 				}
 
                 if (this.cbFilterByPayed.Checked)
                 {
-                    tempPropertyNameFour = ddlFilterByFeatured.SelectedValue;
-                    tempdatatosave = tempdatatosave + "Payed" + tempPropertyNameFour;
+                    tempPropertyNameFour = ddlFilterByPayed.SelectedValue;
+                    tempdatatosave = tempdatatosave + "|Payed=" + tempPropertyNameFour;
                     this.HasActiveFilters = true;
                 }
 
 
 
-				if (this.ddlOrderBy.SelectedValue != "All")
+				if (this.ddlOrderBy.SelectedValue != string.Empty)
 				{
 					tempPropertyNameFour = ddlOrderBy.SelectedValue;
-					tempdatatosave = tempdatatosave + "OrderBy" + tempPropertyNameFour;
+					tempdatatosave = tempdatatosave + "|OrderBy=" + tempPropertyNameFour;
 					tempPropertyValueYouWantInStringFour = ddlOrderType.SelectedValue;
-					tempdatatosave = tempdatatosave + "OrderType" + tempPropertyValueYouWantInStringFour;
+					tempdatatosave = tempdatatosave + "|OrderType=" + tempPropertyValueYouWantInStringFour;
                     this.HasActiveFilters = true;
 				}
-				if (this.ddlOrderBySecond.SelectedValue != "All")
+				if (this.ddlOrderBySecond.SelectedValue != string.Empty)
 				{
 					tempPropertyNameFive = ddlOrderBySecond.SelectedValue;
-					tempdatatosave = tempdatatosave + "OrderBySecond" + tempPropertyNameFive;
+					tempdatatosave = tempdatatosave + "|OrderBySecond=" + tempPropertyNameFive;
 					tempPropertyValueYouWantInStringFive = ddlOrderTypeSecond.SelectedValue;
-					tempdatatosave = tempdatatosave + "OrderTypeSecond" + tempPropertyValueYouWantInStringFive;
+					tempdatatosave = tempdatatosave + "|OrderTypeSecond=" + tempPropertyValueYouWantInStringFive;
                     this.HasActiveFilters = true;
 				}
 
@@ -285,7 +285,7 @@ namespace EvriRen.Modules.LanraVexNews
                     StartDate = new DateTime(StartDate.Year, StartDate.Month, StartDate.Day, 0, 0, 0);
                 }
 
-				tempdatatosave = tempdatatosave + "StartDate" + StartDate.ToString();
+				tempdatatosave = tempdatatosave + "|StartDate=" + StartDate.ToString();
                 this.HasActiveFilters = true;
 
                 UserCookie.Values["NewsData"] = System.Web.HttpUtility.UrlEncode(Encrypt(tempdatatosave, true));
@@ -303,7 +303,7 @@ namespace EvriRen.Modules.LanraVexNews
 			}
 			else
 			{
-				String tempdatatosave = "LanraVexnews" + this.UserId.ToString();
+				String tempdatatosave = "LanraVexnews=" + this.UserId.ToString();
 
 				int tempnumberofrowsint;
 				if (!int.TryParse(ddlEventListNumberOfRows.SelectedValue, out tempnumberofrowsint))
@@ -313,17 +313,17 @@ namespace EvriRen.Modules.LanraVexNews
 
                 if (CurrentArticleInfo().ArticleID != 0)
                 {
-                    tempdatatosave = tempdatatosave + "ArticleID" + CurrentArticleInfo().ArticleID.ToString();
+                    tempdatatosave = tempdatatosave + "|ArticleID=" + CurrentArticleInfo().ArticleID.ToString();
                 }
 
                 if (CurrentArticleInfo().RecurringID.HasValue)
                 {
-                    tempdatatosave = tempdatatosave + "RecurringID" + CurrentArticleInfo().RecurringID.ToString();
+                    tempdatatosave = tempdatatosave + "|RecurringID=" + CurrentArticleInfo().RecurringID.ToString();
                 }
 
-				tempdatatosave = tempdatatosave + "NumberOfRows" + tempnumberofrowsint.ToString();
+				tempdatatosave = tempdatatosave + "|NumberOfRows=" + tempnumberofrowsint.ToString();
 
-				tempdatatosave = tempdatatosave + "Page" + gvArticleList.PageIndex.ToString();
+				tempdatatosave = tempdatatosave + "|Page=" + gvArticleList.PageIndex.ToString();
                 UserCookie.Values["ListControlViewData"] = System.Web.HttpUtility.UrlEncode(Encrypt(tempdatatosave, true));
 
 				HttpCookie temporarycookie = HttpContext.Current.Request.Cookies.Get("LanraVexnews" + this.UserId.ToString() + "EventManagementData");

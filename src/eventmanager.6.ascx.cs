@@ -440,9 +440,9 @@ namespace EvriRen.Modules.LanraVexNews {
                                 } catch { }
 
                                 // Parse to ensure the index is valid and attempt to set the page index
-                                if (gvArticleList.PageCount >= currentPage) {
+                                if (gvArticleList.PageCount > currentPage) {
                                     gvArticleList.PageIndex = currentPage;
-                                } else if (gvArticleList.PageCount == (currentPage - 1)) {
+                                } else if (gvArticleList.PageCount == currentPage) {
                                     gvArticleList.PageIndex = (currentPage - 1);
                                 }
                             } else {
@@ -525,9 +525,9 @@ namespace EvriRen.Modules.LanraVexNews {
                                 } catch { }
 
                                 // Parse to ensure the index is valid and attempt to set the page index
-                                if (gvArticleList.PageCount >= currentPage) {
+                                if (gvArticleList.PageCount > currentPage) {
                                     gvArticleList.PageIndex = currentPage;
-                                } else if (gvArticleList.PageCount == (currentPage - 1)) {
+                                } else if (gvArticleList.PageCount == currentPage) {
                                     gvArticleList.PageIndex = (currentPage - 1);
                                 }
                             } else {

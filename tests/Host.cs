@@ -103,12 +103,12 @@ namespace EventManager.Tests
     {
         private readonly HttpClient client;
         private readonly HostFixture host;
+        private readonly CookieContainer cookies = new CookieContainer();
         private string lastPath;
 
         public Browser(HostFixture host, string user)
         {
             this.host = host;
-            CookieContainer cookies = new CookieContainer();
             cookies.Add(new Uri("http://127.0.0.1:" + host.Port + "/"), new Cookie("hostuser", user));
             client = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = true }) { Timeout = TimeSpan.FromMinutes(3) };
         }
@@ -125,6 +125,16 @@ namespace EventManager.Tests
         public string Post(string eventTargetOrButton, params string[] changes)
         {
             Dictionary<string, string> form = new Dictionary<string, string>(Form);
+            string button = AllNames().FirstOrDefault(n => n.EndsWith("$" + eventTargetOrButton, StringComparison.Ordinal) && Regex.IsMatch(Html, "type=\"(submit|image)\"[^>]*name=\"" + Regex.Escape(n) + "\"|name=\"" + Regex.Escape(n) + "\"[^>]*type=\"(submit|image)\""));
+            if (button != null)
+            {
+                form[button] = Value(button) ?? string.Empty;
+            }
+            else
+            {
+                form["__EVENTTARGET"] = eventTargetOrButton.Contains("$") ? eventTargetOrButton : FieldName(eventTargetOrButton);
+                form["__EVENTARGUMENT"] = string.Empty;
+            }
             for (int i = 0; i + 1 < changes.Length; i += 2)
             {
                 string name = FieldName(changes[i]);
@@ -137,16 +147,6 @@ namespace EventManager.Tests
                     form[name] = changes[i + 1];
                 }
             }
-            string button = AllNames().FirstOrDefault(n => n.EndsWith("$" + eventTargetOrButton, StringComparison.Ordinal) && Regex.IsMatch(Html, "type=\"(submit|image)\"[^>]*name=\"" + Regex.Escape(n) + "\"|name=\"" + Regex.Escape(n) + "\"[^>]*type=\"(submit|image)\""));
-            if (button != null)
-            {
-                form[button] = Value(button) ?? string.Empty;
-            }
-            else
-            {
-                form["__EVENTTARGET"] = eventTargetOrButton.Contains("$") ? eventTargetOrButton : FieldName(eventTargetOrButton);
-                form["__EVENTARGUMENT"] = string.Empty;
-            }
             MultipartFormDataContent content = new MultipartFormDataContent();
             foreach (KeyValuePair<string, string> field in form)
             {
@@ -155,9 +155,16 @@ namespace EventManager.Tests
             return Load(lastPath, client.PostAsync(Url(lastPath), content).Result);
         }
 
+        public string Cookie(string name)
+        {
+            Cookie cookie = cookies.GetCookies(new Uri("http://127.0.0.1:" + host.Port + "/"))[name];
+            return cookie == null ? null : cookie.Value;
+        }
+
         public string FieldName(string endOfName)
         {
-            return AllNames().FirstOrDefault(n => n == endOfName || n.EndsWith("$" + endOfName, StringComparison.Ordinal)) ?? endOfName;
+            Match target = Regex.Match(Html ?? string.Empty, "[\\w$]*\\$" + Regex.Escape(endOfName) + "(?=&#39;|')");
+            return AllNames().FirstOrDefault(n => n == endOfName || n.EndsWith("$" + endOfName, StringComparison.Ordinal)) ?? (target.Success ? target.Value : endOfName);
         }
 
         private string Url(string pathAndQuery)

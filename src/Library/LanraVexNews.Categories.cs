@@ -66,7 +66,8 @@ namespace EvriRen.Modules.LanraVexNews.Categories
         /// <summary>
         /// The portal's authors (users who wrote an article) for the author/group filter: first the
         /// authors in no group, then each group (a portal role holding authors) followed by its
-        /// authors. Group rows carry GroupId and GroupName, author rows UserId and DisplayName.
+        /// authors (each author once, under the first of their groups). Group rows carry GroupId and
+        /// GroupName, author rows UserId and DisplayName.
         /// </summary>
         public static DataSet GetAuthorMenuScheme(int portalId, int moduleId, bool includeEmptyGroups, bool includeGroups, int groupId)
         {
@@ -90,7 +91,7 @@ namespace EvriRen.Modules.LanraVexNews.Categories
             {
                 foreach (IGrouping<int, DataRow> role in memberships.Rows.Cast<DataRow>().GroupBy(r => Convert.ToInt32(r["RoleID"])))
                 {
-                    List<int> members = role.Select(r => Convert.ToInt32(r["UserID"])).Where(names.ContainsKey).ToList();
+                    List<int> members = role.Select(r => Convert.ToInt32(r["UserID"])).Where(u => names.ContainsKey(u) && grouped.Remove(u)).ToList();
                     if (members.Count == 0 && !includeEmptyGroups)
                     {
                         continue;

@@ -16,25 +16,28 @@ namespace EvriRen.Modules.LanraVexNews.Events
         /// <summary>Sort expressions the list may be ordered by, each mapped to its SQL.</summary>
         private static readonly Dictionary<string, string> eventOrderColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "Title", "Title" }, { "StartDate", "StartDate" }, { "Date", "StartDate" }, { "PublishDate", "PublishDate" },
-            { "ArticleID", "ArticleID" }, { "RegistratedCount", "RegistratedCount" }, { "ArticleOwner", "ArticleOwner" }, { "CategoryName", "CategoryName" }
+            { "Title", "Title" }, { "StartDate", "StartDate" }, { "Date", "StartDate" }, { "EndDate", "EndDate" }, { "PublishDate", "PublishDate" },
+            { "PublishedDate", "PublishDate" }, { "CreatedDate", "CreatedDate" }, { "LastModifiedDate", "LastModifiedDate" }, { "ExpiredDate", "ExpiredDate" },
+            { "ListViews", "ListViews" }, { "ViewCount", "ViewCount" }, { "ArticleID", "ArticleID" }, { "RegistratedCount", "RegistratedCount" },
+            { "ArticleOwner", "ArticleOwner" }, { "CategoryName", "CategoryName" }
         };
 
         private const string EventRowsSql =
-            "SELECT a.ArticleID, NULL AS RecurringID, a.Title, e.StartDate, e.EndDate, a.PublishDate, {0} " +
+            "SELECT a.ArticleID, NULL AS RecurringID, a.Title, e.StartDate, e.EndDate, {0} " +
             "FROM Articles a JOIN ArticleEvents e ON e.ArticleID = a.ArticleID WHERE e.IsRecurring = 0 AND {1} " +
-            "UNION ALL SELECT a.ArticleID, r.RecurringID, a.Title, r.StartDate, r.EndDate, a.PublishDate, {0} " +
+            "UNION ALL SELECT a.ArticleID, r.RecurringID, a.Title, r.StartDate, r.EndDate, {0} " +
             "FROM Articles a JOIN ArticleEvents e ON e.ArticleID = a.ArticleID JOIN EventRecurrences r ON r.ArticleID = a.ArticleID WHERE e.IsRecurring = 1 AND {2}";
 
         private const string EventColumnsSql =
-            "e.IsRecurring, e.MaxNumberOfTickets, e.PaymentEnabled, e.PaymentByType, e.FixedPrice, e.RegistrationApproval, e.DisableFurtherRegistration, " +
+            "a.PublishDate, a.CreatedDate, a.LastModifiedDate, a.ExpiredDate, a.ListViews, a.ViewCount, e.IsRecurring, e.MaxNumberOfTickets, e.PaymentEnabled, e.PaymentByType, e.FixedPrice, e.RegistrationApproval, e.DisableFurtherRegistration, " +
             "e.CostsPerAttendeeXML AS CostsPerAttendee, e.DiscountsXML AS Discounts, e.DateRestrictionXML AS DateRestrictionPayment, a.ArticleImage, a.UserID, " +
             "(SELECT u.DisplayName FROM Users u WHERE u.UserID = a.UserID) AS ArticleOwner, " +
             "(SELECT MIN(c.CategoryName) FROM Categories c JOIN ArticleCategories ac ON ac.CategoryID = c.CategoryID WHERE ac.ArticleID = a.ArticleID) AS CategoryName";
 
         /// <summary>
         /// One page of the events that take registrations: a row per event, and a row per occurrence
-        /// of a recurring event. Each filter given as "null" (or empty) is not applied.
+        /// of a recurring event. Each filter given as "null" (or empty) is not applied; the page is
+        /// the grid's (startRowIndex, maximumRows).
         /// </summary>
         public static DataTable GetPagedEventsByUser(int portalId, int moduleId, int userId, string categoryFilter, string authorFilter, string groupFilter,
             bool userCanEditOnlyTheirArticles, bool approveArticles, bool showAllCategories, bool addArticleToAll, bool isAdmin, int permissionsPMSource,
@@ -55,7 +58,7 @@ namespace EvriRen.Modules.LanraVexNews.Events
             }
             order.Add("StartDate DESC");
             order.Add("ArticleID");
-            parameters.AddRange(new object[] { "@Skip", Math.Max(0, showTop) + startRowIndex, "@Take", maximumRows > 0 ? maximumRows : -1 });
+            parameters.AddRange(new object[] { "@Skip", startRowIndex, "@Take", maximumRows > 0 ? maximumRows : -1 });
             DataTable table = DataAccess.ExecuteTable("SELECT q.*, " + TicketCountSql("q") + " AS RegistratedCount, " +
                 "(SELECT COUNT(*) FROM EventUserItems i WHERE i.ArticleID = q.ArticleID AND IFNULL(i.RecurringID, 0) = IFNULL(q.RecurringID, 0) AND i.IsDeleted = 0 AND i.ApproveStatus = 1) AS ApproveAttendeeCount " +
                 "FROM (" + sql + ") q ORDER BY " + string.Join(", ", order) + " LIMIT @Take OFFSET @Skip", parameters.ToArray());
@@ -75,7 +78,7 @@ namespace EvriRen.Modules.LanraVexNews.Events
             List<object> parameters;
             string sql = EventsQuery(portalId, userId, categoryFilter, authorFilter, groupFilter, userCanEditOnlyTheirArticles, addArticleToAll, isAdmin,
                 featured, payed, published, approved, permissionsByArticle, startDate, out parameters);
-            return Math.Max(0, Convert.ToInt32(DataAccess.ExecuteScalar("SELECT COUNT(*) FROM (" + sql + ")", parameters.ToArray())) - Math.Max(0, showTop));
+            return Convert.ToInt32(DataAccess.ExecuteScalar("SELECT COUNT(*) FROM (" + sql + ")", parameters.ToArray()));
         }
 
         private static string EventsQuery(int portalId, int userId, string categoryFilter, string authorFilter, string groupFilter, bool userCanEditOnlyTheirArticles,
@@ -147,7 +150,10 @@ namespace EvriRen.Modules.LanraVexNews.Events
             parameters.AddRange(new object[] { name, flag ? 1 : 0 });
         }
 
-        /// <summary>The SQL order for a sort expression ("Column" or "Column ASC|DESC"), when it names a known column.</summary>
+        /// <summary>
+        /// The SQL order for a sort expression ("Column", "[Column]" or either followed by ASC/DESC; the
+        /// last direction given wins), when it names a known column.
+        /// </summary>
         private static string OrderColumn(string expression, Dictionary<string, string> columns)
         {
             if (!IsSet(expression))
@@ -156,11 +162,11 @@ namespace EvriRen.Modules.LanraVexNews.Events
             }
             string[] parts = expression.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string column;
-            if (parts.Length == 0 || !columns.TryGetValue(parts[0], out column))
+            if (parts.Length == 0 || !columns.TryGetValue(parts[0].Trim('[', ']'), out column))
             {
                 return null;
             }
-            bool descending = parts.Skip(1).Any(p => p.Equals("DESC", StringComparison.OrdinalIgnoreCase));
+            bool descending = parts.Skip(1).LastOrDefault(p => p.Equals("ASC", StringComparison.OrdinalIgnoreCase) || p.Equals("DESC", StringComparison.OrdinalIgnoreCase)) is string d && d.Equals("DESC", StringComparison.OrdinalIgnoreCase);
             return column + (descending ? " DESC" : " ASC");
         }
 

@@ -78,8 +78,8 @@ namespace EvriRen.Modules.LanraVexNews.Events
         public const string FilterUserId = "LanraVexnews";
         public const string FilterCategory = "Category";
         public const string FilterGroupOrAuthor = "GroupOrUser";
-        public const string FilterValueUser = "A_";
-        public const string FilterValueGroup = "G_";
+        public const string FilterValueUser = "User:";
+        public const string FilterValueGroup = "Group:";
         public const string FilterPublished = "Publish";
         public const string FilterPermissionsState = "Permissions";
         public const string FilterIsFeatured = "Featured";

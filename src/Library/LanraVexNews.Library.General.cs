@@ -31,7 +31,7 @@ namespace EvriRen.Modules.LanraVexNews.Library
         public const string CONTROL_KEY_EDIT_MODULE_STYLE = "editmodulestyle";
         public const string CONTROL_KEY_MODULE_LAYOUT = "modulelayout";
         public const string PUBLISH_STATUS_NONE = "";
-        public const string USER_ID_FOR_AUTHOR = "A_";
+        public const string USER_ID_FOR_AUTHOR = "User:";
     }
 
     public static class HtmlControlConstants
