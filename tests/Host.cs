@@ -163,8 +163,9 @@ namespace EventManager.Tests
 
         public string FieldName(string endOfName)
         {
-            Match target = Regex.Match(Html ?? string.Empty, "[\\w$]*\\$" + Regex.Escape(endOfName) + "(?=&#39;|')");
-            return AllNames().FirstOrDefault(n => n == endOfName || n.EndsWith("$" + endOfName, StringComparison.Ordinal)) ?? (target.Success ? target.Value : endOfName);
+            string name = AllNames().FirstOrDefault(n => n == endOfName || n.EndsWith("$" + endOfName, StringComparison.Ordinal));
+            Match target = name == null ? Regex.Match(Html ?? string.Empty, "__doPostBack\\((?:&#39;|')([^&']*\\$" + Regex.Escape(endOfName) + ")(?:&#39;|')") : null;
+            return name ?? (target.Success ? target.Groups[1].Value : endOfName);
         }
 
         private string Url(string pathAndQuery)
