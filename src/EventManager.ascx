@@ -282,6 +282,7 @@
                 <asp:ListItem Value="50" Text="50" />
                 <asp:ListItem Value="100" Text="100" />
             </asp:DropDownList>
+            <span class="totalCount"><%= TotalCountListOfAttendess %></span>
             <asp:LinkButton ID="lbAttendeesFilter" runat="server" Text="Newest first" CausesValidation="false" OnClick="lbAttendeesFilter_Click" />
             |
             <asp:HyperLink ID="hlExportUsersToExcel" runat="server" Text="Export to Excel" />
@@ -351,7 +352,7 @@
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="Payment">
                     <ItemTemplate>
-                        <%# string.IsNullOrEmpty(Eval("PaymentXML", "{0}")) ? "" : GetPaymentInfo(Eval("Id"), Eval("SubTotal"), Eval("Discount"), Eval("TaxValue"), Eval("EstimatedTotal"), Eval("PaymentStatus"), Eval("PaymentXML")) %>
+                        <%# GetPaymentInfo(Eval("PaymentId"), Eval("SubTotal"), Eval("Discount"), Eval("TaxValue"), Eval("EstimatedTotal"), Eval("PaymentStatus"), Eval("PaymentXML")) %>
                         <asp:Panel ID="pnlShowPayPalContainer" runat="server" CssClass="payPalContainer">
                             Waiting for the offline payment.
                         </asp:Panel>

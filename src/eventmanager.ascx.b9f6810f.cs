@@ -194,7 +194,7 @@ namespace EvriRen.Modules.LanraVexNews
 
 
 		string ItemKey = string.Empty;
-		string TotalCountListOfAttendess;
+		protected string TotalCountListOfAttendess;
 		/// <summary>
 		/// Each DataSet field is created empty with the control, so code reading it before it is
 		/// filled sees no tables rather than null.

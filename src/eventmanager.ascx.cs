@@ -34,8 +34,8 @@ namespace EvriRen.Modules.LanraVexNews
 
         private void SetBreadCrumbs(string title)
         {
-            // The breadcrumb text is encoded for the same reason as the title.
-            liBreadCrumbs.Text = @"<li><a href=''>" + HttpUtility.HtmlEncode(title) + "</a><i></i></li>";
+            // The callers pass the breadcrumb's links as markup and encode the texts they put in it.
+            liBreadCrumbs.Text = "<li>" + title + "<i></i></li>";
         }
 
         private void SetEventTitle(string title)

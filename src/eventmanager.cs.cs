@@ -46,7 +46,8 @@ namespace EvriRen.Modules.LanraVexNews
                                 try
                                 {
                                     SetControlTitle(Localization.GetString("registerEvent.text", LocalResourceFile));
-                                    pnlListOfEventsWithEnabledRegistration.Visible = false;
+                                    // Without an event (the attendee view's back link) the events list stays.
+                                    pnlListOfEventsWithEnabledRegistration.Visible = this.articleId == 0;
 
                                     if (this.articleId != 0)
                                     {
@@ -101,13 +102,13 @@ namespace EvriRen.Modules.LanraVexNews
                                                 string eventName = openedArticle != null ? openedArticle.Title : String.Empty;
                                                 SetBreadCrumbs("<a href=\""
                                                     + backUrl
-                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + AttendeesFor
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString(StringResources.StringLookup.XTeXSOS9RL(1596), LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(eventName)
-                                                    + "'</span></span>");
+                                                    + "'</span></span></a></span>");
                                             }
                                             catch (Exception exc)
                                             {
@@ -141,13 +142,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                             string AttendeesFor = "<a href=\""
                                                 + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                 + CreateLinkForListAttendees(articleId, recurringId)
                                                 + "\"><span class=\"AttendeesBack\">["
                                                 + Localization.GetString("addUserToEvent.text", LocalResourceFile)
                                                 + " <span class=\"AttendeesEventName\"> '"
                                                 + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                + "'</span></span>";
+                                                + "'</span></span></a></span>";
                                             SetBreadCrumbs(AttendeesFor);
                                             if (openedArticleEventData == null)
                                             {
@@ -257,7 +258,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                         string AttendeesFor = "<a href=\""
                                                + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                 + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                 + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                  + CreateLinkForListAttendees(articleId, recurringId)
                                                  + "\"><span class=\"AttendeesBack\">["
                                                  + Localization.GetString(StringResources.StringLookup.XTeXSOS9RL(1596), LocalResourceFile)
@@ -269,7 +270,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  + Localization.GetString("edit.user.text", LocalResourceFile)
                                                  + " <span class=\"AttendeesEventName\"> '"
                                                  + HttpUtility.HtmlEncode(currentEventUser.FirstName + " " + currentEventUser.LastName)
-                                                 + "'</span></span>";
+                                                 + "'</span></span></a></span>";
                                         SetBreadCrumbs(AttendeesFor);
                                     }
                                     else
@@ -294,13 +295,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                             string AttendeesFor = "<a href=\""
                                                   + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + CreateLinkForSendInvitations(articleId, recurringId)
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString("send.invitations.text", LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                    + "'</span></span>";
+                                                    + "'</span></span></a></span>";
                                             SetBreadCrumbs(AttendeesFor);
                                         }
                                         else
@@ -330,13 +331,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                             string AttendeesFor = "<a href=\""
                                                   + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + CreateLinkForSendReminders(articleId, recurringId)
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString("send.reminders.text", LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                    + "'</span></span>";
+                                                    + "'</span></span></a></span>";
                                             SetBreadCrumbs(AttendeesFor);
                                         }
                                         else
@@ -383,13 +384,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                             string AttendeesFor = "<a href=\""
                                                   + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + CreateLinkForSendInvitations(articleId, recurringId)
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString("send.invitations.text", LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                    + "'</span></span>";
+                                                    + "'</span></span></a></span>";
                                             SetBreadCrumbs(AttendeesFor);
                                         }
                                         else
@@ -420,13 +421,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                             string AttendeesFor = "<a href=\""
                                                 + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + CreateLinkForSendInvitations(articleId, recurringId)
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString("send.invitations.text", LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                    + "'</span></span>";
+                                                    + "'</span></span></a></span>";
                                             SetBreadCrumbs(AttendeesFor);
                                         }
                                         else
@@ -511,13 +512,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                         string AttendeesFor = "<a href=\""
                                           + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                            + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                            + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + CreateLinkForSendReminders(articleId, recurringId)
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString("send.reminders.text", LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                    + "'</span></span>";
+                                                    + "'</span></span></a></span>";
                                         SetBreadCrumbs(AttendeesFor);
                                     }
                                     else
@@ -702,13 +703,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                 string AttendeesFor = "<a href=\""
                                                     + UrlResolve.GetUrl(TabId, ModuleId, "return", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, "causalcommand=registerEvent" })
-                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\">"
+                                                    + "\"><span class=\"AttendeesBack\">[" + Localization.GetString("goBack.text", LocalResourceFile) + "]</span></a><br /> <span class=\"AddUserForTheEvent\"><a href=\""
                                                     + CreateLinkForSendReminders(articleId, recurringId)
                                                     + "\"><span class=\"AttendeesBack\">["
                                                     + Localization.GetString("send.reminders.text", LocalResourceFile)
                                                     + " <span class=\"AttendeesEventName\"> '"
                                                     + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                    + "'</span></span>";
+                                                    + "'</span></span></a></span>";
                                                 SetBreadCrumbs(AttendeesFor);
                                             }
                                             else

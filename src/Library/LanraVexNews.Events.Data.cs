@@ -211,7 +211,8 @@ namespace EvriRen.Modules.LanraVexNews.Events
         /// <summary>
         /// One page of an event's (or occurrence's) registrations. The grid's keys: EventRegistrationId
         /// is the event, EventPriceOptionId the occurrence, ArticleEventId the event user, and
-        /// EventUserRegistrationId and UserID the registration itself.
+        /// EventUserRegistrationId and UserID the registration itself; PaymentId is set when it has a
+        /// payment, and TypeOfPayment is the portal's payment type (0 offline, 1 PayPal).
         /// </summary>
         public static DataTable GetEventAttendees(int articleId, int? recurringId, int rowIndex, int pageSize, string sortExpression, int startRowIndex, int maximumRows)
         {
@@ -221,8 +222,9 @@ namespace EvriRen.Modules.LanraVexNews.Events
                 "i.RecurringID AS EventPriceOptionId, i.ArticleID, i.RecurringID, i.Id AS UserID, i.Id, i.Id AS RegistrationID, i.EventUserID, " +
                 "eu.FirstName, eu.LastName, eu.Email, eu.Phone, eu.Verified, u.Username, i.RegistrationDate, i.CancellationDate, " +
                 "CASE i.ApproveStatus WHEN 1 THEN 'Approved' WHEN 2 THEN 'Rejacted' ELSE 'Waiting' END AS ApproveStatus, i.IsDeleted, i.UserStatus, " +
-                "i.NumberOfTickets, i.Message, i.Reason, e.EventType, e.PaymentEnabled AS TypeOfPayment, " +
-                "p.SubTotal, p.Discount, p.TaxValue, p.EstimatedTotal, p.PaymentStatus, p.PaymentXML " +
+                "i.NumberOfTickets, i.Message, i.Reason, e.EventType, " +
+                "(SELECT IFNULL(MAX(s.SettingValue), '0') FROM NewsPortalSettings s JOIN Articles a ON a.PortalID = s.PortalID WHERE a.ArticleID = i.ArticleID AND s.SettingName = 'PaymentType') AS TypeOfPayment, " +
+                "p.EventUserItemID AS PaymentId, p.SubTotal, p.Discount, p.TaxValue, p.EstimatedTotal, p.PaymentStatus, p.PaymentXML " +
                 "FROM EventUserItems i JOIN EventUsers eu ON eu.EventUserID = i.EventUserID JOIN ArticleEvents e ON e.ArticleID = i.ArticleID " +
                 "LEFT JOIN Users u ON u.UserID = eu.DNNUserID LEFT JOIN EventPayments p ON p.EventUserItemID = i.Id WHERE " + AttendeeWhereSql +
                 " ORDER BY " + (order ?? "i.RegistrationDate DESC") + ", i.Id LIMIT @Take OFFSET @Skip",

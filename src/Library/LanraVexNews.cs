@@ -227,7 +227,7 @@ namespace EvriRen.Modules.LanraVexNews
                     "@ArticleID", articleId, "@PortalID", portalId, "@UserID", userId) != null;
             }
             return DataAccess.ExecuteScalar("SELECT 1 FROM ArticleCategories ac JOIN (" + EvriRen.Modules.LanraVexnews.Library.PermissionsDB.EditCategoriesSql + ") e ON e.CategoryID = ac.CategoryID WHERE ac.ArticleID = @ArticleID",
-                "@ArticleID", articleId, "@PortalID", portalId, "@UserID", userId, "@Now", DateTime.UtcNow) != null;
+                "@ArticleID", articleId, "@PortalID", portalId, "@UserID", userId, "@IsAdmin", 0, "@Now", DateTime.UtcNow) != null;
         }
     }
 
