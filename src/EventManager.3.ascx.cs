@@ -181,14 +181,14 @@ namespace EvriRen.Modules.LanraVexNews
                 NameValueCollection query = HttpUtility.ParseQueryString(Request.QueryString.ToString());
                 // ParseQueryString merges keys that differ only in case, so Add never receives a
                 // duplicate key.
-                this.QueryParams = new Dictionary<string, string>(query.Count, StringComparer.OrdinalIgnoreCase);
+                this.QueryParams = new Dictionary<string, string>(query.Count);
                 foreach (string key in query.AllKeys)
                 {
                     // A query part without "=" is stored under a null key. Such parts are skipped.
                     if (key == null)
                         continue;
-                    // Keys are looked up in any case; values are kept as given, so they compare
-                    // with the mixed-case command names.
+                    // Keys and values are kept as given, so they compare with the names and
+                    // mixed-case command values the code looks for.
                     this.QueryParams.Add(key, query.Get(key));
                 }
 

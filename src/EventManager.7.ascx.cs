@@ -93,10 +93,9 @@ namespace EvriRen.Modules.LanraVexNews
                         byte i = EventsDataDB.EventUserApproval(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, chkApproved.Checked ? ApproveStatus.Yes : ApproveStatus.No);
                         if (i == (byte)Sylano.Response.Success)
                         {
-                            // Mails and the role grant run only when the checkbox is unchecked.
-                            // For a checked box the cache is still cleared and the list is
-                            // reloaded.
-                            if (!chkApproved.Checked)
+                            // Mails and the role grant go with an approval (a checked box). For an
+                            // unchecked box the cache is still cleared and the list is reloaded.
+                            if (chkApproved.Checked)
                             {
                                 EmailNotifications ens = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsApproved);
                                 // The event settings are loaded only when the registration maps to

@@ -298,7 +298,8 @@ namespace EvriRen.Modules.LanraVexNews
                                         // This action reads the module id by key name, while the
                                         // other actions read it by index.
                                         var ModuleID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["ModuleID"]);
-                                        var ResultOfOperation = EventsDataDB.UnregisterEventUser(ArticleID, RecurringID, ModuleID, userID,
+                                        var eventUsersID = Convert.ToInt32(((HiddenField)row.FindControl("hfEvUsrID_RegID")).Value);
+                                        var ResultOfOperation = EventsDataDB.UnregisterEventUser(ArticleID, RecurringID, eventUsersID, ModuleID,
                                             IsDeletedStatus.EventManager, true);
                                         // The role and the e-mail are handled only when the
                                         // unregister call returns exactly 1.
@@ -310,7 +311,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                 // The value passed to the lookup here is ModuleID,
                                                 // while the approval path passes the event-user id
                                                 // to the same lookup.
-                                                Nullable<int> RegisteredUserId = EventsDataDB.GetRegistratedUserIDByEventUserID(ModuleID);
+                                                Nullable<int> RegisteredUserId = EventsDataDB.GetRegistratedUserIDByEventUserID(eventUsersID);
                                                 if (RegisteredUserId.HasValue)
                                                 {
                                                     var user_rt = new UserController().GetUser(PortalId, RegisteredUserId.Value);

@@ -29,7 +29,7 @@ namespace EventManager.Tests
             Assert.Contains("Waiting", RowOf(page, "Bob Brown"));
             Assert.Contains("Rejacted", RowOf(page, "Dora Guest"));
             Assert.Contains("Cancelled", RowOf(page, "Carol Clark"));
-            Assert.Contains("<a href=\"/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent\">", page);
+            Assert.Contains("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent\"><span class=\"AttendeesBack\">", page);
 
             admin.Post("gvEventAttendessNumberOfRows", "gvEventAttendessNumberOfRows", "1");
             Assert.Single(Regex.Matches(admin.Html, "<b>Tickets:</b>"));

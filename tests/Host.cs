@@ -76,7 +76,7 @@ namespace EventManager.Tests
         public string[] MailsSince(DateTime utc)
         {
             string folder = Path.Combine(AppData, "Mail");
-            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.eml").Where(f => File.GetLastWriteTimeUtc(f) >= utc.AddSeconds(-1)).Select(File.ReadAllText).ToArray() : new string[0];
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.eml").Where(f => File.GetLastWriteTimeUtc(f) >= utc).Select(File.ReadAllText).ToArray() : new string[0];
         }
 
         public void Dispose()

@@ -393,11 +393,19 @@ namespace EvriRen.Modules.LanraVexNews.Events
                 "@Status", status, "@EventUserID", eventUserId, "@ArticleID", articleId, "@RecurringID", recurringId));
         }
 
-        /// <summary>Sets a registration's deleted state; a cancellation date is stored when it is cancelled, and cleared otherwise.</summary>
-        public static byte UnregisterEventUser(int articleId, int? recurringId, int eventUserId, int changedBy, IsDeletedStatus status, bool cancelled)
+        /// <summary>
+        /// Unregisters an event user: a kept registration is marked with the status and the date it
+        /// was cancelled; otherwise the registration and its payment are removed.
+        /// </summary>
+        public static byte UnregisterEventUser(int articleId, int? recurringId, int eventUserId, int changedBy, IsDeletedStatus status, bool keepRegistration)
         {
-            return Result(DataAccess.ExecuteNonQuery("UPDATE EventUserItems SET IsDeleted = @Status, CancellationDate = @CancellationDate WHERE EventUserID = @EventUserID AND " + AttendeeWhereSql.Replace("i.", string.Empty),
-                "@Status", (byte)status, "@CancellationDate", cancelled ? (object)DateTime.UtcNow : null, "@EventUserID", eventUserId, "@ArticleID", articleId, "@RecurringID", recurringId));
+            int id = GetRegistredUserToEventItemID(articleId, recurringId, eventUserId);
+            if (!keepRegistration)
+            {
+                return Result(DataAccess.ExecuteNonQuery("DELETE FROM EventPayments WHERE EventUserItemID = @Id; DELETE FROM EventUserItems WHERE Id = @Id;", "@Id", id));
+            }
+            return Result(DataAccess.ExecuteNonQuery("UPDATE EventUserItems SET IsDeleted = @Status, CancellationDate = @Now WHERE Id = @Id",
+                "@Status", (byte)status, "@Now", DateTime.UtcNow, "@Id", id));
         }
 
         /// <summary>Removes an event user's registration and its payment.</summary>

@@ -156,49 +156,6 @@ namespace EvriRen.Modules.LanraVexNews.Events
         }
     }
 
-    public class EmailNotifications
-    {
-        public const string EMAILTEMPLATES_SPECIAL_PATH = "email-templates/";
-
-        public EmailNotifications(PortalSettings portalSettings, int userOrRegistrationId, int moduleId, int tabId, NotificationContentType type)
-        {
-            throw new NotImplementedException();
-        }
-
-        public EmailNotifications(PortalSettings portalSettings, int registrationId, NotificationContentType type)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void SendPaymentRequest()
-        {
-        }
-
-        public void SendConfirm()
-        {
-        }
-
-        public void SendConfirm(EventPayment payment)
-        {
-        }
-
-        public void SendEventRegistration()
-        {
-        }
-
-        public void SendEventRegistration(EventPayment payment, payment_status status)
-        {
-        }
-
-        public void SendReject(string reason)
-        {
-        }
-
-        public void SendUnregisterUser()
-        {
-        }
-    }
-
     public class EventPayment
     {
         public int EventUserItemID { get; set; }

@@ -35,14 +35,14 @@ namespace EvriRen.Modules.LanraVexNews.LinkManager
     public static class UrlResolve
     {
         /// <summary>
-        /// Builds the link to the module's page, as DNN's ~/Default.aspx?tabid=..&amp;mid=.. form. Every
+        /// Builds the full link to the module's page, in DNN's /Default.aspx?tabid=..&amp;mid=.. form. Every
         /// control key of the module opens this one screen, so the key itself is not written. Each
         /// non-empty parameter is appended; a parameter without "=" names the control view to open
         /// ("ctl=...").
         /// </summary>
         public static string GetUrl(int tabId, int moduleId, string controlKey, bool forceNoSkin, List<string> parameters)
         {
-            StringBuilder url = new StringBuilder(VirtualPathUtility.ToAbsolute("~/Default.aspx"));
+            StringBuilder url = new StringBuilder(HttpContext.Current.Request.Url.GetLeftPart(System.UriPartial.Authority) + VirtualPathUtility.ToAbsolute("~/Default.aspx"));
             url.Append("?tabid=").Append(tabId).Append("&mid=").Append(moduleId);
             foreach (string parameter in parameters ?? new List<string>())
             {

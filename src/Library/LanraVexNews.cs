@@ -39,8 +39,13 @@ namespace EvriRen.Modules.LanraVexNews
             }
         }
 
+        /// <summary>Logs an error; the thread abort that ends a redirect is not one, as in DNN's own log.</summary>
         public static void LogException(Exception ex, string message, int userId, PortalSettings portalSettings)
         {
+            if (ex is System.Threading.ThreadAbortException)
+            {
+                return;
+            }
             WriteLog("ERROR", message + Environment.NewLine + ex, userId, portalSettings);
         }
 
