@@ -219,7 +219,7 @@ namespace EvriRen.Modules.LanraVexNews
                                     new XAttribute("isSet", "1.0"),
                                     new XElement("UserID", intInsertedID.ToString()),
                                     new XElement("InvoiceGUID", invoiceGUID.ToString()),
-                                    new XElement("CULCurrency", NewsPortalSettings().PaymentCurrency),
+                                    new XElement("currency", NewsPortalSettings().PaymentCurrency),
                                     new XElement("NumberOfTickets", numberOfTickets.ToString(CultureInfo.InvariantCulture)),
                                     new XElement("LocatedInAtTimeOfPayment", "Offline")
                                     ));
@@ -237,7 +237,7 @@ namespace EvriRen.Modules.LanraVexNews
                                 }
 
                                 // The invoice records who pays the tax as the lowercase name of
-                                // the tax type. TaxPercentage is omitted when the type is None.
+                                // the tax type. The rate (tax_value) is omitted when the type is None.
                                 paymentXML.Root.Add(new XElement("PayedBy", NewsPortalSettings().PaymentTaxType.ToString().ToLower()));
 
                                 if (NewsPortalSettings().PaymentTaxType != DataAccess.LanraVexNewsSettings.PaymentTaxType.None)
@@ -245,18 +245,18 @@ namespace EvriRen.Modules.LanraVexNews
                                     // A whole-number rate is written without decimals, and any
                                     // other rate is written with invariant formatting. For
                                     // example, 20.00 is written as "20" and 0.25 as "0.25".
-                                    paymentXML.Root.Add(new XElement("TaxPercentage", taxValue % 1 == 0 ? Convert.ToInt32(taxValue).ToString() : taxValue.ToString(CultureInfo.InvariantCulture)));
+                                    paymentXML.Root.Add(new XElement("tax_value", taxValue % 1 == 0 ? Convert.ToInt32(taxValue).ToString() : taxValue.ToString(CultureInfo.InvariantCulture)));
                                 }
 
                                 paymentXML.Root.Add(new XElement("SubscriptionLevel", "FixedPrice"));
                                 paymentXML.Root.Add(new XElement("FixedPrice", currentArticle.FixedPrice.ToString(CultureInfo.InvariantCulture)));
 
-                                paymentXML.Root.Add(new XElement("BookedFor",
+                                paymentXML.Root.Add(new XElement("payment_data",
                                     taxesElement, //Here is the tax.
-                                        new XElement("Subtotal", lowestPrice.ToString(CultureInfo.InvariantCulture)),
-                                        new XElement("Discount", discount.ToString(CultureInfo.InvariantCulture)),
-                                        new XElement("TaxValue", taxToPay.ToString(CultureInfo.InvariantCulture)),
-                                        new XElement("Total", totalToPay.ToString(CultureInfo.InvariantCulture))));
+                                        new XElement("subtotal", lowestPrice.ToString(CultureInfo.InvariantCulture)),
+                                        new XElement("discount", discount.ToString(CultureInfo.InvariantCulture)),
+                                        new XElement("tax_value", taxToPay.ToString(CultureInfo.InvariantCulture)),
+                                        new XElement("estimated_total", totalToPay.ToString(CultureInfo.InvariantCulture))));
 
 
                                 //Send data to xml.
@@ -300,7 +300,7 @@ namespace EvriRen.Modules.LanraVexNews
                             {
                                 // Each role insert reports how many users it added, and that
                                 // number is added to the counter.
-                                intCounter += EventsDataDB.InsertUsersFromRoleToEventItems(Convert.ToInt32(((HiddenField)drUser.FindControl("hfRoleID")).Value), CurrentArticleInfo().ArticleID, currentArticle.RecurringID);
+                                intCounter += EventsDataDB.InsertUsersFromRoleToEventItems(Convert.ToInt32(((HiddenField)drUser.FindControl("RoleId")).Value), CurrentArticleInfo().ArticleID, currentArticle.RecurringID);
                             }
                         }
                     }

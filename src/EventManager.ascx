@@ -563,7 +563,6 @@
                             <asp:TemplateField HeaderText="RoleName">
                                 <ItemTemplate>
                                     <asp:HiddenField ID="RoleId" runat="server" Value='<%# Eval("RoleId") %>' />
-                                    <asp:HiddenField ID="hfRoleID" runat="server" Value='<%# Eval("RoleId") %>' />
                                     <asp:Label ID="RoleName" runat="server" Text='<%# HttpUtility.HtmlEncode(Eval("RoleName", "{0}")) %>' />
                                 </ItemTemplate>
                             </asp:TemplateField>
@@ -588,6 +587,15 @@
     </asp:Panel>
 
     <%-- ===================== J7, J8, J9: e-mail postings and e-mail settings ===================== --%>
+    <%-- The user-name picker serves both the add-users screen and the posting editor. --%>
+    <% if (pnlAddUserToEvent.Visible || pnlAddPostSettings.Visible) { %>
+    <p class="userPicker">
+        User name
+        <asp:TextBox ID="tbxSendToUserName" runat="server" Columns="30" />
+        <asp:LinkButton ID="lbUsernameAdd" runat="server" Text="Add user" CausesValidation="false" OnClick="lbUsernameAdd_Click" />
+    </p>
+    <% } %>
+
     <asp:Panel ID="pnlPostSettings" runat="server" Visible="false">
 
         <%-- J7: list of postings (invitations / reminders) --%>
@@ -699,9 +707,6 @@
                 <tr>
                     <td class="label">Send to users</td>
                     <td>
-                        User name
-                        <asp:TextBox ID="tbxSendToUserName" runat="server" Columns="30" />
-                        <asp:LinkButton ID="lbUsernameAdd" runat="server" Text="Add user" CausesValidation="false" OnClick="lbUsernameAdd_Click" />
                         <asp:GridView ID="gvSendToUsers" runat="server" AutoGenerateColumns="false" CssClass="grid">
                             <Columns>
                                 <asp:TemplateField HeaderText="UserDisplayName">

@@ -557,6 +557,9 @@ namespace EvriRen.Modules.LanraVexNews
 
                 gvSendToUsers.DataSource = categoryDataSet;
                 gvSendToUsers.DataBind();
+                // The same picker chooses the single users that are added to an event.
+                gvAddedUsersToEvent.DataSource = categoryDataSet;
+                gvAddedUsersToEvent.DataBind();
                 categoryDataSet.Dispose();
 
                 tbxSendToUserName.Text = string.Empty;

@@ -51,6 +51,13 @@ namespace EventManager.Tests
         public string Run { get; private set; }
         public string AppData { get { return Path.Combine(Run, "www/App_Data"); } }
 
+        /// <summary>The module's text for a resource key, as the page shows it.</summary>
+        public string Resource(string key)
+        {
+            string resx = File.ReadAllText(Path.Combine(Run, "www/desktopmodules/lanravexnews/App_LocalResources/EventManager.ascx.resx"));
+            return WebUtility.HtmlDecode(Regex.Match(resx, "<data name=\"" + Regex.Escape(key) + "(\\.Text)?\"[^>]*>\\s*<value>([^<]*)</value>").Groups[2].Value);
+        }
+
         public DataTable Query(string sql, params object[] nameValues)
         {
             using (SqliteConnection con = new SqliteConnection("Data Source=" + Path.Combine(AppData, "Database.db")))

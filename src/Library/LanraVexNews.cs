@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.UI.WebControls;
+using DotNetNuke.Common.Lists;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Services.Localization;
@@ -294,14 +295,59 @@ namespace EvriRen.Modules.LanraVexNews
             public bool EventRegistrationTermsAndConditionsAgreement { get; set; }
             public bool EventRegistrationEmailUseAgreement { get; set; }
 
+            /// <summary>
+            /// The tax a user pays: none; the flat rate; the rate for a user in the home country and
+            /// state; or the tax table's rate for the user's country and region (or the country
+            /// alone), which cannot be told for a user whose country is unknown.
+            /// </summary>
             public SettingsController.TaxInfo GetPortalTaxInfo(UserInfo user, bool isVersion733OrGreater, bool isRegisteredUser)
             {
-                throw new NotImplementedException();
+                UserLocationInfo location = GetUserLocationInfo(user, isVersion733OrGreater);
+                switch (PaymentTaxType)
+                {
+                    case DataAccess.LanraVexNewsSettings.PaymentTaxType.Flat:
+                        return new TaxInfo { IsValid = true, TaxExists = true, TaxValue = TaxValue };
+                    case DataAccess.LanraVexNewsSettings.PaymentTaxType.State:
+                        bool atHome = location.Exists && location.CountryKey == HomeCountry && location.RegionKey == HomeState;
+                        return new TaxInfo { IsValid = true, TaxExists = atHome, TaxValue = atHome ? TaxValue : 0 };
+                    case DataAccess.LanraVexNewsSettings.PaymentTaxType.VATEU:
+                        if (!location.Exists)
+                        {
+                            return new TaxInfo { IsValid = false };
+                        }
+                        object rate = DataAccess.ExecuteScalar("SELECT TaxRate FROM PortalEventTaxes WHERE PortalID = @PortalID AND Country = @Country AND Region IN (@Region, '') ORDER BY Region DESC LIMIT 1",
+                            "@PortalID", PortalID, "@Country", location.CountryKey, "@Region", location.RegionKey ?? string.Empty);
+                        return new TaxInfo { IsValid = true, TaxExists = rate != null, TaxValue = rate == null ? 0 : Convert.ToDecimal(rate) };
+                    default:
+                        return new TaxInfo { IsValid = true };
+                }
             }
 
+            /// <summary>The country and region of the user's profile (list entries from DNN 7.3.3 on, plain values before).</summary>
             public SettingsController.UserLocationInfo GetUserLocationInfo(UserInfo user, bool isVersion733OrGreater)
             {
-                throw new NotImplementedException();
+                UserLocationInfo location = new UserLocationInfo();
+                if (user == null || user.Profile == null)
+                {
+                    return location;
+                }
+                string country = user.Profile.GetProperty("Country").PropertyValue, region = user.Profile.GetProperty("Region").PropertyValue;
+                location.CountryKey = location.CountryName = country;
+                location.RegionKey = location.RegionName = region;
+                int id;
+                ListController lists = new ListController();
+                if (isVersion733OrGreater && int.TryParse(country, out id) && lists.GetListEntryInfo(id) != null)
+                {
+                    location.CountryKey = lists.GetListEntryInfo(id).Value;
+                    location.CountryName = lists.GetListEntryInfo(id).Text;
+                }
+                if (isVersion733OrGreater && int.TryParse(region, out id) && lists.GetListEntryInfo(id) != null)
+                {
+                    location.RegionKey = lists.GetListEntryInfo(id).Value;
+                    location.RegionName = lists.GetListEntryInfo(id).Text;
+                }
+                location.Exists = !string.IsNullOrEmpty(location.CountryKey);
+                return location;
             }
         }
 
