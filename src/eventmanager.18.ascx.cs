@@ -489,9 +489,8 @@ namespace EvriRen.Modules.LanraVexNews
                     Directory.CreateDirectory(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports));
                 }
 
-                // OpenOrCreate opens an existing file without truncating it. The writer starts at
-                // the beginning of the file.
-                FileStream excelFileStream = new FileStream(filePath, FileMode.OpenOrCreate);
+                // Create replaces an earlier export, so a shorter one leaves none of its tail.
+                FileStream excelFileStream = new FileStream(filePath, FileMode.Create);
                 eds_ExcelWriter excelWriter = new eds_ExcelWriter(excelFileStream, Encoding.UTF8);
 
                 excelWriter.BeginWrite();

@@ -100,23 +100,51 @@ namespace EvriRen.Modules.LanraVexnews.Library
         public const string ForegroundClassSuccess = "NormalGreen";
     }
 
+    /// <summary>
+    /// Writes one worksheet as an Excel 2 (BIFF2) file, which spreadsheet programs open: each cell is
+    /// a text record at its row and column (up to 255 bytes of text in the given encoding).
+    /// </summary>
     public class eds_ExcelWriter
     {
+        private readonly BinaryWriter writer;
+        private readonly Encoding encoding;
+
         public eds_ExcelWriter(Stream stream, Encoding encoding)
         {
-            throw new NotImplementedException();
+            writer = new BinaryWriter(stream);
+            this.encoding = encoding;
         }
 
         public void BeginWrite()
         {
+            WriteRecord(0x0009, new byte[] { 0x02, 0x00, 0x10, 0x00 });
         }
 
         public void WriteCell(int row, int column, string value)
         {
+            byte[] text = encoding.GetBytes(value ?? string.Empty).Take(255).ToArray();
+            byte[] data = new byte[8 + text.Length];
+            BitConverter.GetBytes((ushort)row).CopyTo(data, 0);
+            BitConverter.GetBytes((ushort)column).CopyTo(data, 2);
+            data[7] = (byte)text.Length;
+            text.CopyTo(data, 8);
+            WriteRecord(0x0004, data);
         }
 
         public void EndWrite()
         {
+            WriteRecord(0x000A, new byte[0]);
+            writer.Flush();
+        }
+
+        private void WriteRecord(ushort type, byte[] data)
+        {
+            writer.Write(type);
+            writer.Write((ushort)data.Length);
+            if (data.Length > 0)
+            {
+                writer.Write(data);
+            }
         }
     }
 

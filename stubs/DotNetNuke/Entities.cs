@@ -1,11 +1,12 @@
 // Stand-in for DNN's portal, user, profile, host and module-context classes (DotNetNuke.Entities.*,
-// DotNetNuke.Framework): only the members the EventManager files call. The host page (stubs/host) fills the
-// module context as a DNN page does.
+// DotNetNuke.Framework): only the members the EventManager files and pages call. The host page (stubs/host)
+// fills the module context as a DNN page does; the signed-in user is the stand-in's own simple sign-in.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Web;
 using DotNetNuke.Data;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Profile;
@@ -30,6 +31,26 @@ namespace DotNetNuke.Entities.Portals
         public string HomeDirectory { get; set; }
         public string HomeDirectoryMapPath { get; set; }
         public TimeZoneInfo TimeZone { get; set; }
+    }
+}
+
+namespace DotNetNuke.Entities.Portals
+{
+    public class PortalController
+    {
+        /// <summary>The site's one portal (0), with its home directory mapped on this server.</summary>
+        public static PortalSettings GetCurrentPortalSettings()
+        {
+            return new PortalSettings
+            {
+                PortalId = 0,
+                PortalName = "Events Portal",
+                AdministratorRoleName = "Administrators",
+                HomeDirectory = VirtualPathUtility.ToAbsolute("~/Portals/0/"),
+                HomeDirectoryMapPath = HttpContext.Current.Server.MapPath("~/Portals/0/"),
+                TimeZone = TimeZoneInfo.Utc
+            };
+        }
     }
 }
 
@@ -148,6 +169,27 @@ namespace DotNetNuke.Entities.Users
         public UserInfo GetUser(int portalId, int userId)
         {
             return Find("UserID = @v", userId, portalId);
+        }
+
+        /// <summary>
+        /// The signed-in user. Stand-in for DNN's sign-in: the user named by the request's "hostuser"
+        /// query value (which is then remembered in a cookie) or cookie, else by the host's
+        /// EVENTMANAGER_USER setting; "anonymous" (or an unknown name) is nobody signed in.
+        /// </summary>
+        public static UserInfo GetCurrentUserInfo()
+        {
+            HttpContext context = HttpContext.Current;
+            string userName = context.Request.QueryString["hostuser"];
+            if (userName != null)
+            {
+                context.Response.Cookies.Add(new HttpCookie("hostuser", userName));
+            }
+            else if (context.Request.Cookies["hostuser"] != null)
+            {
+                userName = context.Request.Cookies["hostuser"].Value;
+            }
+            userName = userName ?? Environment.GetEnvironmentVariable("EVENTMANAGER_USER") ?? "admin";
+            return (userName == "anonymous" ? null : GetUserByName(0, userName)) ?? new UserInfo();
         }
 
         public static UserInfo GetUserByName(int portalId, string username)

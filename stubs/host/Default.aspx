@@ -10,31 +10,12 @@
 <script runat="server">
     protected void Page_Init(object sender, EventArgs e)
     {
-        string userName = Request.QueryString["hostuser"];
-        if (userName != null)
-        {
-            Response.Cookies.Add(new HttpCookie("hostuser", userName));
-        }
-        else if (Request.Cookies["hostuser"] != null)
-        {
-            userName = Request.Cookies["hostuser"].Value;
-        }
-        userName = userName ?? Environment.GetEnvironmentVariable("EVENTMANAGER_USER") ?? "admin";
-
         PortalModuleBase module = (PortalModuleBase)LoadControl("~/desktopmodules/lanravexnews/EventManager.ascx");
         module.ID = "EventManager";
-        module.PortalSettings = new PortalSettings
-        {
-            PortalId = 0,
-            PortalName = "Events Portal",
-            AdministratorRoleName = "Administrators",
-            HomeDirectory = ResolveUrl("~/Portals/0/"),
-            HomeDirectoryMapPath = Server.MapPath("~/Portals/0/"),
-            TimeZone = TimeZoneInfo.Utc
-        };
+        module.PortalSettings = PortalController.GetCurrentPortalSettings();
         module.TabId = 1;
         module.ModuleId = 1;
-        module.UserInfo = (userName == "anonymous" ? null : UserController.GetUserByName(0, userName)) ?? new UserInfo();
+        module.UserInfo = UserController.GetCurrentUserInfo();
         form.Controls.Add(module);
     }
 </script>
