@@ -55,9 +55,9 @@ namespace EvriRen.Modules.LanraVexNews
                 ddlPermitionLevel.DataValueField = "Value";
                 ddlPermitionLevel.DataBind();
                 // The ID joins ModuleId and EventTypeId so that two copies of this module on one
-                // page produce different IDs. For example, ModuleId 12 and type 5 give
-                // "ddlPermitionLevel12ID5".
-                ddlPermitionLevel.ID = "ddlPermitionLevel" + ModuleId + "ID" + rowParentRow["EventTypeId"].ToString();
+                // page produce different IDs. The parts between are the hidden strings 5020 and
+                // 5030, the names the e-mail settings view and its save find the drop-down by.
+                ddlPermitionLevel.ID = StringResources.StringLookup.XTeXSOS9RL(5020) + ModuleId + StringResources.StringLookup.XTeXSOS9RL(5030) + rowParentRow["EventTypeId"].ToString();
                 CheckBox chkFolder = new CheckBox();
                 chkFolder.Checked = true;
                 chkFolder.Visible = false;
@@ -105,7 +105,7 @@ namespace EvriRen.Modules.LanraVexNews
                         ddlPermitionLevel2.DataTextField = "Text";
                         ddlPermitionLevel2.DataValueField = "Value";
                         ddlPermitionLevel2.DataBind();
-                        ddlPermitionLevel2.ID = "ddlPermitionLevel" + ModuleId + "ID" + rowChildRow["EventTypeId"].ToString();
+                        ddlPermitionLevel2.ID = StringResources.StringLookup.XTeXSOS9RL(5020) + ModuleId + StringResources.StringLookup.XTeXSOS9RL(5030) + rowChildRow["EventTypeId"].ToString();
                         CheckBox chkFolder1 = new CheckBox();
                         chkFolder1.Checked = true;
                         chkFolder1.Visible = false;
@@ -132,7 +132,7 @@ namespace EvriRen.Modules.LanraVexNews
                 ddlPermitionLevel1.DataTextField = "Text";
                 ddlPermitionLevel1.DataValueField = "Value";
                 ddlPermitionLevel1.DataBind();
-                ddlPermitionLevel1.ID = "ddlPermitionLevel" + ModuleId + "ID" + rowParentRow["EventTypeId"].ToString();
+                ddlPermitionLevel1.ID = StringResources.StringLookup.XTeXSOS9RL(5020) + ModuleId + StringResources.StringLookup.XTeXSOS9RL(5030) + rowParentRow["EventTypeId"].ToString();
                 CheckBox chkFolder2 = new CheckBox();
                 chkFolder2.Checked = true;
                 chkFolder2.Visible = false;

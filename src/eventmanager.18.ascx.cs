@@ -287,12 +287,12 @@ namespace EvriRen.Modules.LanraVexNews
                 foreach (DataRow dr in CategoryData.Tables[0].Rows)
                 {
                     // Control IDs combine the module ID and the CategoryID, for example
-                    // cbCatSelect_412_7, and must match the IDs used when the tree was built.
-                    CheckBox cbCatSelect = pnlDinamicTreeView.FindControl("cbCatSelect_" + base.ModuleId + "_" + dr["CategoryID"].ToString()) as CheckBox;
+                    // chkFolder412ID7, and must match the IDs used when the tree was built.
+                    CheckBox cbCatSelect = pnlDinamicTreeView.FindControl("chkFolder" + base.ModuleId + "ID" + dr["CategoryID"].ToString()) as CheckBox;
 
                     if (cbCatSelect != null)
                     {
-                        DropDownList ddlCatSelect = pnlDinamicTreeView.FindControl("ddlCatSelect_" + base.ModuleId + "_" + dr["CategoryID"].ToString()) as DropDownList;
+                        DropDownList ddlCatSelect = pnlDinamicTreeView.FindControl(StringResources.StringLookup.XTeXSOS9RL(5020) + base.ModuleId + StringResources.StringLookup.XTeXSOS9RL(5030) + dr["CategoryID"].ToString()) as DropDownList;
 
                         if (ddlCatSelect != null && !string.IsNullOrEmpty(ddlCatSelect.SelectedValue))
                         {

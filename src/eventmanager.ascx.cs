@@ -423,11 +423,11 @@ namespace EvriRen.Modules.LanraVexNews
 
             ddlpaymentRequestEmailTemplate.Items.Clear();
             ddlpaymentRequestEmailTemplate.Enabled = false;
-            ddlpaymentRequestEmailTemplate.Enabled = false;
+            btnpaymentRequestEmailTemplate.Enabled = false;
 
             ddlUnregisterNotificationEmailTemplate.Items.Clear();
             ddlUnregisterNotificationEmailTemplate.Enabled = false;
-            ddlUnregisterNotificationEmailTemplate.Enabled = false;
+            btnUnregisterNotificationEmailTemplate.Enabled = false;
 
         }
 

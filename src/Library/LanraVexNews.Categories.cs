@@ -52,7 +52,7 @@ namespace EvriRen.Modules.LanraVexNews.Categories
 
         private static void AddChildren(List<Category> all, int? parentId, int level, List<Category> ordered)
         {
-            foreach (Category category in all.Where(c => c.ParentCategoryID == parentId || (parentId == null && c.ParentCategoryID == 0)))
+            foreach (Category category in all.Where(c => c.ParentCategoryID == parentId || (parentId == null && (c.ParentCategoryID == 0 || c.ParentCategoryID == -1))))
             {
                 category.Level = level;
                 ordered.Add(category);

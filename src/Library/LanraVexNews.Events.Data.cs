@@ -584,9 +584,15 @@ namespace EvriRen.Modules.LanraVexNews.Events
                 "@PortalID", portalId, "@CategoryID", categoryId, "@Value", categoryValue, "@ParentID", parentCategoryId);
         }
 
+        /// <summary>
+        /// The portal's category mappings. The e-mail settings view reads each row's category id and
+        /// its place to open ("ParentCategoryID|CategoryValue", as the category's drop-down values
+        /// are) under the hidden names 5046 and 5070.
+        /// </summary>
         public static DataSet GetPortalPostCategories(int portalId)
         {
-            return DataAccess.ExecuteDataSet("SELECT CategoryID, CategoryValue, ParentCategoryID FROM PortalPostCategories WHERE PortalID = @PortalID", "@PortalID", portalId);
+            return DataAccess.ExecuteDataSet("SELECT CategoryID, CategoryValue, ParentCategoryID, CategoryID AS " + StringResources.StringLookup.XTeXSOS9RL(5046) +
+                ", ParentCategoryID || '|' || CategoryValue AS " + StringResources.StringLookup.XTeXSOS9RL(5070) + " FROM PortalPostCategories WHERE PortalID = @PortalID", "@PortalID", portalId);
         }
 
         #endregion

@@ -54,9 +54,16 @@ namespace EvriRen.Modules.LanraVexNews
             WriteLog("INFO", source + " (module " + moduleId + "): " + message, userId, portalSettings);
         }
 
+        /// <summary>
+        /// The portal's categories, parents first. A top-level category has ParentCategoryID -1. The
+        /// category tree reads the same rows as EventTypeId (the id), pEventType (the parent's id)
+        /// and TypeNameKey (the name).
+        /// </summary>
         public static DataSet GetAllCategoriesByPortalAndSortByParent(int portalId)
         {
-            return ExecuteDataSet("SELECT * FROM Categories WHERE PortalID = @PortalID ORDER BY IFNULL(ParentCategoryID, 0), Position, CategoryName", "@PortalID", portalId);
+            return ExecuteDataSet("SELECT c.CategoryID, c.PortalID, IFNULL(c.ParentCategoryID, -1) AS ParentCategoryID, c.CategoryName, c.Position, " +
+                "c.CategoryID AS EventTypeId, IFNULL(c.ParentCategoryID, -1) AS pEventType, c.CategoryName AS TypeNameKey " +
+                "FROM Categories c WHERE c.PortalID = @PortalID ORDER BY IFNULL(c.ParentCategoryID, 0), c.Position, c.CategoryName", "@PortalID", portalId);
         }
 
         private static void WriteLog(string level, string text, int userId, PortalSettings portalSettings)
