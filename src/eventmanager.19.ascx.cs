@@ -223,8 +223,8 @@ namespace EvriRen.Modules.LanraVexNews
                     string apiKey = this.tbxPayPalApyKey.Text.Trim();
                     if (string.IsNullOrEmpty(apiKey))
                     {
-                        this.lblEmailSettingsInfo.CssClass = "NormalRed";
-                        this.lblEmailSettingsInfo.Text = "ApiKeyEmpty";
+                        this.lblSavePaymentSettingsInfo.CssClass = "NormalRed";
+                        this.lblSavePaymentSettingsInfo.Text = Localization.GetString("ApiKeyEmpty", this.LocalResourceFile);
                         // Returning here skips the database update and the cache clear, so nothing
                         // is saved when the key is missing.
                         return;
@@ -263,8 +263,8 @@ namespace EvriRen.Modules.LanraVexNews
                     }
                     else
                     {
-                        this.lblEmailSettingsInfo.CssClass = "NormalRed";
-                        this.lblEmailSettingsInfo.Text = "TaxTypeValueInfo";
+                        this.lblSavePaymentSettingsInfo.CssClass = "NormalRed";
+                        this.lblSavePaymentSettingsInfo.Text = Localization.GetString("TaxTypeValueInfo", this.LocalResourceFile);
                         return;
                     }
                 }
@@ -281,8 +281,8 @@ namespace EvriRen.Modules.LanraVexNews
                     }
                     else
                     {
-                        this.lblEmailSettingsInfo.CssClass = "NormalRed";
-                        this.lblEmailSettingsInfo.Text = "TaxTypeValueInfo";
+                        this.lblSavePaymentSettingsInfo.CssClass = "NormalRed";
+                        this.lblSavePaymentSettingsInfo.Text = Localization.GetString("TaxTypeValueInfo", this.LocalResourceFile);
                         return;
                     }
                 }

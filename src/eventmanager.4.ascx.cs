@@ -91,7 +91,8 @@ namespace EvriRen.Modules.LanraVexNews
                                     }
                                     break;
                                 case GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS:
-
+                                    pnlListOfEventsWithEnabledRegistration.Visible = false;
+                                    pnlPaymentSettings.Visible = true;
                                     cbEnableEventPayment.Checked = NewsPortalSettings().PaymentEnabled;
                                     // This runs the same handler a user click would, so everything
                                     // that handler sets follows the stored setting instead of the
@@ -124,8 +125,8 @@ namespace EvriRen.Modules.LanraVexNews
                                     if (!string.IsNullOrEmpty(ddlStoreCountry.SelectedValue))
                                     {
                                         // Regions are filtered by the selected country through the
-                                        // ParentKey filter of the DotNetNuke list controller.
-                                        IEnumerable<ListEntryInfo> _regions = lstController.GetListEntryInfoItems("Region", "ParentKey=" + ddlStoreCountry.SelectedValue);
+                                        // parent key "Country.<code>" of the DotNetNuke list controller.
+                                        IEnumerable<ListEntryInfo> _regions = lstController.GetListEntryInfoItems("Region", "Country." + ddlStoreCountry.SelectedValue);
                                         // "N/A" is added only when the country has regions. A
                                         // country without regions shows just the prompt.
                                         if (_regions.Count() > 0)
@@ -278,15 +279,15 @@ namespace EvriRen.Modules.LanraVexNews
 
                         // The event settings item covers the settings, attendee list and event
                         // edit controls, and only when no article is selected.
-                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_VIEW_ATTENDEE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_EVENT_SETT) ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS })
-                                                      + ">" + LocalizeString("adminNavEventSettings") + "</a></li>");
+                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_VIEW_ATTENDEE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_EVENT_SETT) ? _forceMinimized : "") + " href=\"" + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS })
+                                                      + "\">" + LocalizeString("adminNavEventSettings") + "</a></li>");
 
 
                         _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_STYLE || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_STYLE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_MODULE_STYLE) ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_STYLE } )
                                                       + ">" + LocalizeString("adminNavStyleSettings") + "</a></li>");
 
 
-                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_LAYOUT } )
+                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_LAYOUT ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_LAYOUT } )
                                                       + ">" + LocalizeString("adminNavLayout") + "</a></li>");
 
 
