@@ -61,19 +61,19 @@ namespace EvriRen.Modules.LanraVexNews
 																// article, 2 recurring, 3 panel), so their order in
 																// the data source markup must stay the same.
 																odsGetPostSettings.SelectParameters[3].DefaultValue = panel.ToString();
-																// Panel 0 links to the "settings" view and hides the
-																// attendee option. Every other value links to the
-																// "recurring" view.
+																// Panel 0 links to adding an invitation and hides the
+																// attendee option. Every other value links to adding
+																// a reminder.
 																if (panel == 0)
 																{
 																				trSendToEventAttendees.Visible = false;
-																				hlAddNewPostSettings.NavigateUrl = LinkManager.UrlResolve.GetUrl(TabId, ModuleId, "PostSettings", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, "settings", ItemKey });
+																				hlAddNewPostSettings.NavigateUrl = LinkManager.UrlResolve.GetUrl(TabId, ModuleId, "PostSettings", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, "causalcommand=addPostSettings", "notificationtype=newpost", ItemKey });
 																				hlAddNewPostSettings.Text = Localization.GetString("AddNewPostSettings.Text", LocalResourceFile);
 																}
 																else
 																{
 																				trSendToEventAttendees.Visible = true;
-																				hlAddNewPostSettings.NavigateUrl = LinkManager.UrlResolve.GetUrl(TabId, ModuleId, "PostSettings", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, "recurring", ItemKey });
+																				hlAddNewPostSettings.NavigateUrl = LinkManager.UrlResolve.GetUrl(TabId, ModuleId, "PostSettings", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, "causalcommand=addRemindersPostSettings", "notificationtype=newpost", ItemKey });
 																				hlAddNewPostSettings.Text = Localization.GetString("AddNewPostInstanceSettings.Text", LocalResourceFile);
 																}
 												}

@@ -646,7 +646,7 @@
                     </asp:TemplateField>
                     <asp:TemplateField HeaderText="PostEdit">
                         <ItemTemplate>
-                            <a href='<%# CreateLinkForEdit(Eval("Id"), Eval("PostType")) %>'>Edit</a>
+                            <a href='<%# HttpUtility.HtmlAttributeEncode(CreateLinkForEdit(Eval("Id"), Eval("PostType"))) %>'>Edit</a>
                         </ItemTemplate>
                     </asp:TemplateField>
                 </Columns>
@@ -679,17 +679,14 @@
                             <Columns>
                                 <asp:TemplateField HeaderText="RoleName">
                                     <ItemTemplate>
-                                        <%-- Bound to RoleId/RoleName (rows built in code) or SI_roleid/SI_roleName (GetPostSettingsRoles). --%>
-                                        <asp:HiddenField ID="RoleId" runat="server"
-                                            Value='<%# System.ComponentModel.TypeDescriptor.GetProperties(Container.DataItem).Find("RoleId", true) != null ? Eval("RoleId") : Eval("SI_roleid") %>' />
-                                        <asp:Label ID="RoleName" runat="server"
-                                            Text='<%# HttpUtility.HtmlEncode(System.ComponentModel.TypeDescriptor.GetProperties(Container.DataItem).Find("RoleName", true) != null ? Eval("RoleName", "{0}") : Eval("SI_roleName", "{0}")) %>' />
+                                        <asp:HiddenField ID="RoleId" runat="server" Value='<%# Eval("RoleId") %>' />
+                                        <asp:Label ID="RoleName" runat="server" Text='<%# HttpUtility.HtmlEncode(Eval("RoleName", "{0}")) %>' />
                                     </ItemTemplate>
                                 </asp:TemplateField>
                                 <asp:TemplateField HeaderText="Remove">
                                     <ItemTemplate>
                                         <asp:LinkButton ID="lbRemoveRole" runat="server" Text="Remove" CausesValidation="false" CommandName="Remove"
-                                            CommandArgument='<%# System.ComponentModel.TypeDescriptor.GetProperties(Container.DataItem).Find("RoleId", true) != null ? Eval("RoleId") : Eval("SI_roleid") %>' />
+                                            CommandArgument='<%# Eval("RoleId") %>' />
                                     </ItemTemplate>
                                 </asp:TemplateField>
                             </Columns>
@@ -706,12 +703,9 @@
                             <Columns>
                                 <asp:TemplateField HeaderText="UserDisplayName">
                                     <ItemTemplate>
-                                        <%-- Bound to UserID/UserDisplayName/UserEmail (GetPostSettingsUsers) or UserId/DisplayName/Email (rows built in code). --%>
-                                        <asp:HiddenField ID="UserID" runat="server" Value='<%# Eval("UserID") %>' />
-                                        <asp:Label ID="UserDisplayName" runat="server"
-                                            Text='<%# HttpUtility.HtmlEncode(System.ComponentModel.TypeDescriptor.GetProperties(Container.DataItem).Find("UserDisplayName", true) != null ? Eval("UserDisplayName", "{0}") : Eval("DisplayName", "{0}")) %>' />
-                                        <asp:HiddenField ID="UserEmail" runat="server"
-                                            Value='<%# System.ComponentModel.TypeDescriptor.GetProperties(Container.DataItem).Find("UserEmail", true) != null ? Eval("UserEmail") : Eval("Email") %>' />
+                                        <asp:HiddenField ID="UserID" runat="server" Value='<%# Eval("UserId") %>' />
+                                        <asp:Label ID="UserDisplayName" runat="server" Text='<%# HttpUtility.HtmlEncode(Eval("DisplayName", "{0}")) %>' />
+                                        <asp:HiddenField ID="UserEmail" runat="server" Value='<%# Eval("Email") %>' />
                                     </ItemTemplate>
                                 </asp:TemplateField>
                             </Columns>
@@ -764,7 +758,7 @@
                 </tr>
             </table>
             <p>
-                <asp:Button ID="btnAddPostSettings" runat="server" Text="Save posting" CausesValidation="false" />
+                <asp:Button ID="btnAddPostSettings" runat="server" Text="Save posting" CausesValidation="false" OnClick="btnAddPostSettings_Click" />
                 <asp:HyperLink ID="btnCloseAddPostSettings" runat="server" Text="Close" />
             </p>
         </asp:Panel>

@@ -484,9 +484,9 @@ namespace EvriRen.Modules.LanraVexNews
 
                                             foreach (DataRow row in rolesDataSet.Tables[0].Rows)
                                             {
-                                                if (ddlSendToDNNRole.Items.FindByValue(row["SI_roleid"].ToString()) != null)
+                                                if (ddlSendToDNNRole.Items.FindByValue(row["RoleId"].ToString()) != null)
                                                 {
-                                                    ddlSendToDNNRole.Items.Remove(new ListItem(row["SI_roleName"].ToString(), row["SI_roleid"].ToString()));
+                                                    ddlSendToDNNRole.Items.Remove(new ListItem(row["RoleName"].ToString(), row["RoleId"].ToString()));
                                                 }
                                             }
                                             rolesDataSet.Dispose();
@@ -766,9 +766,9 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                 foreach (DataRow row in rolesDataSet.Tables[0].Rows)
                                                 {
-                                                    if (ddlSendToDNNRole.Items.FindByValue(row["SI_roleid"].ToString()) != null)
+                                                    if (ddlSendToDNNRole.Items.FindByValue(row["RoleId"].ToString()) != null)
                                                     {
-                                                        ddlSendToDNNRole.Items.Remove(new ListItem(row["SI_roleName"].ToString(), row["SI_roleid"].ToString()));
+                                                        ddlSendToDNNRole.Items.Remove(new ListItem(row["RoleName"].ToString(), row["RoleId"].ToString()));
                                                     }
                                                 }
                                                 rolesDataSet.Dispose();

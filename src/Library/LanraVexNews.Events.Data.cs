@@ -530,6 +530,7 @@ namespace EvriRen.Modules.LanraVexNews.Events
             return new EventPostSettings
             {
                 Id = eventPostSettingsId,
+                PostType = Convert.ToInt32(row["PostType"]),
                 Name = row["Name"] as string,
                 SendToEventAtendees = (bool)row["SendToEventAtendees"],
                 Active = (bool)row["Active"],
@@ -542,14 +543,49 @@ namespace EvriRen.Modules.LanraVexNews.Events
 
         public static DataSet GetPostSettingsRoles(int eventPostSettingsId)
         {
-            return DataAccess.ExecuteDataSet("SELECT r.RoleID AS SI_roleid, r.RoleName AS SI_roleName FROM EventPostSettingsRoles pr JOIN Roles r ON r.RoleID = pr.RoleID WHERE pr.EventPostSettingsID = @Id ORDER BY r.RoleName",
+            return DataAccess.ExecuteDataSet("SELECT r.RoleID AS RoleId, r.RoleName FROM EventPostSettingsRoles pr JOIN Roles r ON r.RoleID = pr.RoleID WHERE pr.EventPostSettingsID = @Id ORDER BY r.RoleName",
                 "@Id", eventPostSettingsId);
         }
 
         public static DataSet GetPostSettingsUsers(int eventPostSettingsId)
         {
-            return DataAccess.ExecuteDataSet("SELECT u.UserID, u.DisplayName AS UserDisplayName, u.Email AS UserEmail FROM EventPostSettingsUsers pu JOIN Users u ON u.UserID = pu.UserID WHERE pu.EventPostSettingsID = @Id ORDER BY u.DisplayName",
+            return DataAccess.ExecuteDataSet("SELECT u.UserID AS UserId, u.DisplayName, u.Email FROM EventPostSettingsUsers pu JOIN Users u ON u.UserID = pu.UserID WHERE pu.EventPostSettingsID = @Id ORDER BY u.DisplayName",
                 "@Id", eventPostSettingsId);
+        }
+
+        /// <summary>Stores a new posting of an event (or occurrence, or the portal when articleId is 0) with its roles and users; returns its id.</summary>
+        public static int AddEventPostSettings(int portalId, int articleId, int? recurringId, EventPostSettings settings, IEnumerable<int> roleIds, IEnumerable<int> userIds)
+        {
+            int id = DataAccess.ExecuteInsert("INSERT INTO EventPostSettings (PortalID, ArticleID, RecurringID, PostType, Name, EmailSubject, Template, Active, SendToEventAtendees, SendType, SendIntervalValue) " +
+                "VALUES (@PortalID, @ArticleID, @RecurringID, @PostType, @Name, @EmailSubject, @Template, @Active, @SendToEventAtendees, @SendType, @SendIntervalValue)",
+                "@PortalID", portalId, "@ArticleID", articleId == 0 ? (int?)null : articleId, "@RecurringID", recurringId, "@PostType", settings.PostType,
+                "@Name", settings.Name, "@EmailSubject", settings.EmailSubject, "@Template", settings.Template, "@Active", settings.Active,
+                "@SendToEventAtendees", settings.SendToEventAtendees, "@SendType", settings.SendType, "@SendIntervalValue", settings.SendIntervalValue);
+            SavePostSettingsRecipients(id, roleIds, userIds);
+            return id;
+        }
+
+        /// <summary>Updates a posting and replaces its roles and users.</summary>
+        public static void UpdateEventPostSettings(EventPostSettings settings, IEnumerable<int> roleIds, IEnumerable<int> userIds)
+        {
+            DataAccess.ExecuteNonQuery("UPDATE EventPostSettings SET Name = @Name, EmailSubject = @EmailSubject, Template = @Template, Active = @Active, " +
+                "SendToEventAtendees = @SendToEventAtendees, SendType = @SendType, SendIntervalValue = @SendIntervalValue WHERE Id = @Id",
+                "@Name", settings.Name, "@EmailSubject", settings.EmailSubject, "@Template", settings.Template, "@Active", settings.Active,
+                "@SendToEventAtendees", settings.SendToEventAtendees, "@SendType", settings.SendType, "@SendIntervalValue", settings.SendIntervalValue, "@Id", settings.Id);
+            SavePostSettingsRecipients(settings.Id, roleIds, userIds);
+        }
+
+        private static void SavePostSettingsRecipients(int eventPostSettingsId, IEnumerable<int> roleIds, IEnumerable<int> userIds)
+        {
+            DataAccess.ExecuteNonQuery("DELETE FROM EventPostSettingsRoles WHERE EventPostSettingsID = @Id; DELETE FROM EventPostSettingsUsers WHERE EventPostSettingsID = @Id", "@Id", eventPostSettingsId);
+            foreach (int roleId in roleIds)
+            {
+                DataAccess.ExecuteNonQuery("INSERT INTO EventPostSettingsRoles (EventPostSettingsID, RoleID) VALUES (@Id, @RoleID)", "@Id", eventPostSettingsId, "@RoleID", roleId);
+            }
+            foreach (int userId in userIds)
+            {
+                DataAccess.ExecuteNonQuery("INSERT INTO EventPostSettingsUsers (EventPostSettingsID, UserID) VALUES (@Id, @UserID)", "@Id", eventPostSettingsId, "@UserID", userId);
+            }
         }
 
         #endregion

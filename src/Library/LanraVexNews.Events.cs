@@ -203,6 +203,8 @@ namespace EvriRen.Modules.LanraVexNews.Events
     public class EventPostSettings
     {
         public int Id { get; set; }
+        /// <summary>0 an invitation, 1 a reminder.</summary>
+        public int PostType { get; set; }
         public string Name { get; set; }
         public bool SendToEventAtendees { get; set; }
         public bool Active { get; set; }

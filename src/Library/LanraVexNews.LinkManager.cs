@@ -17,8 +17,8 @@ namespace EvriRen.Modules.LanraVexNews.LinkManager
         public const string RegisterPostUrlKey = "causalcommand=editUser";
         public const string EventUserIDUrlKey = "detailid=";
         public const string EventUserItemIDUrlKey = "categoryid=";
-        public const string EditItemUrlKey = "causalcommand=editPostSettings";
-        public const string EditEventUrlKey = "causalcommand=editPostSettings";
+        public const string EditItemUrlKey = "causalcommand=editPostSettings&notificationtype=newpost";
+        public const string EditEventUrlKey = "causalcommand=editPostSettings&notificationtype=newpost";
         public const string ItemIDUrlKey = "EditEventPostSettingsID=";
         public const string SendInvitationsUrlKey = "causalcommand=sendInvitations";
         public const string SendRemindersUrlKey = "causalcommand=sendReminders";

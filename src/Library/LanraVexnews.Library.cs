@@ -311,10 +311,11 @@ namespace EvriRen.Modules.LanraVexnews.Library
     /// <summary>Finds and creates the module's tasks in DNN's scheduler.</summary>
     public static class SchedulerHelper
     {
+        /// <summary>The id of the task with this name, or 0 when there is none.</summary>
         public static int GetSchedulerId(string friendlyName)
         {
             ScheduleItem item = SchedulingProvider.Instance().GetSchedule().Cast<ScheduleItem>().FirstOrDefault(s => s.FriendlyName == friendlyName);
-            return item == null ? -1 : item.ScheduleID;
+            return item == null ? 0 : item.ScheduleID;
         }
 
         /// <summary>An enabled task that runs every timeLapse minutes and is retried after retryTimeLapse minutes.</summary>

@@ -37,6 +37,13 @@
         module.UserInfo = (userName == "anonymous" ? null : UserController.GetUserByName(0, userName)) ?? new UserInfo();
         form.Controls.Add(module);
     }
+
+    // Mono indents a multi-line text box's text after its leading line break, so each postback would add
+    // tabs to it: the page is written without indentation.
+    protected override HtmlTextWriter CreateHtmlTextWriter(System.IO.TextWriter tw)
+    {
+        return new HtmlTextWriter(tw, string.Empty);
+    }
 </script>
 <!DOCTYPE html>
 <html>

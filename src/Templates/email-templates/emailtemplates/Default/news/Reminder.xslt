@@ -1,0 +1,13 @@
+<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:output method="html" />
+  <xsl:template match="/registration">
+    <html>
+      <head><title>Reminder: <xsl:value-of select="EVENTTITLE" /></title></head>
+      <body>
+        <p>Dear <xsl:value-of select="FIRSTNAME" /><xsl:text> </xsl:text><xsl:value-of select="LASTNAME" />,</p>
+        <p>this is a reminder of <b><xsl:value-of select="EVENTTITLE" /></b> on <xsl:value-of select="EVENTDATE" />, for which you have <xsl:value-of select="TICKETS" /> ticket(s).</p>
+      </body>
+    </html>
+  </xsl:template>
+</xsl:stylesheet>

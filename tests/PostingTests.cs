@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace EventManager.Tests
+{
+    [Collection("host")]
+    public class PostingTests
+    {
+        private const string Theme = "email-templates//emailtemplates//Default";
+        private const string Invitation = Theme + "/news/Invitation.xslt";
+        private readonly HostFixture host;
+
+        public PostingTests(HostFixture host)
+        {
+            this.host = host;
+        }
+
+        private static string Options(Browser browser, string list)
+        {
+            return Regex.Match(browser.Html, "(?s)<select[^>]*\\$" + list + "\".*?</select>").Value;
+        }
+
+        private string Link(Browser browser, string pattern)
+        {
+            return WebUtility.HtmlDecode(Regex.Match(browser.Html, pattern).Groups[1].Value).Replace("http://127.0.0.1:" + host.Port, "");
+        }
+
+        [Fact]
+        public void AddsAPostingWithRecipientsTemplateAndTimeThenEditsItAndRegistersTheScheduleOnce()
+        {
+            try
+            {
+                Browser admin = new Browser(host, "admin");
+                admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=sendInvitations&newsid=1");
+                admin.Get(Link(admin, "id=\"EventManager_hlAddNewPostSettings\" href=\"([^\"]*)\""));
+                Assert.Contains("causalcommand=addPostSettings", admin.Html);
+
+                admin.Post("ddlEmailTemplateTheme", "ddlEmailTemplateTheme", Theme);
+                Assert.Contains("Reminder.xslt", Options(admin, "ddlEmailTemplate"));
+                admin.Post("btnEmailTemplate", "ddlEmailTemplate", Invitation);
+                Assert.Contains("you are invited to", admin.Form[admin.FieldName("tbxEmailTemplateContent")]);
+                admin.Post("lbRoleAdd", "ddlSendToDNNRole", "4");
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "nobody");
+                Assert.Contains("There is no user with this user name.", admin.Html);
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "bob");
+                admin.Post("rblSendingTime", "rblSendingTime", "1");
+                admin.Post("btnAddPostSettings", "tbxEventPostName", "Spring invitation", "tbxMailSubject", "Come to [TITLE]",
+                    "tbxSendingTimeDays", "2", "tbxSendingTimeHours", "3", "tbxSendingTimeMinutes", "15");
+
+                Assert.Contains("Spring invitation", admin.Html);
+                Assert.Contains("2 day(s), 3 hour(s) and 15 minute(s) before the event", admin.Html);
+                long id = (long)host.Scalar("SELECT Id FROM EventPostSettings WHERE Name = 'Spring invitation' AND ArticleID = 1 AND PostType = 0 AND SendIntervalValue = 3075");
+                Assert.Equal("4", host.Scalar("SELECT group_concat(RoleID) FROM EventPostSettingsRoles WHERE EventPostSettingsID = @Id", "@Id", id).ToString());
+                Assert.Equal("5", host.Scalar("SELECT group_concat(UserID) FROM EventPostSettingsUsers WHERE EventPostSettingsID = @Id", "@Id", id).ToString());
+
+                admin.Get(Link(admin, "<a href='([^']*EditEventPostSettingsID=" + id + "[^']*)'>Edit</a>"));
+                Assert.Equal("Spring invitation", admin.Form[admin.FieldName("tbxEventPostName")]);
+                Assert.Equal("Come to [TITLE]", admin.Form[admin.FieldName("tbxMailSubject")]);
+                Assert.Contains("you are invited to", admin.Form[admin.FieldName("tbxEmailTemplateContent")]);
+                Assert.Equal("1", admin.Form[admin.FieldName("rblSendingTime")]);
+                Assert.Equal(new[] { "2", "3", "15" }, new[] { "tbxSendingTimeDays", "tbxSendingTimeHours", "tbxSendingTimeMinutes" }.Select(f => admin.Form[admin.FieldName(f)]));
+                Assert.Contains("Event Team", admin.Html);
+                Assert.Contains("Bob Brown", admin.Html);
+
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "carol");
+                admin.Post("btnAddPostSettings", "tbxEventPostName", "Spring invitation 2", "cblblPostSettingsActive", null, "rblSendingTime", "0");
+                Assert.Contains("Spring invitation 2", admin.Html);
+                Assert.Equal(1L, host.Scalar("SELECT COUNT(*) FROM EventPostSettings WHERE ArticleID = 1"));
+                Assert.Equal("Spring invitation 2|0|0", host.Scalar("SELECT Name || '|' || Active || '|' || SendType FROM EventPostSettings WHERE Id = @Id", "@Id", id));
+                Assert.Equal("5,6", host.Scalar("SELECT group_concat(UserID) FROM (SELECT UserID FROM EventPostSettingsUsers WHERE EventPostSettingsID = @Id ORDER BY UserID)", "@Id", id));
+                Assert.Equal(1L, host.Scalar("SELECT COUNT(*) FROM Schedule WHERE FriendlyName = 'Event Posts Scheduler'"));
+            }
+            finally
+            {
+                host.Query("DELETE FROM EventPostSettingsRoles WHERE EventPostSettingsID IN (SELECT Id FROM EventPostSettings WHERE Name LIKE 'Spring invitation%');" +
+                    "DELETE FROM EventPostSettingsUsers WHERE EventPostSettingsID IN (SELECT Id FROM EventPostSettings WHERE Name LIKE 'Spring invitation%');" +
+                    "DELETE FROM EventPostSettings WHERE Name LIKE 'Spring invitation%'; DELETE FROM Schedule WHERE FriendlyName = 'Event Posts Scheduler'");
+            }
+        }
+    }
+}
