@@ -394,7 +394,9 @@ namespace EvriRen.Modules.LanraVexNews
 
                 foreach (string addFolderFile in addFolderFiles)
                 {
-                    ddlEmailTemplate.Items.Add(Path.GetFileName(addFolderFile));
+                    // As with the theme templates, the value is the path from "Containers/" on, so
+                    // GetEmailTemplate finds the file under the module folder.
+                    ddlEmailTemplate.Items.Add(new ListItem(Path.GetFileName(addFolderFile), addFolderFile.Substring(addFolderFile.IndexOf("Containers/"))));
                 }
 
                 if (ddlEmailTemplate.Items.Count > 0)
@@ -406,9 +408,17 @@ namespace EvriRen.Modules.LanraVexNews
             }
         }
 
+        /// <summary>
+        /// Deletes the chosen template from the folder the save writes to, and drops it from the list.
+        /// </summary>
         protected void btnDeleteEmailTemplate_Click(object sender, EventArgs e)
-        { 
-            
+        {
+            string file = Server.MapPath(_ControlPath.ToLower().Replace("/module", "") + @"/Containers/default/" + ModuleSettings().TemplatesFolderDetails + "/") + Path.GetFileName(ddlEmailTemplate.SelectedValue);
+            if (File.Exists(file))
+            {
+                File.Delete(file);
+                ddlEmailTemplate.Items.Remove(ddlEmailTemplate.SelectedItem);
+            }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -16,6 +17,11 @@ namespace EventManager.Tests
         public PostingTests(HostFixture host)
         {
             this.host = host;
+        }
+
+        private string TemplatesFolder
+        {
+            get { return Path.Combine(host.Run, "www/desktopmodules/lanravexnews/Containers/default/Templates"); }
         }
 
         private static string Options(Browser browser, string list)
@@ -79,6 +85,49 @@ namespace EventManager.Tests
                     "DELETE FROM EventPostSettingsUsers WHERE EventPostSettingsID IN (SELECT Id FROM EventPostSettings WHERE Name LIKE 'Spring invitation%');" +
                     "DELETE FROM EventPostSettings WHERE Name LIKE 'Spring invitation%'; DELETE FROM Schedule WHERE FriendlyName = 'Event Posts Scheduler'");
             }
+        }
+
+        [Fact]
+        public void SavesAUserNamedTemplateFileListsAndLoadsItAndDeletesTheChosenOne()
+        {
+            try
+            {
+                Browser admin = new Browser(host, "admin");
+                admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=addPostSettings&notificationtype=newpost&newsid=1");
+                admin.Post("btnSaveEmailTemplate", "tbxTemplateName", "WelcomeEmail", "tbxEmailTemplateContent", "<p>Welcome to [TITLE]</p>");
+                Assert.Equal("<p>Welcome to [TITLE]</p>", File.ReadAllText(Path.Combine(TemplatesFolder, "WelcomeEmail.html")));
+                Assert.Contains(">WelcomeEmail.html</option>", Options(admin, "ddlEmailTemplate"));
+                Assert.Equal("<p>Welcome to [TITLE]</p>", admin.Form[admin.FieldName("tbxEmailTemplateContent")]);
+
+                admin.Post("btnSaveEmailTemplate", "tbxTemplateName", "OtherEmail.txt", "tbxEmailTemplateContent", "<p>Other</p>");
+                Assert.True(File.Exists(Path.Combine(TemplatesFolder, "OtherEmail.html")));
+                admin.Post("btnDeleteEmailTemplate", "ddlEmailTemplate", "Containers/default/Templates/WelcomeEmail.html");
+                Assert.False(File.Exists(Path.Combine(TemplatesFolder, "WelcomeEmail.html")));
+                Assert.True(File.Exists(Path.Combine(TemplatesFolder, "OtherEmail.html")));
+                Assert.DoesNotContain("WelcomeEmail", Options(admin, "ddlEmailTemplate"));
+                Assert.Contains(">OtherEmail.html</option>", Options(admin, "ddlEmailTemplate"));
+            }
+            finally
+            {
+                foreach (string file in Directory.GetFiles(TemplatesFolder, "*.html"))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData("WelcomeEmail", "  ", "Enter the content of the template.")]
+        [InlineData("  ", "<p>Hi</p>", "Enter a file name for the template.")]
+        [InlineData("a/bEmail", "<p>Hi</p>", "The file name contains characters that are not allowed.")]
+        [InlineData("LongEmailName_LongEmailName_LongEmailName_LongEmailName_LongEmailName_LongEmailName_LongEmailName_123", "<p>Hi</p>", "The file name can have at most 100 characters.")]
+        public void RefusesATemplateWithoutContentOrWithABadNameAndWritesNothing(string name, string content, string message)
+        {
+            Browser admin = new Browser(host, "admin");
+            admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=addPostSettings&notificationtype=newpost&newsid=1");
+            admin.Post("btnSaveEmailTemplate", "tbxTemplateName", name, "tbxEmailTemplateContent", content);
+            Assert.Contains("class=\"NormalRed\">" + message + "</span>", admin.Html);
+            Assert.Empty(Directory.GetFiles(TemplatesFolder, "*.html", SearchOption.AllDirectories));
         }
     }
 }
