@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Xml.Linq;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
@@ -137,22 +139,37 @@ namespace EvriRen.Modules.LanraVexNews.Events
         }
     }
 
+    /// <summary>
+    /// Prices that depend on the booking date, stored as &lt;dates&gt;&lt;date from="..." to="..." price="..."/&gt;...
+    /// with UTC dates and invariant prices.
+    /// </summary>
     public class DateRestrictionPayment
     {
+        private readonly PortalSettings portalSettings;
+        private List<Tuple<DateTime, DateTime, decimal>> prices;
+
         public DateRestrictionPayment(PortalSettings portalSettings, UserInfo userInfo, SettingsController.NewsPortalSettings newsPortalSettings, string xml, string resourceFile)
         {
-            throw new NotImplementedException();
+            this.portalSettings = portalSettings;
+            prices = XElement.Parse(xml).Elements("date").Select(d => Tuple.Create((DateTime)d.Attribute("from"), (DateTime)d.Attribute("to"),
+                decimal.Parse((string)d.Attribute("price"), CultureInfo.InvariantCulture))).ToList();
+            LowestPrice = prices.Count == 0 ? 0 : prices.Min(p => p.Item3);
         }
 
+        /// <summary>The lowest price of the date ranges shown.</summary>
         public decimal LowestPrice { get; set; }
 
+        /// <summary>Keeps the ranges that have not ended, in the portal's time.</summary>
         public void ConvertToViewSpecificData()
         {
+            prices = prices.Where(p => p.Item2 >= DateTime.UtcNow).Select(p => Tuple.Create(CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC(p.Item1, portalSettings),
+                CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC(p.Item2, portalSettings), p.Item3)).ToList();
+            LowestPrice = prices.Count == 0 ? 0 : prices.Min(p => p.Item3);
         }
 
         public string PaymentInfo(CultureInfo formatCulture)
         {
-            throw new NotImplementedException();
+            return "<b>Cost: </b><ul>" + string.Concat(prices.Select(p => string.Format(formatCulture, "<li>{0:d} - {1:d}: <b>{2:c}</b></li>", p.Item1, p.Item2, p.Item3))) + "</ul>";
         }
     }
 
