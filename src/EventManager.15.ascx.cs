@@ -913,16 +913,14 @@ namespace EvriRen.Modules.LanraVexNews
                                                  }
 
                                                  // A list that is both child and trigger posts back
-                                                 // on change. The onchange script writes a marker
-                                                 // into the hidden field named by the literal
-                                                 // 'ctl00$hfCFLastTriggerdByList' before the
-                                                 // postback. Renaming that hidden field, or changing
-                                                 // the page's naming container, breaks the lookup.
+                                                 // on change. The onchange script writes the field's
+                                                 // id into hfLastSelectedIndexChanged before the
+                                                 // postback, so the change handler knows the list.
                                                  if (blnPostback)
                                                  {
                                                      ddlCustomField.AutoPostBack = true;
                                                      ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                                     ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                                     ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                                      isPostBackFromCustomField = true;
                                                  }
                                              }
@@ -1021,7 +1019,7 @@ namespace EvriRen.Modules.LanraVexNews
                                              {
                                                  ddlCustomField.AutoPostBack = true;
                                                  ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                                 ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                                 ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                                  isPostBackFromCustomField = true;
                                              }
                                          }
@@ -1064,7 +1062,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          {
                                              ddlCustomField.AutoPostBack = true;
                                              ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                             ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                             ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                              isPostBackFromCustomField = true;
                                          }
                                      }
@@ -1117,7 +1115,7 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          ddlCustomField.AutoPostBack = true;
                                          ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                         ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                         ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                          isPostBackFromCustomField = true;
                                      }
                                  }
@@ -1156,16 +1154,15 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          int postbackSelectedValueOfLastParentElement = 0;
                                          // The posted text is split on "|". The last part
-                                         // containing "ddl_ctl00" is split on "_" and must give
-                                         // exactly two pieces, the second being the selected
-                                         // element ID. For example, "ddl_ctl00" followed by "_15"
-                                         // gives ["ddl", "ctl0015"]-style parts only if the format
-                                         // matches. When the format differs or the ID is not
-                                         // numeric, the value stays 0 and no options are loaded.
+                                         // starting with "ddl_" (written by OnPreRender) is split
+                                         // on "_" and must give exactly two pieces, the second
+                                         // being the selected element ID: "ddl_15" gives 15. When
+                                         // the format differs or the ID is not numeric, the value
+                                         // stays 0 and no options are loaded.
                                          string[] valueStrings = lastTrggeredBy.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
                                          // Get PostBack value of the parent
-                                         string[] valueStringsForParentAllTypes = Array.FindAll(valueStrings, x => x.Contains("ddl_ctl00"));
+                                         string[] valueStringsForParentAllTypes = Array.FindAll(valueStrings, x => x.StartsWith("ddl_"));
                                          if (valueStringsForParentAllTypes.Length > 0)
                                          {
                                              string[] valueStringsForParent = valueStringsForParentAllTypes[valueStringsForParentAllTypes.Length - 1].Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1198,7 +1195,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  {
                                                      ddlCustomField.AutoPostBack = true;
                                                      ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                                     ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                                     ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                                      isPostBackFromCustomField = true;
                                                  }
                                              }
@@ -1252,7 +1249,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      ddlCustomField.AutoPostBack = true;
                                      ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                     ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                     ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                      isPostBackFromCustomField = true;
                                  }
                              }
@@ -1275,7 +1272,7 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          ddlCustomField.AutoPostBack = true;
                                          ddlCustomField.SelectedIndexChanged += ddlSelectedIndexChangedCF;
-                                         ddlCustomField.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_ddlControl_" + field["FieldWebserviceID"].ToString() + "';");
+                                         ddlCustomField.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                          isPostBackFromCustomField = true;
                                      }
                                  }
@@ -1591,7 +1588,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  {
                                                      cbl.AutoPostBack = true;
                                                      cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                                     cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                                     cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                                      // For checkbox lists this sets isUserRegistered,
                                                      // whereas the dropdown case sets
                                                      // isPostBackFromCustomField.
@@ -1672,7 +1669,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                      {
                                                          cbl.AutoPostBack = true;
                                                          cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                                         cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                                         cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                                          isUserRegistered = true;
                                                      }
 
@@ -1722,7 +1719,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          {
                                              cbl.AutoPostBack = true;
                                              cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                             cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                             cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                              isUserRegistered = true;
                                          }
 
@@ -1767,7 +1764,7 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          cbl.AutoPostBack = true;
                                          cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                         cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                         cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                          isUserRegistered = true;
                                      }
 
@@ -1786,7 +1783,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      string lastTrggeredBy = Request.Form[hfCFLastTriggerdByList.UniqueID].ToString();
                                      // The same marker check as for dropdowns. The parent part
-                                     // must contain "cbl_ctl00", and its second "_" piece holds
+                                     // must start with "cbl_", and its second "_" piece holds
                                      // one or more ";"-separated element IDs. Non-numeric IDs are
                                      // skipped, and the numeric ones are rebuilt as "3;4;".
                                      if (lastTrggeredBy.Contains(_TemplateGroupID + "_" + field["FieldWebserviceID"].ToString() + "_hfCFLastTriggerdByList"))
@@ -1796,7 +1793,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          string[] valueStrings = lastTrggeredBy.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
                                          // Get PostBack value of the parent
-                                         string[] valueStringsForParentAllTypes = Array.FindAll(valueStrings, x => x.Contains("cbl_ctl00"));
+                                         string[] valueStringsForParentAllTypes = Array.FindAll(valueStrings, x => x.StartsWith("cbl_"));
                                          if (valueStringsForParentAllTypes.Length > 0)
                                          {
                                              string[] valueStringsForParent = valueStringsForParentAllTypes[valueStringsForParentAllTypes.Length - 1].Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1841,7 +1838,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  {
                                                      cbl.AutoPostBack = true;
                                                      cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                                     cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                                     cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                                      isUserRegistered = true;
                                                  }
 
@@ -1860,7 +1857,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      cbl.AutoPostBack = true;
                                      cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                     cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                     cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                      isUserRegistered = true;
                                  }
                              }
@@ -1884,7 +1881,7 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          cbl.AutoPostBack = true;
                                          cbl.SelectedIndexChanged += cblSelectedIndexChangedCF;
-                                         cbl.Attributes.Add("onchange", "document.getElementById('ctl00$hfCFLastTriggerdByList').value = 'ctl00_cbl_" + field["FieldWebserviceID"].ToString() + "';");
+                                         cbl.Attributes.Add("onchange", "document.getElementById('" + hfLastSelectedIndexChanged.ClientID + "').value = '" + field["FieldWebserviceID"].ToString() + "';");
                                          isUserRegistered = true;
                                      }
 

@@ -19,9 +19,9 @@ namespace EvriRen.Modules.LanraVexNews
     public partial class EventManager : AdminModuleBase
     {
         /// <summary>
-        /// Saves each custom-field answer for one registration. Control IDs are built as i +
-        /// "CustomField" + FieldID + a per-type suffix, so i must match the prefix used when the
-        /// controls were created, or no control is found and the field is silently skipped.
+        /// Saves each custom-field answer for one registration. Control IDs are built as i + "_" +
+        /// FieldID + a per-type suffix (LoadCustomFields), so i must be the template id the controls
+        /// were created with, or no control is found and the field is silently skipped.
         /// </summary>
         private void SaveRegistrationCustomFields(DataSet dsFields, int regid, int i)
         {
@@ -46,14 +46,14 @@ namespace EvriRen.Modules.LanraVexNews
                     switch ((CFControlType)Convert.ToInt32(r[CFDC.ControlType]))
                     {
                         case CFControlType.TextBox:
-                            TextBox t = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                            TextBox t = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (t != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, t.Text);
                             }
                             break;
                         case CFControlType.DynamicHTMLTextBox:
-                            DNNRichTextEditControl dh = (DNNRichTextEditControl)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "InputDyanmicHTML");
+                            DNNRichTextEditControl dh = (DNNRichTextEditControl)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrlRich");
                             if (dh != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldRText(Convert.ToInt32(r[CFDC.FieldID]), regid, (dh.Value == null ? "" : dh.Value.ToString()));
@@ -64,7 +64,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // the loop goes on to the next field.
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     // A blank box deletes the stored value. Non-blank text that
@@ -88,7 +88,7 @@ namespace EvriRen.Modules.LanraVexNews
                         case CFControlType.DecimalTextBox:
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     if (wn.Text.Trim().Length == 0)
@@ -114,7 +114,7 @@ namespace EvriRen.Modules.LanraVexNews
                         case CFControlType.MoneyTextBox:
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     if (wn.Text.Trim().Length == 0)
@@ -137,7 +137,7 @@ namespace EvriRen.Modules.LanraVexNews
                             catch (Exception ex) { DataAccess.LogException(ex, "Error updating custom field. Error check value supplied or field required.", 1, PortalSettings); }
                             break;
                         case CFControlType.Url:
-                            TextBox url = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                            TextBox url = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (url != null)
                             {
                                 // Writing the trimmed text back into the box means the redisplayed
@@ -157,7 +157,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.Email:
-                            TextBox email = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                            TextBox email = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (email != null)
                             {
                                 email.Text = email.Text.Trim();
@@ -184,21 +184,21 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.Text:
-                            TextBox te = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                            TextBox te = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (te != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, te.Text);
                             }
                             break;
                         case CFControlType.RichText:
-                            TextBox rt = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "Input");
+                            TextBox rt = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (rt != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, rt.Text);
                             }
                             break;
                         case CFControlType.DateTimePicker:
-                            TextBox dp = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "DateTimeInput");
+                            TextBox dp = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_dtDate");
                             if (dp != null)
                             {
                                 dp.Text = dp.Text.Trim();
@@ -226,7 +226,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         var cfattr = XDocument.Parse(r[CFDC.RegEx].ToString());
                                         if (cfattr.Root.Element("IsTimePickerEnabled") != null && Convert.ToBoolean(cfattr.Root.Element("IsTimePickerEnabled").Value))
                                         {
-                                            TextBox tptime = (TextBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "TimeInput");
+                                            TextBox tptime = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_dtDateTime");
                                             if (tptime != null && tptime.Text.Contains(":"))
                                             {
                                                 string[] timesplit = tptime.Text.Split(new char[] { ':' });
@@ -256,7 +256,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.CheckBox:
-                            CheckBox wbc = (CheckBox)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "CheckBoxInput");
+                            CheckBox wbc = (CheckBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cbBit");
                             if (wbc != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldBit(Convert.ToInt32(r[CFDC.FieldID]), regid, wbc.Checked);
@@ -267,7 +267,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // or an empty or non-numeric selection leaves the field with no stored
                             // choice.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
-                            DropDownList dd = (DropDownList)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "DropDownListInput");
+                            DropDownList dd = (DropDownList)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_ddlControl");
                             if (dd != null)
                             {
                                 if (!string.IsNullOrEmpty(dd.SelectedValue))
@@ -281,7 +281,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.RadioButtonsSingle:
-                            RadioButtonList rbl = (RadioButtonList)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "RadioButtonListInput");
+                            RadioButtonList rbl = (RadioButtonList)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_rblRadio");
                             // As with the dropdown, the clean runs even when the control is not
                             // found.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
@@ -298,7 +298,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.CheckBoxListMulty:
-                            CheckBoxList cbl = (CheckBoxList)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "CheckboxListInput");
+                            CheckBoxList cbl = (CheckBoxList)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cbl");
                             // The list is cleared and then one row is inserted per checked item.
                             // With nothing checked, no rows remain.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
@@ -317,22 +317,12 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.FileUpload:
-                            string l = string.Empty;
-                            // hfUploadFieldState has the form "|id:state|id:state|". The leading
-                            // "|" and trailing ":" keep id 2 from matching inside "|12:".
-                            if (hfUploadFieldState.Value.Contains("|" + r[CFDC.FieldID].ToString() + ":"))
-                            {
-                                // The offset skips the "|", the id and the ":". For "|12:SWTC|"
-                                // and id "12", the index is 0 and 0+2+2 = 4, which gives "SWTC|",
-                                // and the cut below leaves "SWTC".
-                                l = hfUploadFieldState.Value.Substring(hfUploadFieldState.Value.IndexOf("|" + r[CFDC.FieldID].ToString() + ":") + 2 + r[CFDC.FieldID].ToString().Length);
-                                if (l.Contains("|"))
-                                {
-                                    l = l.Substring(0, l.IndexOf("|"));
-                                }
-                            }
+                            // hfUploadFieldState lists the fields that hold a file as "|40;41;"
+                            // (LoadCustomFields); ";" around the id keeps 2 from matching "12". A
+                            // listed field ("SWTC") keeps its file unless a new one is posted.
+                            string l = hfUploadFieldState.Value.Replace("|", ";").Contains(";" + r[CFDC.FieldID].ToString() + ";") ? "SWTC" : string.Empty;
                             string savepathcf = PortalSettings.HomeDirectory + "Articles/" + articleId + "/CF/";
-                            FileUpload filecf = (FileUpload)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "FileUploadInput");
+                            FileUpload filecf = (FileUpload)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_btnUpload");
                             // The && binds tighter than ||. This branch runs when the control is
                             // missing, or when there is no posted file and the state is not
                             // "SWTC". It removes the previous file and clears the stored name.
@@ -353,13 +343,13 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 EvriRen.Modules.LanraVexNews.CustomFields.CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, string.Empty);
 
-                                HtmlInputButton DownloadBtn = (HtmlInputButton)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "DownloadBtnInput");
+                                HtmlInputButton DownloadBtn = (HtmlInputButton)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_btnImageRemove");
                                 if (DownloadBtn != null)
                                 {
                                     DownloadBtn.Style["display"] = "none";
                                 }
                             }
-                            else if (l != "SWTC")
+                            else if (filecf.HasFile)
                             {
                                 string fe = Path.GetExtension(filecf.FileName);
                                 // The host's allowed-extension list decides. A rejected file is
@@ -388,7 +378,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, fn);
 
-                                Panel DownloadDiv = (Panel)(object)phCustomFields.FindControl(i + "CustomField" + r[CFDC.FieldID].ToString() + "DownloadDivInput");
+                                Panel DownloadDiv = (Panel)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_imgAndEdit");
                                 if (DownloadDiv != null)
                                 {
                                     DownloadDiv.Controls.Clear();
@@ -397,21 +387,19 @@ namespace EvriRen.Modules.LanraVexNews
                                     DownloadDiv.Controls.Add(new LiteralControl("<br /><span style=\"display: block;\">Your file has been uploaded: " + fn));
                                 }
 
-                                // After a successful save, "id:SWTC" is recorded in the hidden
-                                // field. Later passes that find this marker skip both branches
-                                // above.
-                                if (filecf != null && filecf.HasFile && !hfUploadFieldState.Value.Contains("|" + r[CFDC.FieldID].ToString() + ":"))
+                                // After a successful save, the field is listed in the hidden
+                                // field, so a later save without a new file keeps this one.
+                                if (filecf != null && filecf.HasFile && l != "SWTC")
                                 {
                                     if (hfUploadFieldState.Value.Contains("|"))
                                     {
-                                        // An existing value already ends with "|", so only
-                                        // "id:SWTC|" is appended. For example, "|12:SWTC|" becomes
-                                        // "|12:SWTC|7:SWTC|".
-                                        hfUploadFieldState.Value += r[CFDC.FieldID].ToString() + ":SWTC|";
+                                        // An existing value already ends with ";", so only "id;" is
+                                        // appended. For example, "|12;" becomes "|12;7;".
+                                        hfUploadFieldState.Value += r[CFDC.FieldID].ToString() + ";";
                                     }
                                     else
                                     {
-                                        hfUploadFieldState.Value = "|" + r[CFDC.FieldID].ToString() + ":SWTC|";
+                                        hfUploadFieldState.Value = "|" + r[CFDC.FieldID].ToString() + ";";
                                     }
                                 }
                             }

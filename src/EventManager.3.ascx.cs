@@ -209,8 +209,9 @@ namespace EvriRen.Modules.LanraVexNews
                     if (QueryParams.ContainsKey("detailid"))
                     {
                         // The detailid value is read twice: here as PageNumber, and below as
-                        // recurringId when an article is present.
-                        Int32.TryParse(QueryParams["detailid"], out PageNumber);
+                        // recurringId when an article is present. The edit-user link sends it
+                        // twice: the event user first, then the occurrence when there is one.
+                        Int32.TryParse(QueryParams["detailid"].Split(',')[0], out PageNumber);
                     }
 
                     if (QueryParams.ContainsKey("categoryid"))
@@ -224,7 +225,7 @@ namespace EvriRen.Modules.LanraVexNews
                     if (articleId != 0)
                     {
                         int parsedDetailId;
-                        if (QueryParams.ContainsKey("detailid") && Int32.TryParse(QueryParams["detailid"], out parsedDetailId))
+                        if (QueryParams.ContainsKey("detailid") && Int32.TryParse(QueryParams.ContainsKey("causalcommand") && QueryParams["causalcommand"] == "editUser" ? (QueryParams["detailid"] + ",").Split(',')[1] : QueryParams["detailid"], out parsedDetailId))
                         {
                             recurringId = parsedDetailId;
                         }

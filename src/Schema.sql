@@ -49,3 +49,22 @@ CREATE TABLE EventPostSettingsUsers (EventPostSettingsID INTEGER NOT NULL, UserI
 
 CREATE TABLE PortalEventTaxes (PortalID INTEGER NOT NULL, Country TEXT NOT NULL, Region TEXT NOT NULL DEFAULT '', TaxRate DECIMAL NOT NULL, PRIMARY KEY (PortalID, Country, Region));
 CREATE TABLE PortalPostCategories (PortalID INTEGER NOT NULL, CategoryID INTEGER NOT NULL, CategoryValue INTEGER NOT NULL, ParentCategoryID INTEGER);
+
+-- Registration forms (an event's ArticleEvents.RegistrationCFtemplateID): a template's fields, the choices of its list
+-- fields and each registration's answers, a value per field or the chosen choices of a list field. FieldTypeWebserviceID
+-- is a CFControlType; a field whose ParentFieldWebserviceID names other fields (";"-separated) offers only the choices whose
+-- ParentElementID is a choice made in them; CusotmField is the field's default answer, FElement its XML options.
+CREATE TABLE CustomFields (
+    FieldWebserviceID INTEGER PRIMARY KEY AUTOINCREMENT, TemplateID INTEGER NOT NULL, Position INTEGER NOT NULL DEFAULT 0,
+    FieldTypeWebserviceID INTEGER NOT NULL, Title TEXT NOT NULL, ErrorMessage TEXT, TooltipFrontend TEXT, IsRequired BIT NOT NULL DEFAULT 0,
+    SetFocus BIT NOT NULL DEFAULT 0, CusotmField TEXT, CustomFieldPrefix TEXT, FElement TEXT, RegEx TEXT, DDLAllowInitialNoSelectionText BIT NOT NULL DEFAULT 0,
+    ParentFieldWebserviceID TEXT, CurrentEventFieldIsTrigger BIT NOT NULL DEFAULT 0, CurrentEventFieldIsChild BIT NOT NULL DEFAULT 0);
+CREATE TABLE CustomFieldElements (
+    FieldElementWebserviceID INTEGER PRIMARY KEY AUTOINCREMENT, FieldWebserviceID INTEGER NOT NULL, ParentElementID INTEGER,
+    Text TEXT NOT NULL, Position INTEGER NOT NULL DEFAULT 0, DefSelected BIT NOT NULL DEFAULT 0);
+CREATE TABLE EventRegistrationCustomFieldValues (
+    EventRegistrationID INTEGER NOT NULL, FieldWebserviceID INTEGER NOT NULL, Text TEXT, RText TEXT, IntValue INTEGER, DecimalValue DECIMAL,
+    DateTimeValue DATETIME, BitValue BIT, PRIMARY KEY (EventRegistrationID, FieldWebserviceID));
+CREATE TABLE EventRegistrationCustomFieldSelections (
+    EventRegistrationID INTEGER NOT NULL, FieldWebserviceID INTEGER NOT NULL, FieldElementWebserviceID INTEGER NOT NULL,
+    PRIMARY KEY (EventRegistrationID, FieldWebserviceID, FieldElementWebserviceID));

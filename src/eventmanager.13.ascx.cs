@@ -45,8 +45,9 @@ namespace EvriRen.Modules.LanraVexNews
                 if (ddl != null)
                 {
                     int CustomFieldTypeID = 0; int CustomFieldID = 0;
-                    // Control IDs are built as "{type}_{field}_SelectCF", so "4_12_SelectCF" gives
-                    // type 4 and field 12. Empty pieces from doubled underscores are dropped.
+                    // Control IDs are built as "{template}_{field}_ddlControl" (LoadCustomFields), so
+                    // "1_12_ddlControl" gives template 1 and field 12. Empty pieces from doubled
+                    // underscores are dropped.
                     string[] name = ddl.ID.Split("_".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     // The if/else that follows has no braces and is the whole body of this
                     // condition. Nothing happens unless the ID splits into at least two numeric
@@ -56,7 +57,7 @@ namespace EvriRen.Modules.LanraVexNews
                         hfLastSelectedIndexChanged.Value != "" && Convert.ToInt32(hfLastSelectedIndexChanged.Value) == CustomFieldID)
                         if (String.IsNullOrEmpty(ddl.SelectedValue) || ddl.SelectedValue == "0")
                         {
-                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString());
                             if (dr.Length > 0)
                             {
                                 foreach (System.Data.DataRow row in dr)
@@ -64,7 +65,7 @@ namespace EvriRen.Modules.LanraVexNews
                                     // The explicit cast throws if a control with this ID exists
                                     // but is not a DropDownList. A missing control gives null and
                                     // is skipped.
-                                    DropDownList dn = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_SelectCF");
+                                    DropDownList dn = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_ddlControl");
                                     if (dn != null)
                                     {
                                         //Item triggered
@@ -97,7 +98,7 @@ namespace EvriRen.Modules.LanraVexNews
                                 for (int i = 0; i < cpo.Count; i++)
                                 {
                                     CFMultiElementInfo element = cpo[i];
-                                    DropDownList dn = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + element.CustomFieldID + "_SelectCF");
+                                    DropDownList dn = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + element.CustomFieldID + "_ddlControl");
                                     if (dn != null)
                                     {
                                         // Taken before the list is cleared so the previous choice
@@ -182,12 +183,12 @@ namespace EvriRen.Modules.LanraVexNews
                                         // above.
                                         if (String.IsNullOrEmpty(dn.SelectedValue) || dn.SelectedValue == "0")
                                         {
-                                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + element.CustomFieldID + " AND TriggeredCustomFieldID=" + element.CustomFieldID);
+                                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + element.CustomFieldID);
                                             if (dr.Length > 0)
                                             {
                                                 foreach (System.Data.DataRow row in dr)
                                                 {
-                                                    DropDownList dp = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_SelectCF");
+                                                    DropDownList dp = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_ddlControl");
                                                     if (dp != null)
                                                     {
                                                         //Item triggered
@@ -223,12 +224,12 @@ namespace EvriRen.Modules.LanraVexNews
                             else
                             {
                                 //there aren't triggered elements
-                                System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                                System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString());
                                 if (dr.Length > 0)
                                 {
                                     foreach (System.Data.DataRow row in dr)
                                     {
-                                        DropDownList dn = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_SelectCF");
+                                        DropDownList dn = (DropDownList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_ddlControl");
                                         if (dn != null)
                                         {
                                             //Item triggered
@@ -266,7 +267,7 @@ namespace EvriRen.Modules.LanraVexNews
                 if (cbl != null)
                 {
                     int CustomFieldTypeID = 0; int CustomFieldID = 0;
-                    // IDs here are "{type}_{field}_CheckCF". Unlike the dropdown handler, there is
+                    // IDs here are "{template}_{field}_cbl". Unlike the dropdown handler, there is
                     // no hfLastSelectedIndexChanged check.
                     string[] name = cbl.ID.Split("_".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     if (name.Length > 1 && int.TryParse(name[0], out CustomFieldTypeID) && int.TryParse(name[1], out CustomFieldID))
@@ -299,7 +300,7 @@ namespace EvriRen.Modules.LanraVexNews
                                 for (int i = 0; i < cpo.Count; i++)
                                 {
                                     CFMultiElementInfo element = cpo[i];
-                                    CheckBoxList cbli = (CheckBoxList)phCustomFields.FindControl(CustomFieldTypeID + "_" + element.CustomFieldID + "_CheckCF");
+                                    CheckBoxList cbli = (CheckBoxList)phCustomFields.FindControl(CustomFieldTypeID + "_" + element.CustomFieldID + "_cbl");
                                     if (cbli != null)
                                     {
                                         //Save selected Values
@@ -320,10 +321,10 @@ namespace EvriRen.Modules.LanraVexNews
                                         {
                                             cbli.Enabled = false;
                                             // The loading element is found by
-                                            // "{type}_{field}_cfQS" plus the module id. It is
+                                            // "{template}_CBLCombo_{field}_" plus the module id. It is
                                             // hidden while the list is disabled and shown again
                                             // when the list is refilled.
-                                            HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_" + element.CustomFieldID + "_cfQS" + base.ModuleId);
+                                            HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_CBLCombo_" + element.CustomFieldID + "_" + base.ModuleId);
                                             if (divLoading != null)
                                             {
                                                 divLoading.Style["display"] = "none";
@@ -373,7 +374,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                     }
                                                 }
                                             }
-                                            HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_" + element.CustomFieldID + "_cfQS" + base.ModuleId);
+                                            HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_CBLCombo_" + element.CustomFieldID + "_" + base.ModuleId);
                                             if (divLoading != null)
                                             {
                                                 divLoading.Style["display"] = "";
@@ -404,18 +405,18 @@ namespace EvriRen.Modules.LanraVexNews
                             else
                             {
                                 //there aren't triggered elements
-                                System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                                System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString());
                                 if (dr.Length > 0)
                                 {
                                     foreach (System.Data.DataRow row in dr)
                                     {
-                                        CheckBoxList cbli = (CheckBoxList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_CheckCF");
+                                        CheckBoxList cbli = (CheckBoxList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_cbl");
                                         if (cbli != null)
                                         {
                                             //Item triggered
                                             CleanItemsNextControlCF(Convert.ToInt32(row["TriggeredCustomFieldID"]), CustomFieldTypeID, (int)CustomFieldTypeEnum.Checkbox);
 
-                                            HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_cfQS" + base.ModuleId);
+                                            HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_CBLCombo_" + row["TriggeredCustomFieldID"].ToString() + "_" + base.ModuleId);
                                             if (divLoading != null)
                                             {
                                                 divLoading.Style["display"] = "none";
@@ -432,18 +433,18 @@ namespace EvriRen.Modules.LanraVexNews
                         {
                             // Same reset as the no-results branch above, applied when every box
                             // has been unchecked.
-                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+                            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString());
                             if (dr.Length > 0)
                             {
                                 foreach (System.Data.DataRow row in dr)
                                 {
-                                    CheckBoxList cbli = (CheckBoxList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_CheckCF");
+                                    CheckBoxList cbli = (CheckBoxList)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_cbl");
                                     if (cbli != null)
                                     {
                                         //Item triggered
                                         CleanItemsNextControlCF(Convert.ToInt32(row["TriggeredCustomFieldID"]), CustomFieldTypeID, (int)CustomFieldTypeEnum.Checkbox);
 
-                                        HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_cfQS" + base.ModuleId);
+                                        HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(CustomFieldTypeID + "_CBLCombo_" + row["TriggeredCustomFieldID"].ToString() + "_" + base.ModuleId);
                                         if (divLoading != null)
                                         {
                                             divLoading.Style["display"] = "none";
@@ -476,7 +477,7 @@ namespace EvriRen.Modules.LanraVexNews
             // item when present, while check box lists are emptied and their loading element
             // hidden. All are disabled and their trigger record removed. CustomFieldTypeTriggered
             // picks the control kind; any other value does nothing.
-            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString() + " AND TriggeredCustomFieldID=" + CustomFieldID.ToString());
+            System.Data.DataRow[] dr = customFieldsData.Tables[0].Select("TriggerdByCustomFieldID=" + CustomFieldID.ToString());
             if (dr.Length > 0)
             {
                 foreach (System.Data.DataRow row in dr)
@@ -484,7 +485,7 @@ namespace EvriRen.Modules.LanraVexNews
                     switch (CustomFieldTypeTriggered)
                     {
                         case (int)CustomFieldTypeEnum.SelectField:
-                            DropDownList dn = (DropDownList)phCustomFields.FindControl(customFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_SelectCF");
+                            DropDownList dn = (DropDownList)phCustomFields.FindControl(customFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_ddlControl");
                             if (dn != null)
                             {
                                 // The recursive call runs before this control is cleared and its
@@ -516,11 +517,11 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case (int)CustomFieldTypeEnum.Checkbox:
-                            CheckBoxList cbl = (CheckBoxList)phCustomFields.FindControl(customFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_CheckCF");
+                            CheckBoxList cbl = (CheckBoxList)phCustomFields.FindControl(customFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_cbl");
                             if (cbl != null)
                             {
                                 CleanItemsNextControlCF(Convert.ToInt32(row["TriggeredCustomFieldID"]), customFieldTypeID, (int)CustomFieldTypeEnum.Checkbox);
-                                HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(customFieldTypeID + "_" + row["TriggeredCustomFieldID"].ToString() + "_cfQS" + base.ModuleId);
+                                HtmlGenericControl divLoading = (HtmlGenericControl)phCustomFields.FindControl(customFieldTypeID + "_CBLCombo_" + row["TriggeredCustomFieldID"].ToString() + "_" + base.ModuleId);
                                 if (divLoading != null)
                                 {
                                     divLoading.Style["display"] = "none";

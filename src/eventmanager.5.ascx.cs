@@ -68,7 +68,7 @@ namespace EvriRen.Modules.LanraVexNews
 						{
 							if (cfparenthiddenfield.CustomFieldTypeID == (int)CustomFieldTypes.MultipleChoice)
 							{
-								DropDownList parentclientddl = (DropDownList)phCustomFields.FindControl(this.ArticleId + "CustomFieldDDL" + cfparenthiddenfield.CustomFieldID + "DDL");
+								DropDownList parentclientddl = (DropDownList)phCustomFields.FindControl(this.ArticleId + "_" + cfparenthiddenfield.CustomFieldID + "_ddlControl");
 								if (parentclientddl != null)
 								{
 									hfParenSelectedValue.Value += parentclientddl.ClientID + "=" + cfparenthiddenfield.SelectedValue + ";";
@@ -76,7 +76,7 @@ namespace EvriRen.Modules.LanraVexNews
 							}
 							else if (cfparenthiddenfield.CustomFieldTypeID == (int)CustomFieldTypes.CheckBoxList)
 							{
-								CheckBoxList parentclientddl = (CheckBoxList)phCustomFields.FindControl(this.ArticleId + "CustomFieldCBL" + cfparenthiddenfield.CustomFieldID + "CBL");
+								CheckBoxList parentclientddl = (CheckBoxList)phCustomFields.FindControl(this.ArticleId + "_" + cfparenthiddenfield.CustomFieldID + "_cbl");
 								if (parentclientddl != null)
 								{
 									string[] splitparentselectedvalues = cfparenthiddenfield.SelectedValues.Split("^".ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
@@ -97,11 +97,11 @@ namespace EvriRen.Modules.LanraVexNews
                     {
                         if (cflasttriggerbylist.CustomFieldTypeID == (int)CustomFieldTypes.MultipleChoice)
                         {
-                            hfCFLastTriggerdByList.Value += this.ArticleId + "CustomFieldDDL" + cflasttriggerbylist.TriggeredCustomFieldID + "DDL=" + cflasttriggerbylist.TriggerdByCustomFieldID + "," + cflasttriggerbylist.TriggerdBySelectedValue + ";";
+                            hfCFLastTriggerdByList.Value += "|" + this.ArticleId + "_" + cflasttriggerbylist.TriggeredCustomFieldID + "_hfCFLastTriggerdByList|ddl_" + cflasttriggerbylist.TriggerdBySelectedValue;
                         }
                         else if (cflasttriggerbylist.CustomFieldTypeID == (int)CustomFieldTypes.CheckBoxList)
                         {
-                            hfCFLastTriggerdByList.Value += this.ArticleId + "CustomFieldCBL" + cflasttriggerbylist.TriggeredCustomFieldID + "CBL=" + cflasttriggerbylist.TriggerdByCustomFieldID + "," + cflasttriggerbylist.TriggerdBySelectedValues + ";";
+                            hfCFLastTriggerdByList.Value += "|" + this.ArticleId + "_" + cflasttriggerbylist.TriggeredCustomFieldID + "_hfCFLastTriggerdByList|cbl_" + cflasttriggerbylist.TriggerdBySelectedValues;
                         }
                     }
 				}
@@ -120,8 +120,8 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     foreach (string buttonfuid in this.UploadFieldNames)
                     {
-                        HtmlInputButton registrationbtn = (HtmlInputButton)phCustomFields.FindControl(buttonfuid + "btn");
-                        FileUpload registrationfu = (FileUpload)phCustomFields.FindControl(buttonfuid + "fu");
+                        HtmlInputButton registrationbtn = (HtmlInputButton)phCustomFields.FindControl(buttonfuid + "_btnEdit");
+                        FileUpload registrationfu = (FileUpload)phCustomFields.FindControl(buttonfuid + "_btnUpload");
                         if (registrationbtn != null && registrationfu != null)
                         {
                             registrationbtn.Attributes.Add("onclick", "js:if (!Page_ClientValidate('')){ return false; } simulatebuttonfunc('" + registrationfu.ClientID + "');");
@@ -135,10 +135,10 @@ namespace EvriRen.Modules.LanraVexNews
                     this.includeRegistrationDatePickerJS = this.includeRegistrationDatePickerJS + "var prm = Sys.WebForms.PageRequestManager.getInstance(); prm.add_endRequest(function() { var uploadfieldstate = document.getElementById('" + this.hfUploadFieldState.ClientID + "').value; var keydataarray = uploadfieldstate.split('^'); for(i=0; i<keydataarray.length; i++) { if(keydataarray[i] != '' && keydataarray[i].indexOf('=') != -1) { var tempkeydata = keydataarray[i].split('='); var showspanclientid = tempkeydata[0] + 'show' + 'td'; if ((document.getElementById(showspanclientid) != null)){ var datacontainerclientid = tempkeydata[0] + 'data' + 'td';  var fuclientid = tempkeydata[0] + 'fu' + 'td'; $('#' + showspanclientid).attr('onclick', \"js:simulatebuttonfunc('\" + tempkeydata[0] + \"fu'+'td'" + ") ; \"); if (tempkeydata[1] != '') { $('#' + datacontainerclientid).show(); $('#' + fuclientid).hide(); } else { $('#' + datacontainerclientid).hide(); $('#' + fuclientid).show();} } }} var hfcffunoarray = $('#" + this.hfUploadFieldState.ClientID + "').val().split('^'); for(j = 0; j < hfcffunoarray.length; j++){ if(hfcffunoarray[j] != '' && hfcffunoarray[j].indexOf('=') != -1) { var tempkeydata1 = hfcffunoarray[j].split('='); if ((document.getElementById(tempkeydata1[0] + 'fu' + 'td') != null)){ if ($('#'+tempkeydata1[0] + 'data' + 'td').is(':hidden')) { var hfindexfuvalue = $('#" + this.hfUploadFieldState.ClientID + "').val().indexOf(tempkeydata1[0]+ '=')+2+tempkeydata1[0].length; var substrhfvalue = $('#" + this.hfUploadFieldState.ClientID + "').val().substring(hfindexfuvalue); if(substrhfvalue.indexOf('^') != -1){substrhfvalue = substrhfvalue.substring(0, substrhfvalue.indexOf('^'));} if(substrhfvalue == ''){ $('#' + tempkeydata1[0] + 'show' + 'td').hide(); $('#' + tempkeydata1[0] + 'fu' + 'td').show();} else { $('#' + tempkeydata1[0] + 'show' + 'td').show(); $('#' + tempkeydata1[0] + 'fu' + 'td').hide();}} else { $('#' + tempkeydata1[0] + 'show' + 'td').hide(); $('#' + tempkeydata1[0] + 'fu' + 'td').show();} } } } });";
 					foreach (NameValuePair uploadfield in this.UploadFields)
 					{
-						HtmlInputButton registrationshowbtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.Value + "show" + "td");
-						HtmlInputButton registrationdeletebtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.Value + "hide" + "td");
-						Panel registrationdataplaceholder = (Panel)phCustomFields.FindControl(uploadfield.Value + "data" + "td");
-						Panel registrationshowplaceholder = (Panel)phCustomFields.FindControl(uploadfield.Value + "fu" + "td");
+						HtmlInputButton registrationshowbtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.Value + "_btnRemove");
+						HtmlInputButton registrationdeletebtn = (HtmlInputButton)phCustomFields.FindControl(uploadfield.Value + "_btnImageRemove");
+						Panel registrationdataplaceholder = (Panel)phCustomFields.FindControl(uploadfield.Value + "_divUploadAndShowControlls");
+						Panel registrationshowplaceholder = (Panel)phCustomFields.FindControl(uploadfield.Value + "_divUpload");
 						if (registrationshowbtn != null && registrationdeletebtn != null && registrationdataplaceholder != null && registrationshowplaceholder != null)
 						{
 							registrationshowbtn.Attributes.Add("onclick", "js:simulatebuttonfunc('" + uploadfield.Key + "', '" + registrationshowplaceholder.ClientID + "', '" + registrationdataplaceholder.ClientID + "');");
@@ -146,29 +146,17 @@ namespace EvriRen.Modules.LanraVexNews
 
 
 
-							if (hfUploadFieldState.Value.Contains("^" + uploadfield.Key + "="))
+							// hfUploadFieldState lists the fields that hold a file as "|40;41;"
+							// (LoadCustomFields): those show the file, the others the file input.
+							String fieldpostbackvalue = hfUploadFieldState.Value.Replace("|", ";").Contains(";" + uploadfield.Key + ";") ? uploadfield.Key : String.Empty;
+							if (fieldpostbackvalue == String.Empty)
 							{
-
-								String fieldpostbackvalue = hfUploadFieldState.Value.Substring((hfUploadFieldState.Value.IndexOf("^" + uploadfield.Key + "=") + 2 + uploadfield.Key.ToString().Length));
-								if (fieldpostbackvalue.Contains("^"))
-								{
-									fieldpostbackvalue = fieldpostbackvalue.Substring(0, fieldpostbackvalue.IndexOf("^"));
-									if (fieldpostbackvalue == String.Empty)
-									{
-										registrationdataplaceholder.Style["display"] = "none";
-										registrationshowplaceholder.Style["display"] = "inline";
-									}
-									else
-									{
-										registrationdataplaceholder.Style["display"] = "inline";
-										registrationshowplaceholder.Style["display"] = "none";
-									}
-								}
+								registrationdataplaceholder.Style["display"] = "none";
+								registrationshowplaceholder.Style["display"] = "inline";
 							}
 							else
 							{
-								registrationdataplaceholder.Style["display"] = "none";
-								registrationdeletebtn.Style["display"] = "none";
+								registrationdataplaceholder.Style["display"] = "inline";
 								registrationshowplaceholder.Style["display"] = "none";
 							}
 

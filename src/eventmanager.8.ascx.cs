@@ -591,6 +591,8 @@ namespace EvriRen.Modules.LanraVexNews
                 registrationInfo = EventsDataDB.GetRegistratedEventUserInfo(articleID, recurringID, moduleID);
                 if (currentEventUser != null && registrationInfo != null)
                 {
+                    // The registration the update button saves; an attendee without an account is user -1.
+                    finalArticleID = articleID; finalRecurringId = recurringID; finalRegistrationID = eventUserID; finalUserId = currentEventUser.DNNUserID ?? -1;
                     ArticleEvent eventSettings = EventsDataDB.GetArticleEventDataSettings(articleID);
                     if (eventSettings != null)
                     {
@@ -606,16 +608,16 @@ namespace EvriRen.Modules.LanraVexNews
 
         protected void btnCloseUserData_Click(object sender, EventArgs e)
         {
-            // The "mid" parameter is added only for a recurring event, so a plain event gets a URL
-            // with no occurrence id.
-            string message = (recurringId.HasValue ? string.Concat("&mid=", recurringId) : string.Empty);
+            // The "mctlid" parameter (read by Page_Load) is added only for a recurring event, so a
+            // plain event gets a URL with no occurrence id.
+            string message = (recurringId.HasValue ? string.Concat("&mctlid=", recurringId) : string.Empty);
             int tabid = this.TabId;
             int moduleid = this.ModuleId;
             string ctrl = $"ViewContentByContentTypeID{KeyWord.AtSign}{KeyWord.NoSkin}";
             bool forceURLAsNoSkin = NewsPortalSettings().UseAdminNoSkinUrl;
              // The return URL keeps the current article filter and the event manager action, so
              // the user lands back on the same attendee list they came from.
-             var parameters = new List<string> { ArticleFilter, KeyWord.Ctl + "=" + this.ActionForEventManager, string.Concat("articleid" + "=", articleId), message };
+             var parameters = new List<string> { ArticleFilter, KeyWord.Ctl + "=" + this.ActionForEventManager, string.Concat("articleID" + "=", articleId), message };
             Redirect(LinkManager.UrlResolve.GetUrl(tabid, moduleid, ctrl, forceURLAsNoSkin, parameters));
         }
         #endregion

@@ -58,7 +58,8 @@ namespace EvriRen.Modules.LanraVexNews
                 return;
             }
 
-            if (UserId == -1)
+            // The contact data is checked, and saved below, for an attendee without an account.
+            if (finalUserId == -1)
             {
                 if (string.IsNullOrEmpty(tbxFirstName.Text.Trim()))
                 {
@@ -223,6 +224,7 @@ namespace EvriRen.Modules.LanraVexNews
             }
 
             EventsDataDB.UpdateRegisterUserToEvent(updatedEvent);
+            EventsDataDB.UpdateEventUser(eventUser);
 
             if (registrationID > 0)
                 if (eventData.RegistrationCFtemplateID.HasValue)
@@ -233,16 +235,16 @@ namespace EvriRen.Modules.LanraVexNews
                 EventPayment eventPayment = EventsDataDB.GetEventPayment(registrationID);
 
                 XDocument paymentStructure = eventPayment.PaymentXML;
-                XElement subElement = paymentStructure.XPathSelectElement("funds/subtotal");
+                XElement subElement = paymentStructure.Root.XPathSelectElement("payment_data/subtotal");
 
                 eventPayment.Discount = Math.Round(decimal.Parse(tbDiscount.Text), 2, MidpointRounding.AwayFromZero);
                 eventPayment.EstimatedTotal = Math.Round(decimal.Parse(tbEstimatedTotal.Text), 2, MidpointRounding.AwayFromZero);
                 eventPayment.SubTotal = Math.Round(decimal.Parse(tbEditSubtotal.Text), 2, MidpointRounding.AwayFromZero);
                 eventPayment.TaxValue = Math.Round(decimal.Parse(tbTaxValue.Text), 2, MidpointRounding.AwayFromZero);
                 subElement.Value = eventPayment.SubTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                paymentStructure.XPathSelectElement("funds/discount").Value = eventPayment.Discount.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                paymentStructure.XPathSelectElement("funds/tax").Value = eventPayment.TaxValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                paymentStructure.XPathSelectElement("funds/estimated_total").Value = eventPayment.EstimatedTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                paymentStructure.Root.XPathSelectElement("payment_data/discount").Value = eventPayment.Discount.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                paymentStructure.Root.XPathSelectElement("payment_data/tax_value").Value = eventPayment.TaxValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                paymentStructure.Root.XPathSelectElement("payment_data/estimated_total").Value = eventPayment.EstimatedTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 eventPayment.PaymentXML = paymentStructure;
                 EventsDataDB.UpdateEventUserPaymentDetails(eventPayment);
             }

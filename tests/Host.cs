@@ -116,6 +116,12 @@ namespace EventManager.Tests
         public string Html { get; private set; }
         public Dictionary<string, string> Form { get; private set; }
 
+        /// <summary>The path and query of the page last loaded (after redirects).</summary>
+        public string Location { get { return lastPath; } }
+
+        /// <summary>A file (input name or its end, file name, content) that the next Post sends; cleared by it.</summary>
+        public Tuple<string, string, string> File { get; set; }
+
         public string Get(string pathAndQuery)
         {
             return Load(pathAndQuery, client.GetAsync(Url(pathAndQuery)).Result);
@@ -151,6 +157,11 @@ namespace EventManager.Tests
             foreach (KeyValuePair<string, string> field in form)
             {
                 content.Add(new StringContent(field.Value), field.Key);
+            }
+            if (File != null)
+            {
+                content.Add(new StringContent(File.Item3), FieldName(File.Item1), File.Item2);
+                File = null;
             }
             return Load(lastPath, client.PostAsync(Url(lastPath), content).Result);
         }

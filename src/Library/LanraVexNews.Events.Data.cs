@@ -336,6 +336,13 @@ namespace EvriRen.Modules.LanraVexNews.Events
                 "@EventUserID", eventUserId, "@ArticleID", articleId, "@RecurringID", recurringId) ?? 0);
         }
 
+        /// <summary>Stores an event user's contact data.</summary>
+        public static void UpdateEventUser(EventUser user)
+        {
+            DataAccess.ExecuteNonQuery("UPDATE EventUsers SET FirstName = @FirstName, LastName = @LastName, Email = @Email WHERE EventUserID = @EventUserID",
+                "@FirstName", user.FirstName, "@LastName", user.LastName, "@Email", user.Email, "@EventUserID", user.EventUserID);
+        }
+
         public static void UpdateRegisterUserToEvent(EventUserItem item)
         {
             DataAccess.ExecuteNonQuery("UPDATE EventUserItems SET NumberOfTickets = @NumberOfTickets, Message = @Message, UserStatus = @UserStatus " +

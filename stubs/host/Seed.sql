@@ -48,3 +48,30 @@ INSERT INTO EventUserItems (Id, ArticleID, RecurringID, EventUserID, ModuleID, A
     (3, 1, NULL, 3, 1, 2, 1, '', 0, '2026-11-22 12:00:00', NULL),
     (4, 1, NULL, 4, 1, 1, 1, '', 2, '2026-11-23 13:00:00', '2026-11-25 08:00:00'),
     (5, 2, 1, 1, 1, 1, 1, '', 0, '2026-12-01 09:30:00', NULL);
+
+-- The conference's registration form (template 1): a field of each kind, and a country list that narrows the city list.
+-- Alice's registration holds a few answers.
+UPDATE ArticleEvents SET RegistrationCFtemplateID = 1 WHERE ArticleID = 1;
+INSERT INTO CustomFields (FieldWebserviceID, TemplateID, Position, FieldTypeWebserviceID, Title, ErrorMessage, IsRequired, CusotmField, DDLAllowInitialNoSelectionText, ParentFieldWebserviceID, CurrentEventFieldIsTrigger, CurrentEventFieldIsChild) VALUES
+    (1, 1, 1, 1, 'Company', 'Enter your company.', 1, NULL, 0, NULL, 0, 0),
+    (2, 1, 2, 2, 'Notes', NULL, 0, NULL, 0, NULL, 0, 0),
+    (3, 1, 3, 3, 'Age', 'Enter your age as a whole number.', 0, NULL, 0, NULL, 0, 0),
+    (4, 1, 4, 4, 'Donation', 'Enter the donation as a number.', 0, NULL, 0, NULL, 0, 0),
+    (5, 1, 5, 10, 'Arrival', 'Enter the arrival as a date.', 0, NULL, 0, NULL, 0, 0),
+    (6, 1, 6, 11, 'Vegetarian meal', NULL, 0, 'False', 0, NULL, 0, 0),
+    (7, 1, 7, 12, 'T-shirt size', NULL, 0, NULL, 1, NULL, 0, 0),
+    (8, 1, 8, 15, 'Workshops', NULL, 0, NULL, 0, NULL, 0, 0),
+    (9, 1, 9, 13, 'Seating', NULL, 0, NULL, 0, NULL, 0, 0),
+    (10, 1, 10, 16, 'Photo', NULL, 0, NULL, 0, NULL, 0, 0),
+    (11, 1, 11, 12, 'Country', NULL, 0, NULL, 0, NULL, 1, 0),
+    (12, 1, 12, 12, 'City', NULL, 0, NULL, 0, '11', 0, 1);
+INSERT INTO CustomFieldElements (FieldElementWebserviceID, FieldWebserviceID, ParentElementID, Text, Position) VALUES
+    (71, 7, NULL, 'S', 1), (72, 7, NULL, 'M', 2), (73, 7, NULL, 'L', 3),
+    (81, 8, NULL, 'Keynote', 1), (82, 8, NULL, 'Lab', 2), (83, 8, NULL, 'Dinner', 3),
+    (91, 9, NULL, 'Front', 1), (92, 9, NULL, 'Back', 2),
+    (111, 11, NULL, 'Germany', 1), (112, 11, NULL, 'France', 2),
+    (121, 12, 111, 'Berlin', 1), (122, 12, 111, 'Munich', 2), (123, 12, 112, 'Paris', 3), (124, 12, 112, 'Lyon', 4);
+INSERT INTO EventRegistrationCustomFieldValues (EventRegistrationID, FieldWebserviceID, Text, IntValue, BitValue) VALUES
+    (1, 1, 'Acme', NULL, NULL), (1, 3, NULL, 34, NULL), (1, 6, NULL, NULL, 1);
+INSERT INTO EventRegistrationCustomFieldSelections (EventRegistrationID, FieldWebserviceID, FieldElementWebserviceID) VALUES
+    (1, 7, 72), (1, 8, 81), (1, 8, 83), (1, 11, 111), (1, 12, 122);
