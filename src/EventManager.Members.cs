@@ -62,7 +62,6 @@ namespace EvriRen.Modules.LanraVexNews
         private bool isPostBackFromCustomField;
         private bool isUserRegistered;
 
-        private readonly string ActionForEventManager = GeneralConstants.CONTROL_KEY_VIEW_ATTENDEE_LIST;
         private readonly string selectedEventName = "causalcommand=registerEvent";
         private readonly string pathToImportsAndExports = "EventExports/";
         private readonly string schedulerFriendlyName = "Event Posts Scheduler";

@@ -608,16 +608,16 @@ namespace EvriRen.Modules.LanraVexNews
 
         protected void btnCloseUserData_Click(object sender, EventArgs e)
         {
-            // The "mctlid" parameter (read by Page_Load) is added only for a recurring event, so a
-            // plain event gets a URL with no occurrence id.
-            string message = (recurringId.HasValue ? string.Concat("&mctlid=", recurringId) : string.Empty);
+            // The occurrence ("detailid", read with the event by the attendee view) is added only for
+            // a recurring event, so a plain event gets a URL with no occurrence id.
+            string message = (recurringId.HasValue ? string.Concat("&detailid=", recurringId) : string.Empty);
             int tabid = this.TabId;
             int moduleid = this.ModuleId;
             string ctrl = $"ViewContentByContentTypeID{KeyWord.AtSign}{KeyWord.NoSkin}";
             bool forceURLAsNoSkin = NewsPortalSettings().UseAdminNoSkinUrl;
-             // The return URL keeps the current article filter and the event manager action, so
-             // the user lands back on the same attendee list they came from.
-             var parameters = new List<string> { ArticleFilter, KeyWord.Ctl + "=" + this.ActionForEventManager, string.Concat("articleID" + "=", articleId), message };
+             // The return URL keeps the current article filter and opens the attendee view, so the
+             // user lands back on the same attendee list they came from.
+             var parameters = new List<string> { ArticleFilter, KeyManager.ManageRegistrationsUrlKey, string.Concat(KeyManager.ArticleIDUrlKey, articleId), message };
             Redirect(LinkManager.UrlResolve.GetUrl(tabid, moduleid, ctrl, forceURLAsNoSkin, parameters));
         }
         #endregion

@@ -176,7 +176,9 @@ namespace EventManager.Tests
             OpenEditForm(admin, "/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=2&detailid=1", "Alice Adams");
             Assert.Equal("Alice", admin.Form["EventManager$tbxFirstName"]);
             admin.Post("btnCloseUserData");
-            Assert.Contains("&ctl=viewattendeelist&articleID=2&mctlid=1", admin.Location);
+            Assert.Contains("&causalcommand=registerEvent&newsid=2&detailid=1", admin.Location);
+            Assert.Contains("Alice Adams", admin.Html);
+            Assert.Contains("<b>Tickets:</b>", admin.Html);
         }
     }
 }

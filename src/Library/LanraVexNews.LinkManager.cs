@@ -27,7 +27,6 @@ namespace EvriRen.Modules.LanraVexNews.LinkManager
 
     public static class KeyWord
     {
-        public const string Ctl = "ctl";
         public const string AtSign = "@";
         public const string NoSkin = "NoSkin";
     }
@@ -51,7 +50,7 @@ namespace EvriRen.Modules.LanraVexNews.LinkManager
                 {
                     continue;
                 }
-                url.Append('&').Append(part.Contains("=") ? part : KeyWord.Ctl + "=" + part);
+                url.Append('&').Append(part.Contains("=") ? part : "ctl=" + part);
             }
             return url.ToString();
         }
