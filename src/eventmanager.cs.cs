@@ -264,7 +264,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  + Localization.GetString(StringResources.StringLookup.XTeXSOS9RL(1596), LocalResourceFile)
                                                  + " <span class=\"AttendeesEventName\"> '"
                                                  + HttpUtility.HtmlEncode(openedArticle.Title)
-                                                 + "'</span> -> "
+                                                 + "'</span></span></a> -> <a href=\""
                                                  + CreateLinkForEditUser(articleId, recurringId, PageNumber, DisplayMode)
                                                  + "\"><span class=\"AttendeesBack\">["
                                                  + Localization.GetString("edit.user.text", LocalResourceFile)
