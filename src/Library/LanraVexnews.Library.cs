@@ -378,6 +378,7 @@ namespace EvriRen.Modules.LanraVexnews.Library
 
     public static class StringHelpers
     {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, CultureInfo> currencyCultures = new System.Collections.Concurrent.ConcurrentDictionary<string, CultureInfo>();
         private static readonly Regex emailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$", RegexOptions.Compiled);
         private static readonly Regex tagPattern = new Regex("<[^>]*>", RegexOptions.Compiled);
 
@@ -387,23 +388,26 @@ namespace EvriRen.Modules.LanraVexnews.Library
             return true;
         }
 
-        /// <summary>A culture whose region uses the currency, or the invariant culture when none does.</summary>
+        /// <summary>A culture whose region uses the currency, or the invariant culture when none does (found once per currency).</summary>
         public static CultureInfo GetCultureInfo(string currencyCode)
         {
-            foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.SpecificCultures).OrderBy(c => c.Name, StringComparer.Ordinal))
+            return currencyCultures.GetOrAdd(currencyCode ?? string.Empty, code =>
             {
-                try
+                foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.SpecificCultures).OrderBy(c => c.Name, StringComparer.Ordinal))
                 {
-                    if (string.Equals(new RegionInfo(culture.Name).ISOCurrencySymbol, currencyCode, StringComparison.OrdinalIgnoreCase))
+                    try
                     {
-                        return culture;
+                        if (string.Equals(new RegionInfo(culture.Name).ISOCurrencySymbol, code, StringComparison.OrdinalIgnoreCase))
+                        {
+                            return culture;
+                        }
+                    }
+                    catch (ArgumentException)
+                    {
                     }
                 }
-                catch (ArgumentException)
-                {
-                }
-            }
-            return CultureInfo.InvariantCulture;
+                return CultureInfo.InvariantCulture;
+            });
         }
 
         public static bool IsValidEmail(string email)
