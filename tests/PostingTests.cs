@@ -88,6 +88,54 @@ namespace EventManager.Tests
         }
 
         [Fact]
+        public void TheScheduledTaskMailsEachDuePostingOnceToItsRecipientsAndMarksItSent()
+        {
+            try
+            {
+                DateTime start = DateTime.UtcNow;
+                host.Query("INSERT INTO EventPostSettings (PortalID, ArticleID, PostType, Name, EmailSubject, Active, SendType, SendIntervalValue) VALUES " +
+                    "(0, 1, 0, 'Later post', 'Later', 1, 1, 2880), (0, 1, 0, 'Inactive post', 'Inactive', 0, 0, NULL);" +
+                    "INSERT INTO EventPostSettingsUsers SELECT Id, 4 FROM EventPostSettings WHERE Name IN ('Later post', 'Inactive post')");
+                Browser admin = new Browser(host, "admin");
+                admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=sendInvitations&newsid=1");
+                admin.Get(Link(admin, "id=\"EventManager_hlAddNewPostSettings\" href=\"([^\"]*)\""));
+                admin.Post("ddlEmailTemplateTheme", "ddlEmailTemplateTheme", Theme);
+                admin.Post("btnEmailTemplate", "ddlEmailTemplate", Invitation);
+                admin.Post("lbRoleAdd", "ddlSendToDNNRole", "4");
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "bob");
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "carol");
+                admin.Post("btnAddPostSettings", "tbxEventPostName", "Spring news", "tbxMailSubject", "Come to [TITLE]", "rblSendingTime", "0");
+
+                admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=addRemindersPostSettings&notificationtype=newpost&newsid=2&detailid=1");
+                admin.Post("rblSendingTime", "rblSendingTime", "1");
+                admin.Post("btnAddPostSettings", "tbxEventPostName", "Workshop reminder", "tbxMailSubject", "Soon: [TITLE]", "cbSendToEventAtendees", "on",
+                    "tbxSendingTimeDays", "60", "tbxSendingTimeHours", "0", "tbxSendingTimeMinutes", "0");
+
+                host.Query("UPDATE Schedule SET NextStart = NULL");
+                for (DateTime until = DateTime.UtcNow.AddSeconds(60); (long)host.Scalar("SELECT COUNT(*) FROM EventPostSettings WHERE Finished = 1") < 2 && DateTime.UtcNow < until; )
+                {
+                    System.Threading.Thread.Sleep(500);
+                }
+                string[] mails = host.MailsSince(start);
+                Assert.Equal(new[] { "alice", "bob", "carol" }, mails.Where(m => m.Contains("Subject: Come to Spring Conference")).Select(m => Regex.Match(m, "To: (\\w+)@").Groups[1].Value).OrderBy(n => n));
+                Assert.Contains("Dear Carol Clark,", mails.Single(m => m.Contains("To: carol@") && m.Contains("you are invited to <b>Spring Conference</b>")));
+                Assert.Contains("this is a reminder of <b>Weekly Workshop</b>", mails.Single(m => m.Contains("Subject: Soon: Weekly Workshop") && m.Contains("To: alice@")));
+                Assert.Equal(4, mails.Length);
+                Assert.Equal("Inactive post:0|Later post:0|Spring news:1|Workshop reminder:1", host.Scalar("SELECT group_concat(Name || ':' || Finished, '|') FROM (SELECT * FROM EventPostSettings ORDER BY Name)"));
+                admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=sendReminders&newsid=2&detailid=1");
+                Assert.Matches(">\\s*Sent\\s*<", admin.Html);
+
+                admin.Get(Link(admin, "<a href='([^']*)'>Edit</a>"));
+                Assert.Contains("Reminders for", admin.Html);
+                Assert.Equal("on", admin.Form[admin.FieldName("cbSendToEventAtendees")]);
+            }
+            finally
+            {
+                host.Query("DELETE FROM EventPostSettingsRoles; DELETE FROM EventPostSettingsUsers; DELETE FROM EventPostSettings; DELETE FROM Schedule");
+            }
+        }
+
+        [Fact]
         public void SavesAUserNamedTemplateFileListsAndLoadsItAndDeletesTheChosenOne()
         {
             try

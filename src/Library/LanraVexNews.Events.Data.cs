@@ -595,6 +595,38 @@ namespace EvriRen.Modules.LanraVexNews.Events
             }
         }
 
+        /// <summary>
+        /// The active, unfinished postings whose time has come: at once (SendType 0), or SendIntervalValue
+        /// minutes before the start of their event or occurrence. Each row has the event's Title and StartDate.
+        /// </summary>
+        public static IEnumerable<DataRow> GetDuePostSettings(DateTime now)
+        {
+            return DataAccess.ExecuteTable("SELECT p.*, a.Title, IFNULL(r.StartDate, e.StartDate) AS StartDate FROM EventPostSettings p LEFT JOIN Articles a ON a.ArticleID = p.ArticleID " +
+                "LEFT JOIN ArticleEvents e ON e.ArticleID = p.ArticleID LEFT JOIN EventRecurrences r ON r.RecurringID = p.RecurringID WHERE p.Active = 1 AND p.Finished = 0 ORDER BY p.Id").Rows.Cast<DataRow>()
+                .Where(p => Convert.ToInt32(p["SendType"]) == 0 || (!(p["StartDate"] is DBNull) && Convert.ToDateTime(p["StartDate"], CultureInfo.InvariantCulture).AddMinutes(-Convert.ToInt32(p["SendIntervalValue"] is DBNull ? 0 : p["SendIntervalValue"])) <= now))
+                .ToList();
+        }
+
+        /// <summary>
+        /// Who gets a posting, one row per address (FirstName, LastName, Email, NumberOfTickets): with
+        /// SendToEventAtendees the approved, not unregistered attendees of its event (or occurrence), then
+        /// the members of its roles and its users.
+        /// </summary>
+        public static IEnumerable<DataRow> GetPostSettingsRecipients(int eventPostSettingsId)
+        {
+            return DataAccess.ExecuteTable(
+                "SELECT eu.FirstName, eu.LastName, eu.Email, i.NumberOfTickets FROM EventPostSettings p JOIN EventUserItems i ON i.ArticleID = p.ArticleID AND (p.RecurringID IS NULL OR i.RecurringID = p.RecurringID) " +
+                "JOIN EventUsers eu ON eu.EventUserID = i.EventUserID WHERE p.Id = @Id AND p.SendToEventAtendees = 1 AND i.ApproveStatus = 1 AND i.IsDeleted = 0 " +
+                "UNION ALL SELECT u.FirstName, u.LastName, u.Email, NULL FROM EventPostSettingsRoles pr JOIN UserRoles ur ON ur.RoleID = pr.RoleID JOIN Users u ON u.UserID = ur.UserID WHERE pr.EventPostSettingsID = @Id " +
+                "UNION ALL SELECT u.FirstName, u.LastName, u.Email, NULL FROM EventPostSettingsUsers pu JOIN Users u ON u.UserID = pu.UserID WHERE pu.EventPostSettingsID = @Id", "@Id", eventPostSettingsId)
+                .Rows.Cast<DataRow>().Where(r => !string.IsNullOrEmpty(r["Email"] as string)).GroupBy(r => ((string)r["Email"]).ToLowerInvariant()).Select(g => g.First()).ToList();
+        }
+
+        public static void SetPostSettingsFinished(int eventPostSettingsId)
+        {
+            DataAccess.ExecuteNonQuery("UPDATE EventPostSettings SET Finished = 1 WHERE Id = @Id", "@Id", eventPostSettingsId);
+        }
+
         #endregion
 
         #region Taxes and mail categories

@@ -17,17 +17,18 @@ using DotNetNuke.Entities.Portals;
 namespace EvriRen.Modules.LanraVexNews.Events
 {
     /// <summary>
-    /// The mails about one registration. Each mail is built from a template file of the module: an
-    /// .xslt template is applied to the registration's fields as XML, any other template has its
-    /// [FIELD] tokens replaced. The subject is the portal's setting for that mail, or the
-    /// template's title. Mail is sent through the site's mail settings.
+    /// The mails about one registration, or of one scheduled posting. Each mail is built from the
+    /// template the portal's e-mail settings (or the posting) hold, or else from the module's default
+    /// template file: an XSLT template is applied to the registration's fields as XML, any other
+    /// template has its [FIELD] tokens replaced. The subject is the portal's setting for that mail
+    /// (or the posting's), or the template's title. Mail is sent through the site's mail settings.
     /// </summary>
     public class EmailNotifications
     {
         public const string EMAILTEMPLATES_SPECIAL_PATH = "email-templates/";
 
-        /// <summary>The module's folder and its default template theme.</summary>
-        private const string ModuleFolder = "~/desktopmodules/lanravexnews/";
+        /// <summary>The module's folder in the site and its default template theme.</summary>
+        private const string ModuleFolder = "desktopmodules/lanravexnews/";
         private const string DefaultTheme = "email-templates/emailtemplates/Default/";
 
         private readonly PortalSettings portalSettings;
@@ -55,16 +56,38 @@ namespace EvriRen.Modules.LanraVexNews.Events
                 return;
             }
             DataRow row = table.Rows[0];
-            object start = row["OccurrenceStart"] is DBNull ? row["StartDate"] : row["OccurrenceStart"];
+            SetEventFields(row["Title"], row["OccurrenceStart"] is DBNull ? row["StartDate"] : row["OccurrenceStart"]);
             fields["FIRSTNAME"] = row["FirstName"] as string;
             fields["LASTNAME"] = row["LastName"] as string;
             fields["EMAIL"] = row["Email"] as string;
-            fields["EVENTTITLE"] = row["Title"] as string;
-            fields["EVENTDATE"] = start is DBNull ? string.Empty : ((DateTime)start).ToString("f", CultureInfo.InvariantCulture);
             fields["TICKETS"] = row["NumberOfTickets"].ToString();
             fields["MESSAGE"] = row["Message"] as string;
             fields["REASON"] = row["Reason"] as string;
+        }
+
+        /// <summary>The mails of a scheduled posting (a row of EventsDataDB.GetDuePostSettings), with its event's fields.</summary>
+        public EmailNotifications(PortalSettings portalSettings, DataRow posting)
+        {
+            this.portalSettings = portalSettings;
+            settings = new SettingsController().GetPortalSettings(portalSettings.PortalId);
+            SetEventFields(posting["Title"], posting["StartDate"]);
+        }
+
+        private void SetEventFields(object title, object start)
+        {
+            fields["EVENTTITLE"] = fields["TITLE"] = title as string;
+            fields["EVENTDATE"] = start is DBNull ? string.Empty : Convert.ToDateTime(start, CultureInfo.InvariantCulture).ToString("f", CultureInfo.InvariantCulture);
             fields["PORTALNAME"] = portalSettings.PortalName;
+        }
+
+        /// <summary>Sends a posting's subject and template to one recipient (a row of EventsDataDB.GetPostSettingsRecipients).</summary>
+        public void SendPost(DataRow recipient, string subject, string template, string defaultTemplate)
+        {
+            fields["FIRSTNAME"] = recipient["FirstName"] as string;
+            fields["LASTNAME"] = recipient["LastName"] as string;
+            fields["EMAIL"] = recipient["Email"] as string;
+            fields["TICKETS"] = recipient["NumberOfTickets"].ToString();
+            Send(fields["EMAIL"], subject, template, defaultTemplate);
         }
 
         public void SendPaymentRequest()
@@ -139,7 +162,7 @@ namespace EvriRen.Modules.LanraVexNews.Events
             {
                 return;
             }
-            string body = Render(TemplateFile(template, defaultTemplate));
+            string body = Render(string.IsNullOrEmpty(template) ? File.ReadAllText(Path.Combine(HttpRuntime.AppDomainAppPath, ModuleFolder + DefaultTheme + defaultTemplate)) : template);
             Match title = Regex.Match(body, "<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             using (MailMessage message = new MailMessage())
             {
@@ -177,29 +200,16 @@ namespace EvriRen.Modules.LanraVexNews.Events
             return client;
         }
 
-        /// <summary>The template the portal chose (a path in the module's folder), or the module's default one.</summary>
-        private static string TemplateFile(string template, string defaultTemplate)
+        /// <summary>Fills a template: XSLT (as the theme's .xslt files are) is applied to the fields as XML, any other text has its [FIELD] tokens replaced.</summary>
+        private string Render(string template)
         {
-            if (!string.IsNullOrEmpty(template))
+            if (!template.Contains("http://www.w3.org/1999/XSL/Transform"))
             {
-                string chosen = HttpContext.Current.Server.MapPath(ModuleFolder + template.TrimStart('/'));
-                if (File.Exists(chosen))
-                {
-                    return chosen;
-                }
-            }
-            return HttpContext.Current.Server.MapPath(ModuleFolder + DefaultTheme + defaultTemplate);
-        }
-
-        private string Render(string file)
-        {
-            if (!file.EndsWith(".xslt", StringComparison.OrdinalIgnoreCase))
-            {
-                return Replace(File.ReadAllText(file), true);
+                return Replace(template, true);
             }
             XDocument data = new XDocument(new XElement("registration", fields.Select(f => new XElement(f.Key, f.Value ?? string.Empty))));
             XslCompiledTransform transform = new XslCompiledTransform();
-            transform.Load(file);
+            transform.Load(XmlReader.Create(new StringReader(template)));
             using (StringWriter output = new StringWriter(CultureInfo.InvariantCulture))
             {
                 transform.Transform(data.CreateReader(), null, output);

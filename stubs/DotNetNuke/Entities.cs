@@ -25,6 +25,17 @@ namespace DotNetNuke.Entities.Portals
 {
     public class PortalSettings
     {
+        /// <summary>A portal's settings by its id, as a scheduled task reads them; the stand-in site has one portal (0), with its home directory mapped on this server.</summary>
+        public PortalSettings(int portalId)
+        {
+            PortalId = portalId;
+            PortalName = "Events Portal";
+            AdministratorRoleName = "Administrators";
+            HomeDirectory = VirtualPathUtility.ToAbsolute("~/Portals/" + portalId + "/");
+            HomeDirectoryMapPath = Path.Combine(HttpRuntime.AppDomainAppPath, "Portals/" + portalId + "/");
+            TimeZone = TimeZoneInfo.Utc;
+        }
+
         public int PortalId { get; set; }
         public string PortalName { get; set; }
         public string AdministratorRoleName { get; set; }
@@ -38,18 +49,10 @@ namespace DotNetNuke.Entities.Portals
 {
     public class PortalController
     {
-        /// <summary>The site's one portal (0), with its home directory mapped on this server.</summary>
+        /// <summary>The site's one portal (0).</summary>
         public static PortalSettings GetCurrentPortalSettings()
         {
-            return new PortalSettings
-            {
-                PortalId = 0,
-                PortalName = "Events Portal",
-                AdministratorRoleName = "Administrators",
-                HomeDirectory = VirtualPathUtility.ToAbsolute("~/Portals/0/"),
-                HomeDirectoryMapPath = HttpContext.Current.Server.MapPath("~/Portals/0/"),
-                TimeZone = TimeZoneInfo.Utc
-            };
+            return new PortalSettings(0);
         }
     }
 }

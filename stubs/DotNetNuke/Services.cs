@@ -1,5 +1,6 @@
 // Stand-in for DNN's lists, roles, localization and scheduler services: only the members the EventManager
-// files call, kept in the site's database (see Data.cs) and in the .resx files beside the controls.
+// files and the module's scheduled task call, kept in the site's database (see Data.cs) and in the .resx
+// files beside the controls.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -7,6 +8,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using System.Web;
 using System.Xml.Linq;
 using DotNetNuke.Data;
@@ -185,6 +188,32 @@ namespace DotNetNuke.Services.Scheduling
         public bool Enabled { get; set; }
     }
 
+    /// <summary>One run of a task: the task reports its result and notes here.</summary>
+    public class ScheduleHistoryItem : ScheduleItem
+    {
+        private readonly StringBuilder notes = new StringBuilder();
+
+        public bool Succeeded { get; set; }
+
+        public string LogNotes
+        {
+            get { return notes.ToString(); }
+        }
+
+        public void AddLogNote(string note)
+        {
+            notes.Append(note);
+        }
+    }
+
+    /// <summary>A task the scheduler runs: it is made with the history item of its run, then DoWork is called.</summary>
+    public abstract class SchedulerClient
+    {
+        public ScheduleHistoryItem ScheduleHistoryItem { get; set; }
+
+        public abstract void DoWork();
+    }
+
     public abstract class SchedulingProvider
     {
         private static readonly SchedulingProvider instance = new DatabaseSchedulingProvider();
@@ -198,9 +227,18 @@ namespace DotNetNuke.Services.Scheduling
 
         public abstract int AddSchedule(ScheduleItem scheduleItem);
 
-        /// <summary>Keeps the schedule in the site's Schedule table; the stand-in registers tasks but runs none.</summary>
+        public abstract void Start();
+
+        /// <summary>
+        /// Keeps the schedule in the site's Schedule table and runs its enabled tasks in the site's process:
+        /// each soon after the start or after it is added, then every TimeLapse minutes (RetryTimeLapse after
+        /// a failed run). Each task's next start is kept in the table, so it can be brought forward there.
+        /// </summary>
         private sealed class DatabaseSchedulingProvider : SchedulingProvider
         {
+            private Timer timer;
+            private int running;
+
             public override ArrayList GetSchedule()
             {
                 return new ArrayList(SiteDatabase.Query("SELECT * FROM Schedule ORDER BY ScheduleID").Rows.Cast<DataRow>().Select(r => new ScheduleItem
@@ -222,6 +260,52 @@ namespace DotNetNuke.Services.Scheduling
                     "VALUES (@f, @t, @l, @lm, @r, @rm, @e); SELECT last_insert_rowid();",
                     "@f", item.FriendlyName, "@t", item.TypeFullName, "@l", item.TimeLapse, "@lm", item.TimeLapseMeasurement,
                     "@r", item.RetryTimeLapse, "@rm", item.RetryTimeLapseMeasurement, "@e", item.Enabled ? 1 : 0));
+            }
+
+            public override void Start()
+            {
+                lock (this)
+                {
+                    if (timer == null)
+                    {
+                        SiteDatabase.Execute("UPDATE Schedule SET NextStart = NULL");
+                        timer = new Timer(RunDueTasks, null, 1000, 1000);
+                    }
+                }
+            }
+
+            private void RunDueTasks(object state)
+            {
+                if (Interlocked.Exchange(ref running, 1) == 1)
+                {
+                    return;
+                }
+                try
+                {
+                    foreach (DataRow task in SiteDatabase.Query("SELECT * FROM Schedule WHERE Enabled = 1 AND (NextStart IS NULL OR NextStart <= @now)", "@now", DateTime.Now).Rows)
+                    {
+                        ScheduleHistoryItem history = new ScheduleHistoryItem { ScheduleID = Convert.ToInt32(task["ScheduleID"]), FriendlyName = task["FriendlyName"].ToString() };
+                        try
+                        {
+                            ((SchedulerClient)Activator.CreateInstance(Type.GetType(task["TypeFullName"].ToString(), true), history)).DoWork();
+                        }
+                        catch (Exception ex)
+                        {
+                            history.Succeeded = false;
+                            history.AddLogNote(ex.ToString());
+                        }
+                        if (!history.Succeeded)
+                        {
+                            Console.Error.WriteLine("Scheduled task " + history.FriendlyName + " failed: " + history.LogNotes);
+                        }
+                        SiteDatabase.Execute("UPDATE Schedule SET NextStart = @next WHERE ScheduleID = @id",
+                            "@next", DateTime.Now.AddMinutes(Convert.ToInt32(history.Succeeded ? task["TimeLapse"] : task["RetryTimeLapse"])), "@id", history.ScheduleID);
+                    }
+                }
+                finally
+                {
+                    running = 0;
+                }
             }
         }
     }

@@ -9,4 +9,4 @@ CREATE TABLE Lists (EntryID INTEGER PRIMARY KEY AUTOINCREMENT, ListName TEXT NOT
 CREATE TABLE HostSettings (SettingName TEXT PRIMARY KEY, SettingValue TEXT);
 CREATE TABLE Modules (ModuleID INTEGER PRIMARY KEY, PortalID INTEGER NOT NULL, TabID INTEGER NOT NULL, ModuleTitle TEXT);
 CREATE TABLE Schedule (ScheduleID INTEGER PRIMARY KEY AUTOINCREMENT, FriendlyName TEXT, TypeFullName TEXT NOT NULL, TimeLapse INTEGER NOT NULL,
-    TimeLapseMeasurement TEXT, RetryTimeLapse INTEGER NOT NULL, RetryTimeLapseMeasurement TEXT, Enabled BIT NOT NULL DEFAULT 1);
+    TimeLapseMeasurement TEXT, RetryTimeLapse INTEGER NOT NULL, RetryTimeLapseMeasurement TEXT, Enabled BIT NOT NULL DEFAULT 1, NextStart DATETIME);
