@@ -773,6 +773,17 @@
             <h3>E-mail settings</h3>
             <h4>Where to open the content, per category</h4>
             <asp:PlaceHolder ID="pnlDinamicTreeView" runat="server" />
+            <script type="text/javascript">
+                // The tree's script: each node shows its category's name, which its hidden input holds.
+                function getEventData(openIn, node, open) {
+                }
+                (function () {
+                    var names = document.querySelectorAll('input[id^="particeForHidden"]');
+                    for (var i = 0; i < names.length; i++) {
+                        names[i].parentNode.insertBefore(document.createTextNode(names[i].value + ' '), names[i]);
+                    }
+                })();
+            </script>
             <table class="form">
                 <tr>
                     <td class="label">Default place to open the content</td>

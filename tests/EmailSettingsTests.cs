@@ -60,7 +60,8 @@ namespace EventManager.Tests
         public void SavesSenderSubjectTemplateAndCategoryMappingsAndShowsThemAgain()
         {
             SettingsSnapshot settings = new SettingsSnapshot(host);
-            host.Query("INSERT INTO Categories (CategoryID, PortalID, ParentCategoryID, CategoryName, Position) VALUES (90, 0, 2, 'Evening', 1)");
+            host.Query("INSERT INTO Categories (CategoryID, PortalID, ParentCategoryID, CategoryName, Position) VALUES (90, 0, 2, 'Evening', 1);" +
+                "INSERT INTO EventUserItems (Id, ArticleID, RecurringID, EventUserID, ModuleID, ApproveStatus, RegistrationDate) VALUES (80, 2, 2, 2, 1, 0, '2026-12-10 10:00:00')");
             try
             {
                 Browser admin = Open();
@@ -73,7 +74,9 @@ namespace EventManager.Tests
                 string conferences = CategoryList(admin, "Conferences"), evening = CategoryList(admin, "Evening");
                 admin.Post("btnSaveEmailSettings", ValidForm("tbxapprovalNeededEmailTemplateContent", admin.Form[admin.FieldName("tbxapprovalNeededEmailTemplateContent")],
                     "tbxDefaultFromName", "Event Office", "tbxDefaultFromMail", "events@example.com", "tbxconfirmRegistrationMailSubject", "Your seat is confirmed",
-                    "tbxconfirmRegistrationEmailTemplateContent", "<p>See you there, [FIRSTNAME]</p>", "cbDoubleOptInUserVerification", "on", conferences, "1|1", evening, "2|2"));
+                    "tbxconfirmRegistrationEmailTemplateContent", "<p>See you there, [FIRSTNAME]</p>", "cbDoubleOptInUserVerification", "on", conferences, "1|1", evening, "2|2",
+                    "tbxrejectRegistrationEmailTemplateContent", "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:template match=\"/registration\">" +
+                    "<p>Sorry <xsl:value-of select=\"FIRSTNAME\" />: <xsl:value-of select=\"REASON\" /></p></xsl:template></xsl:stylesheet>"));
                 Assert.Equal("The e-mail settings were saved.", Message(admin));
 
                 Assert.Equal("Event Office", host.Scalar("SELECT SettingValue FROM NewsPortalSettings WHERE SettingName = 'DefaultPostFromName'"));
@@ -83,6 +86,17 @@ namespace EventManager.Tests
                 Assert.StartsWith("<?xml", (string)host.Scalar("SELECT SettingValue FROM NewsPortalSettings WHERE SettingName = 'TemplateApprovalNeeded'"));
                 Assert.Equal("True", host.Scalar("SELECT SettingValue FROM NewsPortalSettings WHERE SettingName = 'DoubleOptInUserVerification'"));
                 Assert.Equal(new[] { "1:1|1", "90:2|2" }, host.Query("SELECT CategoryID || ':' || ParentCategoryID || '|' || CategoryValue FROM PortalPostCategories ORDER BY CategoryID").Rows.Cast<System.Data.DataRow>().Select(r => r[0]));
+
+                DateTime start = DateTime.UtcNow;
+                Browser moderator = new Browser(host, "admin");
+                moderator.Get("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=2&detailid=2");
+                string bob = Regex.Match(moderator.Html, "EventManager\\$gvEventAttendess\\$ctl\\d+(?=\\$chkApproved)").Value;
+                moderator.Post(bob + "$lbtnApproveUser", bob + "$chkApproved", "on");
+                Assert.Contains("<p>See you there, Bob</p>", host.MailsSince(start).Single(m => m.Contains("To: bob@example.com")));
+                start = DateTime.UtcNow;
+                moderator.Post(bob + "$lbtnDisRegisterUser");
+                moderator.Post(bob + "$lbtnRejectConfirm", bob + "$txtRejectReason", "No seats left");
+                Assert.Contains("<p>Sorry Bob: No seats left</p>", host.MailsSince(start).Single(m => m.Contains("To: bob@example.com")));
 
                 admin = Open();
                 Assert.Equal("Event Office", admin.Form[admin.FieldName("tbxDefaultFromName")]);
@@ -97,7 +111,7 @@ namespace EventManager.Tests
             finally
             {
                 settings.Restore();
-                host.Query("DELETE FROM PortalPostCategories; DELETE FROM Categories WHERE CategoryID = 90");
+                host.Query("DELETE FROM PortalPostCategories; DELETE FROM Categories WHERE CategoryID = 90; DELETE FROM EventUserItems WHERE Id = 80; DELETE FROM UserRoles WHERE RoleID = 5");
             }
         }
 
