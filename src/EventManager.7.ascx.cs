@@ -390,6 +390,8 @@ namespace EvriRen.Modules.LanraVexNews
                         ArticleEvent artEv = EventsDataDB.GetArticleEventDataSettings(eventRegistrationId) as ArticleEvent;
                         if (artEv == null) { return; }
 
+                        // The mail is prepared while the registration still exists.
+                        EmailNotifications ens = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsUnregistered);
                         // Uses the same data call as unregister, but with NotDeleted and false.
                         // The event's registration role is not touched here.
                         byte i = EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.NotDeleted, false);
@@ -405,7 +407,6 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             txtReasonReject.Dispose();
 
-                            EmailNotifications ens = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsUnregistered);
                             ens.SendReject(rejectReason);
 
                             edsCacheManager.ClearNewsAndRotatorCacheByPortal(PortalId);

@@ -432,6 +432,8 @@ namespace EvriRen.Modules.LanraVexNews
                 IsDeletedStatus isDeleted = (IsDeletedStatus)(byte)dataRowView["IsDeleted"];
                 switch (isDeleted)
                 {
+                    case IsDeletedStatus.Deleted:
+                    case IsDeletedStatus.EventManager:
                     case IsDeletedStatus.Cancelled:
                         lblCancellationDate.Visible = true;
                         lblCancellationDate.Text = this.@_("Canceled");

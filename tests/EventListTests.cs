@@ -26,6 +26,7 @@ namespace EventManager.Tests
             string page = new Browser(host, "admin").Get("/");
             Assert.Contains("Spring Conference", page);
             Assert.Equal(3, Regex.Matches(page, "Weekly Workshop").Count);
+            Assert.Equal(new[] { "1", "0", "0", "0" }, Regex.Matches(page, "Waiting for approval:&nbsp;(\\d+)").Cast<Match>().Select(m => m.Groups[1].Value));
 
             string refused = new Browser(host, "user").Get("/");
             Assert.DoesNotContain("Spring Conference", refused);

@@ -54,6 +54,12 @@ namespace EventManager.Tests
                 Assert.Equal(2L, host.Scalar("SELECT ApproveStatus FROM EventUserItems WHERE Id = 70"));
                 Assert.Equal("The room is full", host.Scalar("SELECT Reason FROM EventUserItems WHERE Id = 70"));
                 Assert.Contains("The room is full", host.MailsSince(start).Single(m => m.Contains("To: bob@example.com")));
+
+                start = DateTime.UtcNow;
+                admin.Post(bob + "$lbtnDeleteWithReason");
+                admin.Post(bob + "$lbtnDeleteConfirm", bob + "$txtDeleteReason", "Room closed");
+                Assert.Null(host.Scalar("SELECT 1 FROM EventUserItems WHERE Id = 70"));
+                Assert.Contains("Room closed", host.MailsSince(start).Single(m => m.Contains("To: bob@example.com")));
             }
             finally
             {
@@ -81,6 +87,10 @@ namespace EventManager.Tests
                 Assert.DoesNotContain(mails, m => m.Contains("To: carol@example.com"));
                 Assert.NotNull(host.Scalar("SELECT 1 FROM UserRoles WHERE UserID = 5 AND RoleID = 5"));
                 Assert.Null(host.Scalar("SELECT 1 FROM UserRoles WHERE UserID = 6 AND RoleID = 5"));
+
+                string carol = Row(admin, "Carol Clark");
+                admin.Post("ibFooterOK", "ddlFotterCommand", "DisregisterUser", carol + "$chkSelect", "on", carol + "$chkReject", "on");
+                Assert.Equal(2L, host.Scalar("SELECT ApproveStatus FROM EventUserItems WHERE Id = 72"));
             }
             finally
             {

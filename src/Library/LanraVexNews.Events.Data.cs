@@ -60,7 +60,7 @@ namespace EvriRen.Modules.LanraVexNews.Events
             order.Add("ArticleID");
             parameters.AddRange(new object[] { "@Skip", startRowIndex, "@Take", maximumRows > 0 ? maximumRows : -1 });
             DataTable table = DataAccess.ExecuteTable("SELECT q.*, " + TicketCountSql("q") + " AS RegistratedCount, " +
-                "(SELECT COUNT(*) FROM EventUserItems i WHERE i.ArticleID = q.ArticleID AND IFNULL(i.RecurringID, 0) = IFNULL(q.RecurringID, 0) AND i.IsDeleted = 0 AND i.ApproveStatus = 1) AS ApproveAttendeeCount " +
+                "(SELECT COUNT(*) FROM EventUserItems i WHERE i.ArticleID = q.ArticleID AND IFNULL(i.RecurringID, 0) = IFNULL(q.RecurringID, 0) AND i.IsDeleted = 0 AND i.ApproveStatus = 0) AS ApproveAttendeeCount " +
                 "FROM (" + sql + ") q ORDER BY " + string.Join(", ", order) + " LIMIT @Take OFFSET @Skip", parameters.ToArray());
             table.Columns.Add("EventCosts", typeof(string));
             foreach (DataRow row in table.Rows)

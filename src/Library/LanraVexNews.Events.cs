@@ -9,16 +9,16 @@ using DotNetNuke.Entities.Users;
 namespace EvriRen.Modules.LanraVexNews.Events
 {
     /// <summary>
-    /// A moderator's decision on a registration. Yes and Approved store as approved, No and
-    /// Disapproved as waiting, Reject as rejected (see EventsController.ApproveStatus).
+    /// A moderator's decision on a registration. Yes and Approved store as approved, No as
+    /// waiting, Reject and Disapproved as rejected (see EventsController.ApproveStatus).
     /// </summary>
     public enum ApproveStatus
     {
-        Disapproved = 0,
         No = 0,
         Approved = 1,
         Yes = 1,
-        Reject = 2
+        Reject = 2,
+        Disapproved = 2
     }
 
     public enum IsDeletedStatus : byte
