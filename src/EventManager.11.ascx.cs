@@ -71,13 +71,13 @@ namespace EvriRen.Modules.LanraVexNews
                         // are not cleared.
                         foreach (GridViewRow userRow in gvAddedUsersToEvent.Rows)
                         {
+                            var eachUserInfo = new UserController().GetUser(PortalId, Convert.ToInt32(((HiddenField)userRow.FindControl("hfUserID")).Value));
                             //If payment IS enabled.
                             if (NewsPortalSettings().PaymentEnabled && currentArticle.PaymentEnabled)
                             {
                                 //Calculate the tax amount.
                                 //Get client info.
                                 var bDnn73 = StringHelpers.IsVersion733OrGreater();
-                                var eachUserInfo = new UserController().GetUser(PortalId, Convert.ToInt32(((HiddenField)userRow.FindControl("hfUserID")).Value));
 
                                 // The third argument is true for a real user and false for the
                                 // anonymous id -1. An invalid tax location stops the whole batch.
@@ -164,8 +164,8 @@ namespace EvriRen.Modules.LanraVexNews
                             if (NewsPortalSettings().PaymentEnabled && currentArticle.PaymentEnabled)
                             {
                                 // This tax lookup and the location lookup used for the invoice
-                                // both take UserInfo, the signed-in account, and UserId.
-                                var tax = NewsPortalSettings().GetPortalTaxInfo(UserInfo, StringHelpers.IsVersion733OrGreater(), UserId != -1); //Let's check who you are, and take action if needed.
+                                // both take the user being added.
+                                var tax = NewsPortalSettings().GetPortalTaxInfo(eachUserInfo, StringHelpers.IsVersion733OrGreater(), eachUserInfo.UserID != -1); //Let's check who you are, and take action if needed.
                                 if (!tax.IsValid)
                                 {
                                     lblAddUsersToEventInfo.Text = Localization.GetString("PaymentLocationIsInvalid.Text", EventRegistrationResxFile);
@@ -214,12 +214,13 @@ namespace EvriRen.Modules.LanraVexNews
                                 // invoice.
                                 var invoiceGUID = System.Guid.NewGuid(); //This to show to user.
 
-                                var userLocation = NewsPortalSettings().GetUserLocationInfo(UserInfo, StringHelpers.IsVersion733OrGreater());
+                                var userLocation = NewsPortalSettings().GetUserLocationInfo(eachUserInfo, StringHelpers.IsVersion733OrGreater());
                                 var paymentXML = new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("Payment",
                                     new XAttribute("isSet", "1.0"),
                                     new XElement("UserID", intInsertedID.ToString()),
                                     new XElement("InvoiceGUID", invoiceGUID.ToString()),
                                     new XElement("currency", NewsPortalSettings().PaymentCurrency),
+                                    new XElement("status", payment_status.AfterEvent_Pending.ToString()),
                                     new XElement("NumberOfTickets", numberOfTickets.ToString(CultureInfo.InvariantCulture)),
                                     new XElement("LocatedInAtTimeOfPayment", "Offline")
                                     ));

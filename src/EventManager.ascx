@@ -481,8 +481,6 @@
                         <asp:ListItem Value="Completed" Text="Completed" />
                         <asp:ListItem Value="PendingOffline" Text="Pending (offline payment)" />
                         <asp:ListItem Value="Refunded" Text="Refunded" />
-                        <asp:ListItem Value="PartialComplete" Text="Partially completed" />
-                        <asp:ListItem Value="CancellationReversal" Text="Cancellation reversed" />
                     </asp:DropDownList>
                 </td>
             </tr>

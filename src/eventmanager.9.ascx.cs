@@ -183,7 +183,37 @@ namespace EvriRen.Modules.LanraVexNews
 
                     updatePaymentDetails = true;
                 }
+            }
 
+            EventsDataDB.UpdateRegisterUserToEvent(updatedEvent);
+            EventsDataDB.UpdateEventUser(eventUser);
+
+            if (registrationID > 0)
+                if (eventData.RegistrationCFtemplateID.HasValue)
+                    SaveRegistrationCustomFields(customFieldsData, registrationID, eventData.RegistrationCFtemplateID.Value);
+
+            if (updatePaymentDetails)
+            {
+                EventPayment eventPayment = EventsDataDB.GetEventPayment(registrationID);
+
+                XDocument paymentStructure = eventPayment.PaymentXML;
+                XElement subElement = paymentStructure.Root.XPathSelectElement("payment_data/subtotal");
+
+                eventPayment.Discount = Math.Round(decimal.Parse(tbDiscount.Text), 2, MidpointRounding.AwayFromZero);
+                eventPayment.EstimatedTotal = Math.Round(decimal.Parse(tbEstimatedTotal.Text), 2, MidpointRounding.AwayFromZero);
+                eventPayment.SubTotal = Math.Round(decimal.Parse(tbEditSubtotal.Text), 2, MidpointRounding.AwayFromZero);
+                eventPayment.TaxValue = Math.Round(decimal.Parse(tbTaxValue.Text), 2, MidpointRounding.AwayFromZero);
+                subElement.Value = eventPayment.SubTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                paymentStructure.Root.XPathSelectElement("payment_data/discount").Value = eventPayment.Discount.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                paymentStructure.Root.XPathSelectElement("payment_data/tax_value").Value = eventPayment.TaxValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                paymentStructure.Root.XPathSelectElement("payment_data/estimated_total").Value = eventPayment.EstimatedTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                eventPayment.PaymentXML = paymentStructure;
+                EventsDataDB.UpdateEventUserPaymentDetails(eventPayment);
+            }
+
+            // The status is set and its mails are sent once the registration and its amounts are saved, so the mails carry them.
+            if (NewsPortalSettings().PaymentEnabled && eventData.PaymentEnabled)
+            {
                 if (ddlUserPaymentStatus.SelectedValue == UserPaymentStatusCompleted)
                 {
                     if (EventsDataDB.UpdatePaymentStatusByRegistrationID(registrationID, payment_status.Completed))
@@ -221,32 +251,6 @@ namespace EvriRen.Modules.LanraVexNews
                         }
                     }
                 }
-            }
-
-            EventsDataDB.UpdateRegisterUserToEvent(updatedEvent);
-            EventsDataDB.UpdateEventUser(eventUser);
-
-            if (registrationID > 0)
-                if (eventData.RegistrationCFtemplateID.HasValue)
-                    SaveRegistrationCustomFields(customFieldsData, registrationID, eventData.RegistrationCFtemplateID.Value);
-
-            if (updatePaymentDetails)
-            {
-                EventPayment eventPayment = EventsDataDB.GetEventPayment(registrationID);
-
-                XDocument paymentStructure = eventPayment.PaymentXML;
-                XElement subElement = paymentStructure.Root.XPathSelectElement("payment_data/subtotal");
-
-                eventPayment.Discount = Math.Round(decimal.Parse(tbDiscount.Text), 2, MidpointRounding.AwayFromZero);
-                eventPayment.EstimatedTotal = Math.Round(decimal.Parse(tbEstimatedTotal.Text), 2, MidpointRounding.AwayFromZero);
-                eventPayment.SubTotal = Math.Round(decimal.Parse(tbEditSubtotal.Text), 2, MidpointRounding.AwayFromZero);
-                eventPayment.TaxValue = Math.Round(decimal.Parse(tbTaxValue.Text), 2, MidpointRounding.AwayFromZero);
-                subElement.Value = eventPayment.SubTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                paymentStructure.Root.XPathSelectElement("payment_data/discount").Value = eventPayment.Discount.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                paymentStructure.Root.XPathSelectElement("payment_data/tax_value").Value = eventPayment.TaxValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                paymentStructure.Root.XPathSelectElement("payment_data/estimated_total").Value = eventPayment.EstimatedTotal.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                eventPayment.PaymentXML = paymentStructure;
-                EventsDataDB.UpdateEventUserPaymentDetails(eventPayment);
             }
 
             lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSuccessDark;

@@ -23,7 +23,8 @@ namespace EventManager.Tests
         private void CleanUp()
         {
             host.Query("DELETE FROM EventPayments WHERE EventUserItemID IN (SELECT Id FROM EventUserItems WHERE RecurringID = 3);" +
-                "DELETE FROM EventUserItems WHERE RecurringID = 3; DELETE FROM NewsPortalSettings WHERE SettingName = 'PaymentEnabled';" +
+                "DELETE FROM EventUserItems WHERE RecurringID = 3; DELETE FROM NewsPortalSettings WHERE SettingName IN ('PaymentEnabled', 'PaymentTaxType', 'TaxValue', 'HomeCountry', 'HomeState');" +
+                "DELETE FROM UserProfile WHERE UserID = 5 AND PropertyName IN ('Country', 'Region');" +
                 "UPDATE ArticleEvents SET PaymentEnabled = 0, FixedPrice = 0 WHERE ArticleID = 2;");
         }
 
@@ -58,9 +59,10 @@ namespace EventManager.Tests
         }
 
         [Fact]
-        public void RecordsAPendingOfflinePaymentForEachUserAddedToAPaidEvent()
+        public void RecordsAPendingOfflinePaymentTaxedByTheAddedUsersHomeForEachUserAddedToAPaidEvent()
         {
-            host.Query("INSERT INTO NewsPortalSettings VALUES (0, 'PaymentEnabled', 'True'); UPDATE ArticleEvents SET PaymentEnabled = 1, FixedPrice = 20 WHERE ArticleID = 2;");
+            host.Query("INSERT INTO NewsPortalSettings VALUES (0, 'PaymentEnabled', 'True'), (0, 'PaymentTaxType', '2'), (0, 'TaxValue', '0.1'), (0, 'HomeCountry', 'US'), (0, 'HomeState', 'CA');" +
+                "INSERT INTO UserProfile VALUES (5, 'Country', 'US'), (5, 'Region', 'CA'); UPDATE ArticleEvents SET PaymentEnabled = 1, FixedPrice = 20 WHERE ArticleID = 2;");
             try
             {
                 Browser admin = new Browser(host, "admin");
@@ -70,10 +72,15 @@ namespace EventManager.Tests
                 admin.Post("lbUsernameAdd", "tbxSendToUserName", "bob");
                 admin.Post("btnAddUsersToEvent");
 
-                System.Data.DataTable payments = host.Query("SELECT p.PaymentStatus, p.SubTotal, p.EstimatedTotal FROM EventPayments p JOIN EventUserItems i ON i.Id = p.EventUserItemID WHERE i.RecurringID = 3");
-                Assert.Equal(2, payments.Rows.Count);
-                Assert.All(payments.Rows.Cast<System.Data.DataRow>(), r => Assert.Equal(new object[] { 0L, 20m, 20m }, r.ItemArray));
-                Assert.Contains("Subtotal: 20.00", Regex.Replace(new Browser(host, "admin").Get("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=2&detailid=3"), "<[^>]+>", string.Empty));
+                System.Data.DataTable payments = host.Query("SELECT eu.LastName, p.PaymentStatus, p.SubTotal, p.EstimatedTotal FROM EventPayments p JOIN EventUserItems i ON i.Id = p.EventUserItemID " +
+                    "JOIN EventUsers eu ON eu.EventUserID = i.EventUserID WHERE i.RecurringID = 3 ORDER BY eu.LastName");
+                Assert.Equal(new[] { "Brown|0|20|22", "Clark|0|20|20" }, payments.Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray)));
+                Browser list = new Browser(host, "admin");
+                Assert.Contains("Subtotal: 20.00", Regex.Replace(list.Get("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=2&detailid=3"), "<[^>]+>", string.Empty));
+
+                string bob = list.Html.Substring(list.Html.IndexOf("<b>Bob Brown</b>", System.StringComparison.Ordinal));
+                list.Get(new System.Uri(System.Net.WebUtility.HtmlDecode(Regex.Match(bob, "href='([^']*causalcommand=editUser[^']*)'").Groups[1].Value)).PathAndQuery);
+                Assert.Contains("Tax (10%): 2.00 USD, Total: 22.00 USD", Regex.Replace(list.Html, "<[^>]+>", string.Empty));
             }
             finally
             {

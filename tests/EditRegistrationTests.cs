@@ -74,7 +74,7 @@ namespace EventManager.Tests
 
                 DateTime start = DateTime.UtcNow;
                 admin.Post("btnEditPaymentDetails");
-                admin.Post("btnUpdateUserData", "tbxFirstName", "Erina", "tbxNumberOfTickets", "3", "1_1_cntrl", "Globex", "1_7_ddlControl", "73", "1_8_cbl$1", "82",
+                admin.Post("btnUpdateUserData", "tbxFirstName", "Erina", "tbxEmail", "erina@example.com", "tbxNumberOfTickets", "3", "1_1_cntrl", "Globex", "1_7_ddlControl", "73", "1_8_cbl$1", "82",
                     "ddlUserPaymentStatus", "Completed", "tbEditSubtotal", "30", "tbDiscount", "5", "tbTaxValue", "2.5", "tbEstimatedTotal", "27.5");
                 Assert.Contains("The registration was updated.", admin.Html);
 
@@ -87,7 +87,9 @@ namespace EventManager.Tests
                 Assert.Equal(1L, host.Scalar("SELECT PaymentStatus FROM EventPayments WHERE EventUserItemID = 95"));
                 Assert.Contains("<subtotal>30</subtotal><discount>5</discount><tax_value>2.5</tax_value><estimated_total>27.5</estimated_total>",
                     (string)host.Scalar("SELECT PaymentXML FROM EventPayments WHERE EventUserItemID = 95"));
-                Assert.Contains(host.MailsSince(start), m => m.Contains("To: erin@example.com") && m.Contains("is confirmed"));
+                string[] mails = host.MailsSince(start);
+                Assert.Contains("Dear Erina Guest,", mails.Single(m => m.Contains("To: erina@example.com") && m.Contains("(3 ticket(s)) is confirmed")));
+                Assert.Contains("Payment: Completed, total 27.50", mails.Single(m => m.Contains("To: host@example.com")));
 
                 OpenEditForm(admin, "/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=95", "Erina Guest");
                 Assert.Equal("Erina", admin.Form["EventManager$tbxFirstName"]);
