@@ -25,8 +25,8 @@
     </ul>
 
     <div class="messages">
-        <asp:Label ID="lblSendInvitationsInfo" runat="server" />
-        <asp:Label ID="lblEmailSettingsInfo" runat="server" />
+        <asp:Label ID="lblSendInvitationsInfo" runat="server" EnableViewState="false" />
+        <asp:Label ID="lblEmailSettingsInfo" runat="server" EnableViewState="false" />
     </div>
 
     <%-- ===================== J1, J2: events with registration ===================== --%>
@@ -522,7 +522,7 @@
         </table>
 
         <p>
-            <asp:Label ID="lblregistrationUserDataUpdateInfo" runat="server" />
+            <asp:Label ID="lblregistrationUserDataUpdateInfo" runat="server" EnableViewState="false" />
         </p>
         <p>
             <asp:Button ID="btnUpdateUserData" runat="server" Text="Update" ValidationGroup="CustomFields" OnClick="btnUpdateUserData_Click" />
@@ -576,7 +576,7 @@
             </tr>
         </table>
         <p>
-            <asp:Label ID="lblAddUsersToEventInfo" runat="server" />
+            <asp:Label ID="lblAddUsersToEventInfo" runat="server" EnableViewState="false" />
         </p>
         <p>
             <asp:Button ID="btnAddUsersToEvent" runat="server" Text="Add users to the event" CausesValidation="false" OnClick="btnAddUsersToEvent_Click" />
@@ -742,7 +742,7 @@
                         <asp:TextBox ID="tbxTemplateName" runat="server" Columns="30" />
                         <asp:Button ID="btnSaveEmailTemplate" runat="server" Text="Save template" CausesValidation="false" OnClick="btnSaveEmailTemplate_Click" />
                         <asp:Button ID="btnDeleteEmailTemplate" runat="server" Text="Delete template" CausesValidation="false" OnClick="btnDeleteEmailTemplate_Click" />
-                        <br /><asp:Label ID="lblSaveEmailTemplateInfo" runat="server" />
+                        <br /><asp:Label ID="lblSaveEmailTemplateInfo" runat="server" EnableViewState="false" />
                     </td>
                 </tr>
                 <tr>
@@ -1097,7 +1097,7 @@
         </asp:Panel>
 
         <p>
-            <asp:Label ID="lblSavePaymentSettingsInfo" runat="server" />
+            <asp:Label ID="lblSavePaymentSettingsInfo" runat="server" EnableViewState="false" />
         </p>
         <p>
             <asp:Button ID="btnSavePaymentSettings" runat="server" Text="Save payment settings" ValidationGroup="TaxTypeSettings" OnClick="btnSavePaymentSettings_Click" />

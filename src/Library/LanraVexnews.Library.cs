@@ -102,22 +102,24 @@ namespace EvriRen.Modules.LanraVexnews.Library
 
     /// <summary>
     /// Writes one worksheet as an Excel 2 (BIFF2) file, which spreadsheet programs open: each cell is
-    /// a text record at its row and column (up to 255 bytes of text in the given encoding).
+    /// a text record at its row and column (up to 255 bytes of text). BIFF2 text is in the code page
+    /// the file names, so the text is written in Windows-1252 whatever encoding the caller gives.
     /// </summary>
     public class eds_ExcelWriter
     {
+        private const int CodePage = 1252;
         private readonly BinaryWriter writer;
-        private readonly Encoding encoding;
+        private readonly Encoding encoding = Encoding.GetEncoding(CodePage);
 
         public eds_ExcelWriter(Stream stream, Encoding encoding)
         {
             writer = new BinaryWriter(stream);
-            this.encoding = encoding;
         }
 
         public void BeginWrite()
         {
             WriteRecord(0x0009, new byte[] { 0x02, 0x00, 0x10, 0x00 });
+            WriteRecord(0x0042, BitConverter.GetBytes((ushort)CodePage));
         }
 
         public void WriteCell(int row, int column, string value)
