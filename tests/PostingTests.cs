@@ -128,6 +128,8 @@ namespace EventManager.Tests
                 admin.Get(Link(admin, "<a href='([^']*)'>Edit</a>"));
                 Assert.Contains("Reminders for", admin.Html);
                 Assert.Equal("on", admin.Form[admin.FieldName("cbSendToEventAtendees")]);
+                admin.Post("btnAddPostSettings", "tbxEventPostName", "Workshop reminder 2");
+                Assert.Equal("1|1", host.Scalar("SELECT PostType || '|' || SendToEventAtendees FROM EventPostSettings WHERE Name = 'Workshop reminder 2'"));
             }
             finally
             {
