@@ -36,6 +36,9 @@ namespace EvriRen.Modules.LanraVexNews.Events
         private readonly int registrationId;
         private readonly Dictionary<string, string> fields = new Dictionary<string, string>();
 
+        /// <summary>Each XSLT template compiled once, for the mails to all of a posting's recipients.</summary>
+        private readonly Dictionary<string, XslCompiledTransform> transforms = new Dictionary<string, XslCompiledTransform>();
+
         public EmailNotifications(PortalSettings portalSettings, int userOrRegistrationId, int moduleId, int tabId, NotificationContentType type)
             : this(portalSettings, userOrRegistrationId, type)
         {
@@ -208,8 +211,13 @@ namespace EvriRen.Modules.LanraVexNews.Events
                 return Replace(template, true);
             }
             XDocument data = new XDocument(new XElement("registration", fields.Select(f => new XElement(f.Key, f.Value ?? string.Empty))));
-            XslCompiledTransform transform = new XslCompiledTransform();
-            transform.Load(XmlReader.Create(new StringReader(template)));
+            XslCompiledTransform transform;
+            if (!transforms.TryGetValue(template, out transform))
+            {
+                transform = new XslCompiledTransform();
+                transform.Load(XmlReader.Create(new StringReader(template)));
+                transforms[template] = transform;
+            }
             using (StringWriter output = new StringWriter(CultureInfo.InvariantCulture))
             {
                 transform.Transform(data.CreateReader(), null, output);
