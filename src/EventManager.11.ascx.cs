@@ -50,6 +50,8 @@ namespace EvriRen.Modules.LanraVexNews
 
             var intCounter = 0;
             var intInsertedID = 0;
+            // Set when a step fails, so the message below does not report success.
+            var failed = false;
 
             try
             {
@@ -307,12 +309,14 @@ namespace EvriRen.Modules.LanraVexNews
                     }
                     catch (Exception ex)
                     {
+                        failed = true;
                         DataAccess.LogException(ex, "EventManager_AddUsersToEvent_Click", 1, PortalSettings);
                     }
                 }
             }
             catch (Exception ex)
             {
+                failed = true;
                 DataAccess.LogException(ex, "EventManager - btnAddUsersToEvent_Click", 1, PortalSettings);
             }
 
@@ -324,8 +328,9 @@ namespace EvriRen.Modules.LanraVexNews
             gvAddusersFromRoles.DataSource = null;
             gvAddusersFromRoles.DataBind();
 
-            lblAddUsersToEventInfo.CssClass = LOCAL_CSSGREEN;
-            lblAddUsersToEventInfo.Text = Localization.GetString("RegistratedUsersOK.Text", LocalResourceFile) + " " + intCounter + "  ";
+            // After a failure the message is red and says that not all users were added.
+            lblAddUsersToEventInfo.CssClass = failed ? LOCAL_CSSRED : LOCAL_CSSGREEN;
+            lblAddUsersToEventInfo.Text = Localization.GetString(failed ? "AddUsersToEventFailed.Text" : "RegistratedUsersOK.Text", LocalResourceFile) + " " + intCounter + "  ";
         }
 
         protected void btnCloseAddUsersToEvent_Click(object sender, EventArgs e)

@@ -348,31 +348,32 @@ namespace EvriRen.Modules.LanraVexNews
                          if (!IsPostBack)
                          {
                              decimal dColResult = 0;
+                             // Values are written as numbers in the current culture, with its
+                             // currency digits but without the currency symbol, because the
+                             // Currency check below rejects a symbol. For example, 1234.5 becomes
+                             // "1,234.50" under en-US. The validator sets CultureInvariantValues
+                             // to false, so the same culture decides what parses back.
+                             string currencyFormat = "N" + NumberFormatInfo.CurrentInfo.CurrencyDecimalDigits;
                              if (fillValues)
                              {
                                  Field rv = eventFields.Where(f => f.CustomFieldID == Convert.ToInt32(field["FieldWebserviceID"])).FirstOrDefault();
                                  if (rv != null)
                                  {
-                                     // Values are formatted with "C", meaning the current
-                                     // culture's currency pattern including its symbol. For
-                                     // example, 123.45 becomes "$123.45" under en-US. The
-                                     // validator below sets CultureInvariantValues to false, so
-                                     // the same culture decides what parses back.
-                                     if (rv.Decimal != null) txtCurrency.Text = Convert.ToDecimal(rv.Decimal).ToString("C");
+                                     if (rv.Decimal != null) txtCurrency.Text = Convert.ToDecimal(rv.Decimal).ToString(currencyFormat);
                                  }
                                  else
                                  {
                                      if (field["CusotmField"] != DBNull.Value)
                                      {
                                          if (decimal.TryParse(field["CusotmField"].ToString(), out dColResult))
-                                             txtCurrency.Text = dColResult.ToString("C");
+                                             txtCurrency.Text = dColResult.ToString(currencyFormat);
                                      }
                                  }
                              }
                              else if (field["CusotmField"] != DBNull.Value)
                              {
                                  if (decimal.TryParse(field["CusotmField"].ToString(), out dColResult))
-                                     txtCurrency.Text = dColResult.ToString("C");
+                                     txtCurrency.Text = dColResult.ToString(currencyFormat);
                              }
                          }
 
@@ -401,7 +402,7 @@ namespace EvriRen.Modules.LanraVexNews
                          comCurrency.Type = ValidationDataType.Currency;
                          comCurrency.Operator = ValidationCompareOperator.DataTypeCheck;
                          // Setting this to false makes the currency check use the page's current
-                         // culture. The value formatted with "C" above can then pass it.
+                         // culture. The value formatted above can then pass it.
                          comCurrency.CultureInvariantValues = false;
                          comCurrency.CssClass = "normalred";
                          comCurrency.ErrorMessage = "<br />Invalid format, currency needed (€123,45 / $123.45)";

@@ -215,8 +215,8 @@ namespace EvriRen.Modules.LanraVexNews
                                     // which ends the loop.
                                     DateTime dtval = Convert.ToDateTime(dp.Text);
                                     // The default time is 00:01 whenever the time picker is off,
-                                    // empty, has no colon or does not parse. Only the date part of
-                                    // dtval is kept.
+                                    // empty, has no colon, does not parse or is out of range. Only
+                                    // the date part of dtval is kept.
                                     int h = 0;
                                     int m = 1;
                                     if (!string.IsNullOrEmpty(r[CFDC.RegEx].ToString()))
@@ -237,8 +237,9 @@ namespace EvriRen.Modules.LanraVexNews
                                                 {
                                                     // TryParse writes 0 to its out argument on failure,
                                                     // so both values are reset to keep the pair
-                                                    // consistent.
-                                                    if (!int.TryParse(timesplit[0], out h) || !int.TryParse(timesplit[1], out m))
+                                                    // consistent. An hour or minute out of range,
+                                                    // such as "25:00", is reset the same way.
+                                                    if (!int.TryParse(timesplit[0], out h) || !int.TryParse(timesplit[1], out m) || h < 0 || h > 23 || m < 0 || m > 59)
                                                     {
                                                         h = 0;
                                                         m = 1;
@@ -249,8 +250,7 @@ namespace EvriRen.Modules.LanraVexNews
                                     }
                                     // The date is built as Unspecified so that
                                     // ConvertDateTimeToUTC decides the source zone from the portal
-                                    // settings. Seconds are always 0. Out-of-range hours or
-                                    // minutes make the DateTime constructor throw.
+                                    // settings. Seconds are always 0.
                                     CustomFieldsDB.InsertUpdateDeleteEventRegistrationCustomFieldDateTime(Convert.ToInt32(r[CFDC.FieldID]), regid, EvriRen.Modules.LanraVexNews.CommonHelper.DateTimeHelper.ConvertDateTimeToUTC(new DateTime(dtval.Year, dtval.Month, dtval.Day, h, m, 0, DateTimeKind.Unspecified), this.PortalSettings, pageSizeOverride));
                                 }
                             }

@@ -498,8 +498,8 @@ namespace EvriRen.Modules.LanraVexNews
                 foreach (XElement cost in xEs)
                 {
                     sb.Append(@"<li>");
-                    // CostDescription is concatenated into the HTML as it is, without encoding.
-                    sb.Append(@"<b>" + cost.Element("CostDescription").Value + "</b> = ");
+                    // CostDescription is plain text, so it is HTML-encoded before it goes into the HTML.
+                    sb.Append(@"<b>" + HttpUtility.HtmlEncode(cost.Element("CostDescription").Value) + "</b> = ");
                     sb.Append(@"<b>" + string.Format(FormatCulture, "{0:c}", Convert.ToDecimal(cost.Element("CostPrice").Value, System.Globalization.CultureInfo.InvariantCulture)) + "</b>");
                     sb.Append(@"</li>");
                 }

@@ -54,9 +54,8 @@ namespace EvriRen.Modules.LanraVexNews
                 wb.WriteStartDocument();
                 foreach (DataTable sheet in ds.Tables)
                 {
-                    // The format string has no placeholder, so every worksheet gets the same
-                    // literal name and the sanitized table name is ignored.
-                    wb.WriteStartWorksheet(String.Format("ExportDataWorksheetName", SanitizeName(sheet.TableName)));
+                    // Each worksheet is named after its sanitized table name.
+                    wb.WriteStartWorksheet(String.Format("{0}", SanitizeName(sheet.TableName)));
                     wb.WriteStartRow();
                     foreach (DataColumn column in sheet.Columns)
                     {
@@ -457,9 +456,8 @@ namespace EvriRen.Modules.LanraVexNews
                             lblPhone.Style.Add("text-decoration", "line-through");
                         }
 
-                        // Casting DBNull to DateTime? throws, so a cancelled row must carry a
-                        // CancellationDate value of some kind.
-                        DateTime? cancellationDate = (DateTime?)dataRowView["CancellationDate"];
+                        // A row without a CancellationDate (DBNull) gives null and shows no date.
+                        DateTime? cancellationDate = dataRowView["CancellationDate"] as DateTime?;
                         if (litCancellationDate != null && cancellationDate.HasValue)
                             litCancellationDate.Text = "<br />" + this.cancellationDate + ": " +
                                 GetFormatedDate(cancellationDate.Value) +

@@ -59,6 +59,26 @@ namespace EventManager.Tests
         }
 
         [Fact]
+        public void AFailedRegistrationIsReportedWithTheCountOfUsersAdded()
+        {
+            host.Query("CREATE TRIGGER FailCarol BEFORE INSERT ON EventUserItems WHEN NEW.EventUserID = 4 BEGIN SELECT RAISE(ABORT, 'database is full'); END");
+            try
+            {
+                Browser admin = new Browser(host, "admin");
+                admin.Get(AddToThirdWorkshop);
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "bob");
+                admin.Post("lbUsernameAdd", "tbxSendToUserName", "carol");
+                admin.Post("btnAddUsersToEvent");
+                Assert.Contains("id=\"EventManager_lblAddUsersToEventInfo\" class=\"cssRed\">" + host.Resource("AddUsersToEventFailed") + " 1 ", admin.Html);
+            }
+            finally
+            {
+                host.Query("DROP TRIGGER FailCarol");
+                CleanUp();
+            }
+        }
+
+        [Fact]
         public void RecordsAPendingOfflinePaymentTaxedByTheAddedUsersHomeForEachUserAddedToAPaidEvent()
         {
             host.Query("INSERT INTO NewsPortalSettings VALUES (0, 'PaymentEnabled', 'True'), (0, 'PaymentTaxType', '2'), (0, 'TaxValue', '0.1'), (0, 'HomeCountry', 'US'), (0, 'HomeState', 'CA');" +

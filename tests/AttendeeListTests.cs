@@ -39,5 +39,19 @@ namespace EventManager.Tests
             Assert.Contains("not permitted", new Browser(host, "editor").Get("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=1"));
             Assert.Contains("not permitted", new Browser(host, "user").Get("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=1"));
         }
+
+        [Fact]
+        public void ARegistrationCancelledWithoutADateShowsAsCancelled()
+        {
+            host.Query("INSERT INTO EventUserItems (Id, ArticleID, RecurringID, EventUserID, ModuleID, ApproveStatus, IsDeleted, RegistrationDate) VALUES (76, 2, 2, 2, 1, 1, 2, '2026-12-10 10:00:00')");
+            try
+            {
+                Assert.Contains("Cancelled", RowOf(new Browser(host, "admin").Get("/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=2&detailid=2"), "Bob Brown"));
+            }
+            finally
+            {
+                host.Query("DELETE FROM EventUserItems WHERE Id = 76");
+            }
+        }
     }
 }

@@ -172,6 +172,30 @@ namespace EventManager.Tests
         }
 
         [Fact]
+        public void ShowsAMoneyAnswerAsANumberAndAnOutOfRangeTimeKeepsTheLaterAnswers()
+        {
+            AddPaidRegistration();
+            host.Query("INSERT INTO CustomFields (FieldWebserviceID, TemplateID, Position, FieldTypeWebserviceID, Title) VALUES (13, 1, 13, 5, 'Fee');" +
+                "INSERT INTO EventRegistrationCustomFieldValues (EventRegistrationID, FieldWebserviceID, DecimalValue) VALUES (95, 13, 1234.5);" +
+                "UPDATE CustomFields SET FElement = '<o><dateTime>true</dateTime></o>', RegEx = '<o><IsTimePickerEnabled>true</IsTimePickerEnabled></o>' WHERE FieldWebserviceID = 5");
+            try
+            {
+                Browser admin = new Browser(host, "admin");
+                OpenEditForm(admin, "/Default.aspx?tabid=1&mid=1&causalcommand=registerEvent&newsid=95", "Erin Guest");
+                Assert.Equal("1,234.50", admin.Form["EventManager$1_13_cntrl"]);
+
+                admin.Post("btnUpdateUserData", "1_5_dtDate", "12/24/2026", "1_5_dtDateTime", "25:00", "1_6_cbBit", "on");
+                Assert.Equal(1, Convert.ToInt32(host.Scalar("SELECT BitValue FROM EventRegistrationCustomFieldValues WHERE EventRegistrationID = 95 AND FieldWebserviceID = 6")));
+                Assert.Equal(1234.5m, Convert.ToDecimal(host.Scalar("SELECT DecimalValue FROM EventRegistrationCustomFieldValues WHERE EventRegistrationID = 95 AND FieldWebserviceID = 13")));
+            }
+            finally
+            {
+                host.Query("DELETE FROM CustomFields WHERE FieldWebserviceID = 13; UPDATE CustomFields SET FElement = NULL, RegEx = NULL WHERE FieldWebserviceID = 5");
+                CleanUp();
+            }
+        }
+
+        [Fact]
         public void AnOccurrencesRegistrationOpensAndClosingReturnsToThatOccurrence()
         {
             Browser admin = new Browser(host, "admin");

@@ -31,6 +31,24 @@ namespace EventManager.Tests
             string refused = new Browser(host, "user").Get("/");
             Assert.DoesNotContain("Spring Conference", refused);
             Assert.Contains("not permitted", refused);
+
+            Browser editor = new Browser(host, "editor");
+            Assert.Contains("not permitted", editor.Get("/Default.aspx?tabid=1&mid=1&view=Edit&newsid=1"));
+            Assert.Contains("not permitted", editor.Get("/Default.aspx?tabid=1&mid=1&view=NewCategory&newsid=1"));
+        }
+
+        [Fact]
+        public void ShowsAnEventsCostDescriptionsAsText()
+        {
+            host.Query("UPDATE ArticleEvents SET PaymentEnabled = 1, PaymentByType = 1, CostsPerAttendeeXML = '<costs><cost><CostDescription>Kids &lt;12</CostDescription><CostPrice>5</CostPrice></cost></costs>' WHERE ArticleID = 1");
+            try
+            {
+                Assert.Contains("<li><b>Kids &lt;12</b> = <b>$5.00</b></li>", new Browser(host, "admin").Get("/"));
+            }
+            finally
+            {
+                host.Query("UPDATE ArticleEvents SET PaymentEnabled = 0, PaymentByType = 0, CostsPerAttendeeXML = NULL WHERE ArticleID = 1");
+            }
         }
 
         [Fact]
@@ -60,7 +78,8 @@ namespace EventManager.Tests
             Browser admin = new Browser(host, "admin");
             admin.Get("/");
             admin.Post("cbFilterByCategory", "cbFilterByCategory", "on");
-            admin.Post("btnFilerArticles", "ddlFilterCategorySelect", "1", "tbxFilterStartDate", "");
+            admin.Post("cbFilterByPayed", "cbFilterByPayed", "on");
+            admin.Post("btnFilerArticles", "ddlFilterCategorySelect", "1", "ddlFilterByPayed", "False", "tbxFilterStartDate", "");
             string cookie = admin.Cookie("LanraVexnews1EventManagementData");
             Assert.StartsWith("NewsData=", cookie);
             Assert.DoesNotContain("Category", cookie);
@@ -68,6 +87,7 @@ namespace EventManager.Tests
             admin.Get("/");
             Assert.Equal(new[] { "20270320" }, Starts(admin));
             Assert.Contains("<option selected=\"selected\" value=\"1\">", admin.Html);
+            Assert.Contains("<option selected=\"selected\" value=\"False\">Free</option>", admin.Html);
         }
 
         [Fact]

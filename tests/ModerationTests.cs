@@ -91,6 +91,12 @@ namespace EventManager.Tests
                 string carol = Row(admin, "Carol Clark");
                 admin.Post("ibFooterOK", "ddlFotterCommand", "DisregisterUser", carol + "$chkSelect", "on", carol + "$chkReject", "on");
                 Assert.Equal(2L, host.Scalar("SELECT ApproveStatus FROM EventUserItems WHERE Id = 72"));
+
+                host.Query("INSERT INTO UserRoles (UserID, RoleID) VALUES (4, 5)");
+                admin.Post("ibFooterOK", "ddlFotterCommand", "UreregisterUser", Row(admin, "Bob Brown") + "$chkSelect", "on");
+                Assert.Equal(4, Convert.ToInt32(host.Scalar("SELECT IsDeleted FROM EventUserItems WHERE Id = 71")));
+                Assert.Null(host.Scalar("SELECT 1 FROM UserRoles WHERE UserID = 5 AND RoleID = 5"));
+                Assert.NotNull(host.Scalar("SELECT 1 FROM UserRoles WHERE UserID = 4 AND RoleID = 5"));
             }
             finally
             {

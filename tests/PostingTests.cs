@@ -166,6 +166,24 @@ namespace EventManager.Tests
             }
         }
 
+        [Fact]
+        public void ATemplateThatCannotBeWrittenGivesItsMessageAndKeepsTheText()
+        {
+            host.Query("INSERT INTO NewsModuleSettings VALUES (1, 'TemplatesFolderDetails', 'Missing')");
+            try
+            {
+                Browser admin = new Browser(host, "admin");
+                admin.Get("/Default.aspx?tabid=1&mid=1&causalcommand=addPostSettings&notificationtype=newpost&newsid=1");
+                admin.Post("btnSaveEmailTemplate", "tbxTemplateName", "WelcomeEmail", "tbxEmailTemplateContent", "<p>Welcome</p>");
+                Assert.Contains("class=\"NormalRed\">" + host.Resource("SaveEmailTemplateFailed") + "</span>", admin.Html);
+                Assert.Equal("<p>Welcome</p>", admin.Form[admin.FieldName("tbxEmailTemplateContent")]);
+            }
+            finally
+            {
+                host.Query("DELETE FROM NewsModuleSettings WHERE SettingName = 'TemplatesFolderDetails'");
+            }
+        }
+
         [Theory]
         [InlineData("WelcomeEmail", "  ", "Enter the content of the template.")]
         [InlineData("  ", "<p>Hi</p>", "Enter a file name for the template.")]
