@@ -137,7 +137,7 @@ namespace EvriRen.Modules.LanraVexNews
 																				// path from "/EmailNotifications/" onward, and that
 																				// value is what the load button passes to
 																				// GetEmailTemplate.
-																				ddlAwaitingRegistrationApprovalEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Substring(templateFile.IndexOf("/EmailNotifications/"))));
+																				ddlAwaitingRegistrationApprovalEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
 																}
 																// The load button is enabled only when at least one
 																// template matched.
@@ -179,7 +179,7 @@ namespace EvriRen.Modules.LanraVexNews
 																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixF).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
-																				ddlrejectRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Substring(templateFile.IndexOf("/EmailNotifications/"))));
+																				ddlrejectRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
 																}
 																if (ddlrejectRegistrationEmailTemplate.Items.Count == 0)
 																{
@@ -216,7 +216,7 @@ namespace EvriRen.Modules.LanraVexNews
 																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixG).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
-																				ddlconfirmRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Substring(templateFile.IndexOf("/EmailNotifications/"))));
+																				ddlconfirmRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
 																}
 																if (ddlconfirmRegistrationEmailTemplate.Items.Count == 0)
 																{
@@ -253,7 +253,7 @@ namespace EvriRen.Modules.LanraVexNews
 																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixH).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
-																				ddlpaymentRequestEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Substring(templateFile.IndexOf("/EmailNotifications/"))));
+																				ddlpaymentRequestEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
 																}
 																if (ddlpaymentRequestEmailTemplate.Items.Count == 0)
 																{
@@ -290,7 +290,7 @@ namespace EvriRen.Modules.LanraVexNews
 																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixI).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
-																				ddlUnregisterNotificationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Substring(templateFile.IndexOf("/EmailNotifications/"))));
+																				ddlUnregisterNotificationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
 																}
 																if (ddlUnregisterNotificationEmailTemplate.Items.Count == 0)
 																{

@@ -215,7 +215,7 @@ namespace EvriRen.Modules.LanraVexNews
                             {
                                 rejectReason = txtReasonReject.Text;
                             }
-                            txtReasonReject.Dispose();
+                            if (txtReasonReject != null) txtReasonReject.Dispose();
 
                             EmailNotifications ens = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsApproved);
                             ens.SendReject(rejectReason);
@@ -405,7 +405,7 @@ namespace EvriRen.Modules.LanraVexNews
                             {
                                 rejectReason = txtReasonReject.Text;
                             }
-                            txtReasonReject.Dispose();
+                            if (txtReasonReject != null) txtReasonReject.Dispose();
 
                             ens.SendReject(rejectReason);
 

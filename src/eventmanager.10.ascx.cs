@@ -68,9 +68,9 @@ namespace EvriRen.Modules.LanraVexNews
                                 }
                             }
                         }
-                        // Reached for every row, including rows where FindControl found nothing;
-                        // disposing here only affects the HiddenField instance of this row.
-                        hf.Dispose();
+                        // Reached for every row; a row where FindControl found nothing has no
+                        // field to dispose. Disposing only affects the HiddenField of this row.
+                        if (hf != null) hf.Dispose();
                     }
                 }
 

@@ -35,8 +35,9 @@ namespace EvriRen.Modules.LanraVexNews
             else if (type == 4)
             {
                 CompareValidator validator = new CompareValidator();
-                // ValidatorID keeps IDs unique when several fields use the same code.
-                validator.ID = "CompareValidator(INT)" + row["ValidatorID"].ToString();
+                // ValidatorID keeps IDs unique when several fields use the same code. IDs hold no
+                // parentheses, as the client script uses them as variable names.
+                validator.ID = "CompareValidatorINT" + row["ValidatorID"].ToString();
                 validator.ControlToValidate = valControlIDs;
                 validator.Display = ValidatorDisplay.Dynamic;
                 validator.ErrorMessage = row["ErrorMessage"].ToString();
@@ -50,16 +51,15 @@ namespace EvriRen.Modules.LanraVexNews
             if (type == 1)
             {
                 CompareValidator validator = new CompareValidator();
-                validator.ID = "CompareValidator(DOUBLE)" + row["ValidatorID"].ToString();
+                validator.ID = "CompareValidatorDOUBLE" + row["ValidatorID"].ToString();
                 validator.ControlToValidate = valControlIDs;
                 validator.Display = ValidatorDisplay.Dynamic;
                 validator.ErrorMessage = row["ErrorMessage"].ToString();
                 validator.SetFocusOnError = Convert.ToBoolean((row["SetFocusOnError"]));
                 validator.Operator = ValidationCompareOperator.DataTypeCheck;
-                // The "DOUBLE" check uses the Currency data type, which accepts decimals but only
-                // as many fraction digits as the culture's currency format allows, so e.g. 1.2345
-                // may fail.
-                validator.Type = ValidationDataType.Currency;
+                // The "DOUBLE" check uses the Double data type, so a decimal with any number of
+                // fraction digits, e.g. 1.2345, passes.
+                validator.Type = ValidationDataType.Double;
                 validator.ValidationGroup = "EM_ControlsEdit_Details";
 
                 return validator;

@@ -372,8 +372,8 @@ namespace EvriRen.Modules.LanraVexNews
                 Directory.CreateDirectory(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports));
             }
 
-            // An existing target file is deleted, and a failed delete is ignored. Only when there
-            // is no target file is the registrant export file copied in its place.
+            // An existing target file is deleted, and a failed delete is ignored. The registrant
+            // export file is then copied in its place.
             if (File.Exists(filePath))
             {
                 try
@@ -382,7 +382,7 @@ namespace EvriRen.Modules.LanraVexNews
                 }
                 catch { }
             }
-            else if (File.Exists(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToUserNames)))
+            if (File.Exists(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToUserNames)))
             {
                 File.Copy(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToUserNames), filePath);
             }
@@ -409,22 +409,24 @@ namespace EvriRen.Modules.LanraVexNews
                 // is passed along but only fills a placeholder if the connection string has one.
                 connStr = String.Format(connStr, filePath, true);
 
-                OleDbConnection xlsConn = new OleDbConnection(connStr);
-                xlsConn.Open();
-
-                // The insert is built from the first data row only, and one positional "?"
-                // parameter is added for each of its values in column order, so the parameter
-                // count matches the number of placeholders.
-                using (OleDbCommand xlsCmd = new OleDbCommand(BuildOleDbInsertCommand(ds.Tables[0].Rows[0]), xlsConn))
+                using (OleDbConnection xlsConn = new OleDbConnection(connStr))
                 {
-                    foreach (object value in ds.Tables[0].Rows[0].ItemArray)
-                    {
-                        xlsCmd.Parameters.AddWithValue("?", value.ToString());
-                    }
+                    xlsConn.Open();
 
-                    xlsCmd.ExecuteNonQuery();
+                    // The insert is built from the first data row only, and one positional "?"
+                    // parameter is added for each of its values in column order, so the parameter
+                    // count matches the number of placeholders.
+                    using (OleDbCommand xlsCmd = new OleDbCommand(BuildOleDbInsertCommand(ds.Tables[0].Rows[0]), xlsConn))
+                    {
+                        foreach (object value in ds.Tables[0].Rows[0].ItemArray)
+                        {
+                            xlsCmd.Parameters.AddWithValue("?", value.ToString());
+                        }
+
+                        xlsCmd.ExecuteNonQuery();
+                    }
+                    xlsConn.Close();
                 }
-                xlsConn.Close();
             }
         }
 

@@ -112,7 +112,7 @@ namespace EvriRen.Modules.LanraVexNews
 					{
 						ScriptManager.RegisterStartupScript(singledateuduc, singledateuduc.GetType(), singledateuduc.ClientID, "IncludeRegistrationDatePicker('"+singledateuduc.ClientID+"');",true);
 					}
-					this.includeRegistrationDatePickerJS = this.includeRegistrationDatePickerJS + "$('.registrationdatepicker').datepicker({showOn: 'button', buttonImage:'js/datepickr/calendar.gif', buttonImageOnly: true, dateFormat: '" + new System.Globalization.CultureInfo(System.Threading.Thread.CurrentThread.CurrentCulture.ToString()).DateTimeFormat.ShortDatePattern.ToLower() + "' });";
+					this.includeRegistrationDatePickerJS = this.includeRegistrationDatePickerJS + "$('.registrationdatepicker').datepicker({showOn: 'button', buttonImage:'js/datepickr/calendar.gif', buttonImageOnly: true, dateFormat: '" + new System.Globalization.CultureInfo(System.Threading.Thread.CurrentThread.CurrentCulture.ToString()).DateTimeFormat.ShortDatePattern.ToLower().Replace("yyyy", "yy") + "' });";
 
                 }
 

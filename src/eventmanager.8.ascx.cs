@@ -308,9 +308,8 @@ namespace EvriRen.Modules.LanraVexNews
                                             //Delete registration role 
                                             if (aEvent.EventRegistrationRole.HasValue)
                                             {
-                                                // The value passed to the lookup here is ModuleID,
-                                                // while the approval path passes the event-user id
-                                                // to the same lookup.
+                                                // The lookup takes the event-user id, as on the
+                                                // approval path.
                                                 Nullable<int> RegisteredUserId = EventsDataDB.GetRegistratedUserIDByEventUserID(eventUsersID);
                                                 if (RegisteredUserId.HasValue)
                                                 {
@@ -414,12 +413,12 @@ namespace EvriRen.Modules.LanraVexNews
         #endregion
         #region UserData
         /// <summary>
-        /// Reads a profile property of the user viewing the page. It returns an empty string when
-        /// the property is not defined, and the default value when no value is set.
+        /// Reads a profile property of the given user. It returns an empty string when there is no
+        /// user or the property is not defined, and the default value when no value is set.
         /// </summary>
-        private string GetProfileValue(string ProfilePropertyName)
+        private string GetProfileValue(UserInfo user, string ProfilePropertyName)
         {
-            ProfilePropertyDefinition profileDefinitionPreferedTimeZone = UserInfo.Profile.GetProperty(ProfilePropertyName);
+            ProfilePropertyDefinition profileDefinitionPreferedTimeZone = user == null ? null : user.Profile.GetProperty(ProfilePropertyName);
             if (profileDefinitionPreferedTimeZone == null) { return string.Empty; }
             if (profileDefinitionPreferedTimeZone.PropertyValue == null)  // if PropertyValue==null get Defferent value from DefaultValue
             {
@@ -474,23 +473,23 @@ namespace EvriRen.Modules.LanraVexNews
                                  // list-entry ids, so the id is turned into the entry text. Older
                                  // versions store the text itself.
                                  var isVersion733OrGreater = StringHelpers.IsVersion733OrGreater();
+                                 // The registrant's own account; an attendee without one has no profile.
+                                 UserInfo registrant = currentEventUser.DNNUserID.HasValue ? new UserController().GetUser(PortalId, currentEventUser.DNNUserID.Value) : null;
                             foreach (var col in selectedEmailAddresses)
                             {
                                 switch (col)
                                 {
                                     case "Street":
-                                        // These address values come from the UserInfo profile of
-                                        // the person viewing the page, not from the registrant's
-                                        // profile.
-                                        this.tbxStreet.Text = GetProfileValue("Street");
+                                        // These address values come from the registrant's profile.
+                                        this.tbxStreet.Text = GetProfileValue(registrant, "Street");
                                         break;
                                     case "City":
-                                        this.tbxCity.Text = GetProfileValue("City");
+                                        this.tbxCity.Text = GetProfileValue(registrant, "City");
                                         break;
                                     case "Region":
                                         if (isVersion733OrGreater)
                                         {
-                                            ProfilePropertyDefinition profileDefinitionRegionID = UserInfo.Profile.GetProperty("Region");
+                                            ProfilePropertyDefinition profileDefinitionRegionID = registrant == null ? null : registrant.Profile.GetProperty("Region");
                                             if (profileDefinitionRegionID != null)
                                             {
                                                 if (!string.IsNullOrEmpty(profileDefinitionRegionID.PropertyValue))
@@ -509,14 +508,14 @@ namespace EvriRen.Modules.LanraVexNews
                                         }
                                         else
                                         {
-                                            this.tbxRegion.Text = GetProfileValue("Region");
+                                            this.tbxRegion.Text = GetProfileValue(registrant, "Region");
                                         }
 
                                         break;
                                     case "Country":
                                         if (isVersion733OrGreater)
                                         {
-                                            ProfilePropertyDefinition profileDefinitionCountryID = UserInfo.Profile.GetProperty("Country");
+                                            ProfilePropertyDefinition profileDefinitionCountryID = registrant == null ? null : registrant.Profile.GetProperty("Country");
                                             if (profileDefinitionCountryID != null)
                                             {
                                                 if (!string.IsNullOrEmpty(profileDefinitionCountryID.PropertyValue))
@@ -532,14 +531,14 @@ namespace EvriRen.Modules.LanraVexNews
                                         }
                                         else
                                         {
-                                            this.tbxCountry.Text = GetProfileValue("Country");
+                                            this.tbxCountry.Text = GetProfileValue(registrant, "Country");
                                         }
                                         break;
                                     case "PostalCode":
-                                        this.tbxPostalCode.Text = GetProfileValue("PostalCode");
+                                        this.tbxPostalCode.Text = GetProfileValue(registrant, "PostalCode");
                                         break;
                                     case "Telephone":
-                                        this.tbxTelephone.Text = GetProfileValue("Telephone");
+                                        this.tbxTelephone.Text = GetProfileValue(registrant, "Telephone");
                                         break;
                                 }
                             }

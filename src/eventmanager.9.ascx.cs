@@ -63,13 +63,13 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 if (string.IsNullOrEmpty(tbxFirstName.Text.Trim()))
                 {
-                    lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSuccess;
+                    lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSpecial;
                     lblregistrationUserDataUpdateInfo.Text = Localization.GetString(GeneralLocalization.TypeFirstName, LocalResourceFile);
                     return;
                 }
                 if (string.IsNullOrEmpty(tbxLastName.Text.Trim()))
                 {
-                    lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSuccess;
+                    lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSpecial;
                     lblregistrationUserDataUpdateInfo.Text = Localization.GetString(GeneralLocalization.TypeLastName, LocalResourceFile);
                     return;
                 }
@@ -77,7 +77,7 @@ namespace EvriRen.Modules.LanraVexNews
                     !tbxEmail.Text.Contains("@") ||
                     !StringHelpers.IsValidEmail(tbxEmail.Text.Trim()))
                 {
-                    lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSuccess;
+                    lblregistrationUserDataUpdateInfo.CssClass = CommonCssControlNames.ResultsTextSpecial;
                     lblregistrationUserDataUpdateInfo.Text = Localization.GetString(GeneralLocalization.TypeEmail, LocalResourceFile);
                     return;
                 }

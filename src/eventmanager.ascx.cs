@@ -237,11 +237,11 @@ namespace EvriRen.Modules.LanraVexNews
                     string[] themeDirs = Directory.GetDirectories(emailTemplates);
                     foreach (string themeDir in themeDirs)
                     {
-                        // The value keeps the path from the first "email-templates/" onward. That
-                        // segment stays as typed because Directory.GetDirectories returns each
-                        // entry prefixed with the exact string it was given, so the text before it
-                        // is dropped and the rest stays relative to the module folder.
-                        ddlEmailTemplateTheme.Items.Add(new ListItem(Path.GetFileName(themeDir), themeDir.Substring(themeDir.IndexOf("email-templates/"))));
+                        // The value keeps the path from the first "email-templates/" onward. A
+                        // Windows path's backslashes are turned into slashes first, so the segment
+                        // is found on any host; the text before it is dropped and the rest stays
+                        // relative to the module folder.
+                        ddlEmailTemplateTheme.Items.Add(new ListItem(Path.GetFileName(themeDir), themeDir.Replace('\\', '/').Substring(themeDir.Replace('\\', '/').IndexOf("email-templates/"))));
                     }
                 }
             }
@@ -304,7 +304,7 @@ namespace EvriRen.Modules.LanraVexNews
                     {
                         // Like the theme values, each template value is cut to start at
                         // "email-templates/" so it stays relative to the module root.
-                        ddlEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Substring(path.IndexOf("email-templates/"))));
+                        ddlEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Replace('\\', '/').Substring(path.Replace('\\', '/').IndexOf("email-templates/"))));
                     }
                     // The load button is only enabled when at least one template was listed. If
                     // the folder is missing, the button keeps its earlier state.
@@ -349,7 +349,7 @@ namespace EvriRen.Modules.LanraVexNews
                     string[] themeDirs = Directory.GetDirectories(emailTemplates);
                     foreach (string themeDir in themeDirs)
                     {
-                        items.Add(new ListItem(Path.GetFileName(themeDir), themeDir.Substring(themeDir.IndexOf("email-templates/"))));
+                        items.Add(new ListItem(Path.GetFileName(themeDir), themeDir.Replace('\\', '/').Substring(themeDir.Replace('\\', '/').IndexOf("email-templates/"))));
 
                     }
                 }
@@ -458,7 +458,7 @@ namespace EvriRen.Modules.LanraVexNews
                 var filteredFilePaths = filepaths.Where(p => !p.Contains("_asSeparateMail")).ToList();
                 foreach (var path in filteredFilePaths)
                 {
-                    ddlapprovalNeededEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Substring(path.IndexOf("email-templates/"))));
+                    ddlapprovalNeededEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Replace('\\', '/').Substring(path.Replace('\\', '/').IndexOf("email-templates/"))));
                 }
                 // The load button only works when the chosen theme has at least one listed
                 // template.
@@ -501,7 +501,7 @@ namespace EvriRen.Modules.LanraVexNews
                 var filteredFilePaths = filepaths.Where(p => !p.Contains("_asSeparateMail")).ToList();
                 foreach (var path in filteredFilePaths)
                 {
-                    ddlnewEventRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Substring(path.IndexOf("email-templates/"))));
+                    ddlnewEventRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Replace('\\', '/').Substring(path.Replace('\\', '/').IndexOf("email-templates/"))));
                 }
                 if (ddlnewEventRegistrationEmailTemplate.Items.Count == 0)
                     btnnewEventRegistrationEmailTemplate.Enabled = false;
@@ -541,7 +541,7 @@ namespace EvriRen.Modules.LanraVexNews
                 var filteredFilePaths = filepaths.Where(p => !p.Contains("_asSeparateMail")).ToList();
                 foreach (var path in filteredFilePaths)
                 {
-                    ddlverifyingRegistrationForUnregisteredUsersEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Substring(path.IndexOf("email-templates/"))));
+                    ddlverifyingRegistrationForUnregisteredUsersEmailTemplate.Items.Add(new ListItem(Path.GetFileName(path), path.Replace('\\', '/').Substring(path.Replace('\\', '/').IndexOf("email-templates/"))));
                 }
                 if (ddlverifyingRegistrationForUnregisteredUsersEmailTemplate.Items.Count == 0)
                     btnverifyingRegistrationForUnregisteredUsersEmailTemplate.Enabled = false;

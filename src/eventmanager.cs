@@ -37,9 +37,8 @@ namespace EvriRen.Modules.LanraVexNews
                 //Fallback
                 if (string.IsNullOrEmpty(result))
                 {
-                    // The fallback uses only the <currency> token, so when no localized string
-                    // exists only the currency code is filled in and no amounts appear.
-                    result = "<b>Subtotal:</b> <currency>, <b>Discount: </b> <currency>, <b>Tax: </b> <currency>, <b>Estimated total:</b> <currency>";
+                    // The fallback shows each amount with the currency code.
+                    result = "<b>Subtotal:</b> <sub_total><currency>, <b>Discount: </b> <discount> <currency>, <b>Tax: </b> <tax_value> <currency>, <b>Estimated total:</b> <grand_total> <currency>";
                 }
 
                 if (result.Contains("<currency>"))
@@ -208,7 +207,7 @@ namespace EvriRen.Modules.LanraVexNews
                 //Fallback
                 if (string.IsNullOrEmpty(result))
                 {
-                    result = "<b>Subtotal:</b> <currency>, <b>Discount: </b> <currency>, <b>Tax: </b> <currency>, <b>Estimated total:</b> <currency>";
+                    result = "<b>Subtotal:</b> <sub_total><currency>, <b>Discount: </b> <discount> <currency>, <b>Tax: </b> <tax_value> <currency>, <b>Estimated total:</b> <grand_total> <currency>";
                 }
 
                 if (result.Contains("<currency>"))
@@ -369,16 +368,18 @@ namespace EvriRen.Modules.LanraVexNews
 
             try
             {
-                // An existing file with the same name is overwritten. Write errors are swallowed,
-                // so the list still reloads and no error message is set.
+                // An existing file with the same name is overwritten. A write error, such as a
+                // missing templates folder, is shown and keeps the typed text in the box.
                 File.WriteAllText(path + fileName + extension, tbxEmailTemplateContent.Text.Trim()); 
             }
             catch
             {
+                lblSaveEmailTemplateInfo.CssClass = "NormalRed";
+                lblSaveEmailTemplateInfo.Text = Localization.GetString("SaveEmailTemplateFailed", LocalResourceFile);
+                return;
             }
 
-            // The content box is cleared even if the write failed, so the typed text is lost in
-            // that case.
+            // The content box is cleared once the template is written.
             ddlEmailTemplate.Items.Clear();
 
             tbxEmailTemplateContent.Text = string.Empty;
@@ -396,7 +397,7 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     // As with the theme templates, the value is the path from "Containers/" on, so
                     // GetEmailTemplate finds the file under the module folder.
-                    ddlEmailTemplate.Items.Add(new ListItem(Path.GetFileName(addFolderFile), addFolderFile.Substring(addFolderFile.IndexOf("Containers/"))));
+                    ddlEmailTemplate.Items.Add(new ListItem(Path.GetFileName(addFolderFile), addFolderFile.Replace('\\', '/').Substring(addFolderFile.Replace('\\', '/').IndexOf("Containers/"))));
                 }
 
                 if (ddlEmailTemplate.Items.Count > 0)
