@@ -37,9 +37,9 @@ namespace EvriRen.Modules.LanraVexNews {
             moduleSettings = value; }
 
         private SettingsController.NewsPortalSettings NewsPortalSettings() {
-            return F0jXP9Csty; }
+            return newsPortalSettings; }
         private void NewsPortalSettings(SettingsController.NewsPortalSettings value) {
-            F0jXP9Csty = value; }
+            newsPortalSettings = value; }
 
         private PermissionsController.Permissions UserPermissions() {
             return currentPermissions; }

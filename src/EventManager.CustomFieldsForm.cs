@@ -906,10 +906,10 @@ namespace EvriRen.Modules.LanraVexNews
                                              {
                                                  foreach (DataRow f in dsdelElementChildItems.Tables[0].Rows)
                                                  {
-                                                     ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                                     ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                                      if (Convert.ToBoolean(f[MsLoc.Selected]))
                                                      {
-                                                         ddlCustomField.SelectedValue = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                                         ddlCustomField.SelectedValue = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                                      }
                                                  }
 
@@ -989,10 +989,10 @@ namespace EvriRen.Modules.LanraVexNews
                                                  {
                                                      foreach (DataRow f in dsdelElementChildItems.Tables[0].Rows)
                                                      {
-                                                         ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                                         ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                                          if (Convert.ToBoolean(f[MsLoc.Selected]))
                                                          {
-                                                             ddlCustomField.SelectedValue = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                                             ddlCustomField.SelectedValue = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                                          }
                                                      }
                                                  }
@@ -1052,10 +1052,10 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          foreach (DataRow f in dsdelElementItems.Tables[0].Rows)
                                          {
-                                             ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                             ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                              if (Convert.ToBoolean(f[MsLoc.Selected]))
                                              {
-                                                 ddlCustomField.SelectedValue = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                                 ddlCustomField.SelectedValue = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                              }
                                          }
 
@@ -1105,10 +1105,10 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      foreach (DataRow f in dsdelElementItems.Tables[0].Rows)
                                      {
-                                         ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                         ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                          if (Convert.ToBoolean(f[MsLoc.Selected]))
                                          {
-                                             ddlCustomField.SelectedValue = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                             ddlCustomField.SelectedValue = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                          }
                                      }
 
@@ -1189,7 +1189,7 @@ namespace EvriRen.Modules.LanraVexNews
                                              {
                                                  foreach (DataRow f in dsdelElementChildItems.Tables[0].Rows)
                                                  {
-                                                     ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                                     ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                                  }
 
                                                  if (blnPostback)
@@ -1266,7 +1266,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      foreach (DataRow f in dsdelElementItems.Tables[0].Rows)
                                      {
-                                         ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                         ddlCustomField.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                      }
 
                                      if (blnPostback)
@@ -1337,7 +1337,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  int selectedCounter = 0;
                                  foreach (DataRow f in dsRbl.Tables[0].Rows)
                                  {
-                                     rbl.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                     rbl.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                      if (Convert.ToBoolean(f[MsLoc.Selected]))
                                      {
                                          // Selection is set item by item through a running index
@@ -1358,7 +1358,7 @@ namespace EvriRen.Modules.LanraVexNews
                              {
                                  foreach (DataRow f in dsRbl.Tables[0].Rows)
                                  {
-                                     rbl.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                     rbl.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                  }
                              }
                          }
@@ -1569,7 +1569,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                      // row. Text from the element is placed into the item
                                                      // as-is.
                                                      listItem.Text = "&nbsp;&nbsp;" + f[MsLoc.Text].ToString() + "&nbsp;";
-                                                     listItem.Value = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                                     listItem.Value = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                                      listItem.Attributes.Add("style", "float: left;");
 
                                                      cbl.Items.Add(listItem);
@@ -1650,7 +1650,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                      {
                                                          ListItem listItem = new ListItem();
                                                          listItem.Text = "&nbsp;&nbsp;" + f[MsLoc.Text].ToString() + "&nbsp;";
-                                                         listItem.Value = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                                         listItem.Value = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                                          listItem.Attributes.Add("style", "float: left;");
 
                                                          cbl.Items.Add(listItem);
@@ -1699,7 +1699,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          {
                                              ListItem listItem = new ListItem();
                                              listItem.Text = "&nbsp;&nbsp;" + f[MsLoc.Text].ToString() + "&nbsp;";
-                                             listItem.Value = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                             listItem.Value = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                              listItem.Attributes.Add("style", "float: left;");
 
                                              cbl.Items.Add(listItem);
@@ -1744,7 +1744,7 @@ namespace EvriRen.Modules.LanraVexNews
                                      {
                                          ListItem listItem = new ListItem();
                                          listItem.Text = "&nbsp;&nbsp;" + f[MsLoc.Text].ToString() + "&nbsp;";
-                                         listItem.Value = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                         listItem.Value = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                          listItem.Attributes.Add("style", "float: left;");
 
                                          cbl.Items.Add(listItem);
@@ -1829,7 +1829,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  {
                                                      ListItem listItem = new ListItem();
                                                      listItem.Text = "&nbsp;&nbsp;" + f[MsLoc.Text].ToString() + "&nbsp;";
-                                                     listItem.Value = f[AbaCfVhd.FieldElementWebserviceID].ToString();
+                                                     listItem.Value = f[CustomFieldElementColNames.FieldElementWebserviceID].ToString();
                                                      listItem.Attributes.Add("style", "float: left;");
 
                                                      cbl.Items.Add(listItem);
@@ -1875,7 +1875,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          // On a postback, plain checkbox items are re-added as
                                          // simple items, without the spacing and float style used
                                          // on first load.
-                                         cbl.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[AbaCfVhd.FieldElementWebserviceID].ToString()));
+                                         cbl.Items.Add(new System.Web.UI.WebControls.ListItem(f[MsLoc.Text].ToString(), f[CustomFieldElementColNames.FieldElementWebserviceID].ToString()));
                                      }
 
                                      if (blnCblPostback)

@@ -44,7 +44,7 @@ namespace EvriRen.Modules.LanraVexNews
         #region "Fields"
 
         private SettingsController.NewsModuleSettings moduleSettings;
-        private SettingsController.NewsPortalSettings F0jXP9Csty;
+        private SettingsController.NewsPortalSettings newsPortalSettings;
         private PermissionsController.Permissions currentPermissions;
 
         protected CultureInfo FormatCulture;

@@ -1,7 +1,7 @@
 namespace EvriRen.Modules.LanraVexNews.HelperClasses
 {
     /// <summary>Column names of the custom-field element rows.</summary>
-    public static class AbaCfVhd
+    public static class CustomFieldElementColNames
     {
         public const string FieldElementWebserviceID = "FieldElementWebserviceID";
     }
