@@ -49,7 +49,7 @@ namespace EvriRen.Modules.LanraVexNews {
         protected string GetFormatedDate(DateTime dateTime) {
             // The stored value is treated as UTC and shifted to the site's time zone before any
             // formatting.
-            dateTime = CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC (dateTime, this.PortalSettings, pageSizeOverride);
+            dateTime = CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC (dateTime, this.PortalSettings, timeZoneOverride);
             // The hidden yyyyMMdd span comes first so sorting the column as text orders by date,
             // e.g. 20240315 before 20241102, while the visible dd/MM/yy form would not sort
             // correctly.

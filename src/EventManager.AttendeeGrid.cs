@@ -428,7 +428,7 @@ namespace EvriRen.Modules.LanraVexNews
         }
 
         #region Methods for User Data
-        private void LoadRegistrationUserData(int articleID, Nullable<int> recurringID, int eventUserID, int moduleID)
+        private void LoadRegistrationUserData(int articleID, Nullable<int> recurringID, int eventUserID, int eventUserItemID)
         {
             // On the first load, the panels are switched and the form fields are filled. On a
             // postback, only the custom fields are rebuilt, so that their dynamic controls exist
@@ -447,7 +447,7 @@ namespace EvriRen.Modules.LanraVexNews
                 pnlListOfEventsWithEnabledRegistration.Visible = false;
                 pnlUserData.Visible = true;
                 currentEventUser = EventsDataDB.GetEventUser(eventUserID);
-                registrationInfo = EventsDataDB.GetRegistratedEventUserInfo(articleID, eventIdentifier.RecurringID, moduleID);
+                registrationInfo = EventsDataDB.GetRegistratedEventUserInfo(articleID, eventIdentifier.RecurringID, eventUserItemID);
                 if (this.currentEventUser != null && registrationInfo != null)
                 {
                     tbxFirstName.Text = this.currentEventUser.FirstName;
@@ -475,7 +475,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  var isVersion733OrGreater = StringHelpers.IsVersion733OrGreater();
                                  // The registrant's own account; an attendee without one has no profile.
                                  UserInfo registrant = currentEventUser.DNNUserID.HasValue ? new UserController().GetUser(PortalId, currentEventUser.DNNUserID.Value) : null;
-                            foreach (var col in selectedEmailAddresses)
+                            foreach (var col in profileAddressFields)
                             {
                                 switch (col)
                                 {
@@ -587,7 +587,7 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 pnlUserData.Visible = true;
                 currentEventUser = EventsDataDB.GetEventUser(eventUserID);
-                registrationInfo = EventsDataDB.GetRegistratedEventUserInfo(articleID, recurringID, moduleID);
+                registrationInfo = EventsDataDB.GetRegistratedEventUserInfo(articleID, recurringID, eventUserItemID);
                 if (currentEventUser != null && registrationInfo != null)
                 {
                     // The registration the update button saves; an attendee without an account is user -1.

@@ -33,10 +33,10 @@ namespace EvriRen.Modules.LanraVexNews
         private void LoadCustomFields(int templateGroupID, bool hideValidationGroup, int eventRegistrationID)
         {
             // Loads the field definitions for the template group and also stores the group ID in
-            // ArticleId as a side effect. Every control ID below is built as
+            // customFieldsTemplateGroupId as a side effect. Every control ID below is built as
             // "<group>_<fieldId>_<suffix>". So the same group must be passed on every request, or
             // posted values and view state will not map back onto the rebuilt controls.
-            int _TemplateGroupID = templateGroupID; ArticleId = _TemplateGroupID; customFieldsData = CustomFieldsDB.GetTemplateCustomFieldsLoc(_TemplateGroupID, string.Empty);
+            int _TemplateGroupID = templateGroupID; customFieldsTemplateGroupId = _TemplateGroupID; customFieldsData = CustomFieldsDB.GetTemplateCustomFieldsLoc(_TemplateGroupID, string.Empty);
 
             // With no field rows, the method returns before phCustomFields is made visible. The
             // placeholder then keeps whatever visibility it already had, and nothing is added to
@@ -618,7 +618,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  // null in that case, so the time box below stays empty too.
                                  if (DateTime.TryParse(txtDate.Text, out dInDB))
                                  {
-                                     dateTimeSelected = CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC(dInDB, PortalSettings, pageSizeOverride);
+                                     dateTimeSelected = CommonHelper.DateTimeHelper.ConvertDateTimeFromUTC(dInDB, PortalSettings, timeZoneOverride);
                                      // Only the date part is shown here. The hour and minute of
                                      // the same converted value go into the separate time box
                                      // further down.

@@ -251,7 +251,7 @@ namespace EvriRen.Modules.LanraVexNews
                                     // The date is built as Unspecified so that
                                     // ConvertDateTimeToUTC decides the source zone from the portal
                                     // settings. Seconds are always 0.
-                                    CustomFieldsDB.InsertUpdateDeleteEventRegistrationCustomFieldDateTime(Convert.ToInt32(r[CFDC.FieldID]), regid, EvriRen.Modules.LanraVexNews.CommonHelper.DateTimeHelper.ConvertDateTimeToUTC(new DateTime(dtval.Year, dtval.Month, dtval.Day, h, m, 0, DateTimeKind.Unspecified), this.PortalSettings, pageSizeOverride));
+                                    CustomFieldsDB.InsertUpdateDeleteEventRegistrationCustomFieldDateTime(Convert.ToInt32(r[CFDC.FieldID]), regid, EvriRen.Modules.LanraVexNews.CommonHelper.DateTimeHelper.ConvertDateTimeToUTC(new DateTime(dtval.Year, dtval.Month, dtval.Day, h, m, 0, DateTimeKind.Unspecified), this.PortalSettings, timeZoneOverride));
                                 }
                             }
                             break;

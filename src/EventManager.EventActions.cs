@@ -239,7 +239,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 {
                                     SetControlTitle(Localization.GetString("editUser.text", LocalResourceFile));
-                                    if (articleId == 0 || PageNumber == 0)
+                                    if (articleId == 0 || eventUserId == 0)
                                     {
                                         return;
                                     }
@@ -248,7 +248,7 @@ namespace EvriRen.Modules.LanraVexNews
                                     if (ModuleSettings() != null && (UserPermissions().AddArticleToAll || permissionsController.HasUserEditPermissionsByArticleID(PortalId, ModuleId, UserId, articleId, UserPermissions().AddEditCategories, (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName)), ModuleSettings().UserCanEditOnlyTheirArticles, ModuleSettings().PermissionsPMSource)))
                                     #endregion
                                     {
-                                        LoadRegistrationUserData(articleId, recurringId, PageNumber, DisplayMode);
+                                        LoadRegistrationUserData(articleId, recurringId, eventUserId, eventUserItemId);
                                         if (currentEventUser == null || this.registrationInfo == null)
                                         {
                                             return;
@@ -265,7 +265,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  + " <span class=\"AttendeesEventName\"> '"
                                                  + HttpUtility.HtmlEncode(openedArticle.Title)
                                                  + "'</span></span></a> -> <a href=\""
-                                                 + CreateLinkForEditUser(articleId, recurringId, PageNumber, DisplayMode)
+                                                 + CreateLinkForEditUser(articleId, recurringId, eventUserId, eventUserItemId)
                                                  + "\"><span class=\"AttendeesBack\">["
                                                  + Localization.GetString("edit.user.text", LocalResourceFile)
                                                  + " <span class=\"AttendeesEventName\"> '"
@@ -794,7 +794,7 @@ namespace EvriRen.Modules.LanraVexNews
                         {
                             case "editUser":
                                 {
-                                    if (articleId == 0 || PageNumber == 0)
+                                    if (articleId == 0 || eventUserId == 0)
                                     {
                                         return;
                                     }
@@ -803,7 +803,7 @@ namespace EvriRen.Modules.LanraVexNews
                                     if (ModuleSettings() != null && (UserPermissions().AddArticleToAll || permissionsController.HasUserEditPermissionsByArticleID(PortalId, ModuleId, UserId, articleId, UserPermissions().AddEditCategories, (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName)), ModuleSettings().UserCanEditOnlyTheirArticles, ModuleSettings().PermissionsPMSource)))
                                     #endregion
                                     {
-                                        LoadRegistrationUserData(articleId, recurringId, PageNumber, DisplayMode);
+                                        LoadRegistrationUserData(articleId, recurringId, eventUserId, eventUserItemId);
                                     }
                                     else
                                     {

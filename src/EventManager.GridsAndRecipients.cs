@@ -256,21 +256,21 @@ namespace EvriRen.Modules.LanraVexNews
 
             // When the DataSet has no tables, it is rebuilt from the rows already shown in the
             // grid so that earlier additions carried by the grid are kept.
-            if (attendeeDataSet.Tables.Count == 0)
+            if (sendToRolesDataSet.Tables.Count == 0)
             {
                 // add columns
-                attendeeDataSet.Clear();
-                attendeeDataSet.Tables.Add("EventSendToRole");
-                attendeeDataSet.Tables[0].Columns.Add("RoleId", typeof (int));
-                attendeeDataSet.Tables[0].Columns.Add("RoleName", typeof (string));
+                sendToRolesDataSet.Clear();
+                sendToRolesDataSet.Tables.Add("EventSendToRole");
+                sendToRolesDataSet.Tables[0].Columns.Add("RoleId", typeof (int));
+                sendToRolesDataSet.Tables[0].Columns.Add("RoleName", typeof (string));
                 // get data
                 foreach (GridViewRow gvr in gvSendToRoles.Rows)
                 {
-                    var dr = attendeeDataSet.Tables[0].NewRow();
+                    var dr = sendToRolesDataSet.Tables[0].NewRow();
                     dr["RoleId"] = Convert.ToInt32(((HiddenField) gvr.FindControl("RoleId")).Value);
                     dr["RoleName"] = ((Label) gvr.FindControl("RoleName")).Text;
-                    attendeeDataSet.Tables[0].Rows.Add(dr);
-                    attendeeDataSet.Tables[0].AcceptChanges();
+                    sendToRolesDataSet.Tables[0].Rows.Add(dr);
+                    sendToRolesDataSet.Tables[0].AcceptChanges();
                 } //foreach
             } //if
             // check for double entry...
@@ -297,15 +297,15 @@ namespace EvriRen.Modules.LanraVexNews
             }
             else
             {
-                DataRow dr = attendeeDataSet.Tables[0].NewRow();
+                DataRow dr = sendToRolesDataSet.Tables[0].NewRow();
                 dr["RoleId"] = role.RoleID;
                 dr["RoleName"] = role.RoleName;
-                attendeeDataSet.Tables[0].Rows.Add(dr);
-                attendeeDataSet.Tables[0].AcceptChanges();
+                sendToRolesDataSet.Tables[0].Rows.Add(dr);
+                sendToRolesDataSet.Tables[0].AcceptChanges();
 
-                gvSendToRoles.DataSource = attendeeDataSet;
+                gvSendToRoles.DataSource = sendToRolesDataSet;
                 gvSendToRoles.DataBind();
-                attendeeDataSet.Dispose();
+                sendToRolesDataSet.Dispose();
 
                 tbxSendToUserName.Text = string.Empty;
 
@@ -327,13 +327,13 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     // The DataSet is rebuilt only when it has no tables. The removed role is left
                     // out of the rebuild and put back into the dropdown if it is not there yet.
-                    if (attendeeDataSet.Tables.Count == 0)
+                    if (sendToRolesDataSet.Tables.Count == 0)
                     {
                         // add columns
-                        attendeeDataSet.Clear();
-                        attendeeDataSet.Tables.Add("EventSendToRole");
-                        attendeeDataSet.Tables[0].Columns.Add("RoleId", typeof(int));
-                        attendeeDataSet.Tables[0].Columns.Add("RoleName", typeof(string));
+                        sendToRolesDataSet.Clear();
+                        sendToRolesDataSet.Tables.Add("EventSendToRole");
+                        sendToRolesDataSet.Tables[0].Columns.Add("RoleId", typeof(int));
+                        sendToRolesDataSet.Tables[0].Columns.Add("RoleName", typeof(string));
                         // get data
                         foreach (GridViewRow gvr in gvSendToRoles.Rows)
                         {
@@ -341,11 +341,11 @@ namespace EvriRen.Modules.LanraVexNews
                             // throws on anything else.
                             if (iRoleId != Convert.ToInt32(((HiddenField)gvr.FindControl("RoleId")).Value))
                             {
-                                var dr = attendeeDataSet.Tables[0].NewRow();
+                                var dr = sendToRolesDataSet.Tables[0].NewRow();
                                 dr["RoleId"] = Convert.ToInt32(((HiddenField)gvr.FindControl("RoleId")).Value);
                                 dr["RoleName"] = ((Label)gvr.FindControl("RoleName")).Text;
-                                attendeeDataSet.Tables[0].Rows.Add(dr);
-                                attendeeDataSet.AcceptChanges();
+                                sendToRolesDataSet.Tables[0].Rows.Add(dr);
+                                sendToRolesDataSet.AcceptChanges();
                             }
                             else if (ddlSendToDNNRole.Items.FindByValue(iRoleId.ToString()) == null)
                             {
@@ -355,9 +355,9 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                         }
                     }
-                    gvSendToRoles.DataSource = attendeeDataSet;
+                    gvSendToRoles.DataSource = sendToRolesDataSet;
                     gvSendToRoles.DataBind();
-                    attendeeDataSet.Dispose();
+                    sendToRolesDataSet.Dispose();
                 }
             }
         }
@@ -509,23 +509,23 @@ namespace EvriRen.Modules.LanraVexNews
 
             // Rebuilds the user table from the grid, including the e-mail kept in a hidden field,
             // so that the rebind keeps every earlier recipient.
-            if (categoryDataSet.Tables.Count == 0)
+            if (sendToUsersDataSet.Tables.Count == 0)
             {
                 // add columns
-                categoryDataSet.Clear();
-                categoryDataSet.Tables.Add("EventSendToUsers");
-                categoryDataSet.Tables[0].Columns.Add("UserId", typeof (int));
-                categoryDataSet.Tables[0].Columns.Add("DisplayName", typeof (string));
-                categoryDataSet.Tables[0].Columns.Add("Email", typeof (string));
+                sendToUsersDataSet.Clear();
+                sendToUsersDataSet.Tables.Add("EventSendToUsers");
+                sendToUsersDataSet.Tables[0].Columns.Add("UserId", typeof (int));
+                sendToUsersDataSet.Tables[0].Columns.Add("DisplayName", typeof (string));
+                sendToUsersDataSet.Tables[0].Columns.Add("Email", typeof (string));
                 // get data
                 foreach (GridViewRow gvr in gvSendToUsers.Rows)
                 {
-                    DataRow dr = categoryDataSet.Tables[0].NewRow();
+                    DataRow dr = sendToUsersDataSet.Tables[0].NewRow();
                     dr["UserId"] = Convert.ToInt32(((HiddenField) gvr.FindControl("UserID")).Value);
                     dr["DisplayName"] = ((Label) gvr.FindControl("UserDisplayName")).Text;
                     dr["Email"] = ((HiddenField) gvr.FindControl("UserEmail")).Value;
-                    categoryDataSet.Tables[0].Rows.Add(dr);
-                    categoryDataSet.Tables[0].AcceptChanges();
+                    sendToUsersDataSet.Tables[0].Rows.Add(dr);
+                    sendToUsersDataSet.Tables[0].AcceptChanges();
                 } //foreach
             } //if
             // check for double entry...
@@ -548,19 +548,19 @@ namespace EvriRen.Modules.LanraVexNews
             }
             else
             {
-                DataRow dr = categoryDataSet.Tables[0].NewRow();
+                DataRow dr = sendToUsersDataSet.Tables[0].NewRow();
                 dr["UserId"] = sendToUser.UserID;
                 dr["DisplayName"] = sendToUser.DisplayName;
                 dr["Email"] = sendToUser.Email;
-                categoryDataSet.Tables[0].Rows.Add(dr);
-                categoryDataSet.Tables[0].AcceptChanges();
+                sendToUsersDataSet.Tables[0].Rows.Add(dr);
+                sendToUsersDataSet.Tables[0].AcceptChanges();
 
-                gvSendToUsers.DataSource = categoryDataSet;
+                gvSendToUsers.DataSource = sendToUsersDataSet;
                 gvSendToUsers.DataBind();
                 // The same picker chooses the single users that are added to an event.
-                gvAddedUsersToEvent.DataSource = categoryDataSet;
+                gvAddedUsersToEvent.DataSource = sendToUsersDataSet;
                 gvAddedUsersToEvent.DataBind();
-                categoryDataSet.Dispose();
+                sendToUsersDataSet.Dispose();
 
                 tbxSendToUserName.Text = string.Empty;
 

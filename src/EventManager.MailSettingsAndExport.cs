@@ -364,8 +364,8 @@ namespace EvriRen.Modules.LanraVexNews
         private void ExportDataSetToAccess(DataSet ds)
         {
             // The target file sits in the portal home directory under pathToImportsAndExports and
-            // takes sendToEmailText as its file name.
-            string filePath = Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToEmailText);
+            // takes accessExportFileName as its file name.
+            string filePath = Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + accessExportFileName);
 
             if (!Directory.Exists(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports)))
             {
@@ -382,9 +382,9 @@ namespace EvriRen.Modules.LanraVexNews
                 }
                 catch { }
             }
-            if (File.Exists(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToUserNames)))
+            if (File.Exists(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + registrantsExportFileName)))
             {
-                File.Copy(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToUserNames), filePath);
+                File.Copy(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + registrantsExportFileName), filePath);
             }
             
             bool Is97 = false, Is2007 = false;
@@ -396,14 +396,14 @@ namespace EvriRen.Modules.LanraVexNews
                 string connStr;
                 if (Is2007)
                 {
-                    // The connection string is built from salesTaxLabel, which supplies the data
+                    // The connection string is built from connectionStringDataSource, which supplies the data
                     // source part and leaves a single quote open; the trailing quote here closes
                     // it.
-                    connStr = "Provider=Microsoft.ACE.OLEDB.4.0" + salesTaxLabel + "'";
+                    connStr = "Provider=Microsoft.ACE.OLEDB.4.0" + connectionStringDataSource + "'";
                 }
                 else
                 {
-                    connStr = "Provider=Microsoft.Jet.OLEDB.4.0" + salesTaxLabel + "'";
+                    connStr = "Provider=Microsoft.Jet.OLEDB.4.0" + connectionStringDataSource + "'";
                 }
                 // The format string gets the file path as placeholder {0}; the extra true argument
                 // is passed along but only fills a placeholder if the connection string has one.
@@ -439,7 +439,7 @@ namespace EvriRen.Modules.LanraVexNews
         {
             try
             {
-                string connStr = "Provider=Microsoft.ACE.OLEDB.4.0" + salesTaxLabel + "'";
+                string connStr = "Provider=Microsoft.ACE.OLEDB.4.0" + connectionStringDataSource + "'";
                 connStr = String.Format(connStr, filename);
                 OleDbConnection xlsConn = new OleDbConnection(connStr);
                 xlsConn.Open();
@@ -451,7 +451,7 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 try
                 {
-                    string connStr = "Provider=Microsoft.Jet.OLEDB.4.0" + salesTaxLabel + "'";
+                    string connStr = "Provider=Microsoft.Jet.OLEDB.4.0" + connectionStringDataSource + "'";
                     connStr = String.Format(connStr, filename);
                     OleDbConnection xlsConn = new OleDbConnection(connStr);
                     xlsConn.Open();
@@ -484,7 +484,7 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 #region Export to Excel
 
-                string filePath = Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + sendToUserNames);
+                string filePath = Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports + registrantsExportFileName);
 
                 if (!Directory.Exists(Server.MapPath(PortalSettings.HomeDirectory + pathToImportsAndExports)))
                 {
@@ -537,7 +537,7 @@ namespace EvriRen.Modules.LanraVexNews
         }
 
         /// <summary>
-        /// Builds a literal INSERT for the row's table. Column names come from emailTemplateLookup,
+        /// Builds a literal INSERT for the row's table. Column names come from exportColumns,
         /// and values are the row's cells in column order, quoted with single quotes doubled.
         /// </summary>
         private string BuildInsertStatement(DataRow dr)
@@ -546,7 +546,7 @@ namespace EvriRen.Modules.LanraVexNews
             bool first = true;
 
             sql.AppendFormat("INSERT INTO [{0}$]  (", dr.Table.TableName);
-            foreach (KeyValuePair<string, string> pair in emailTemplateLookup)
+            foreach (KeyValuePair<string, string> pair in exportColumns)
             {
                 if (!first)
                     sql.Append(", ");
@@ -575,16 +575,16 @@ namespace EvriRen.Modules.LanraVexNews
             StringBuilder sql = new StringBuilder();
             bool first = true;
 
-            // The target sheet name comes from paymentCurrencyCode rather than from the row's
+            // The target sheet name comes from exportSheetName rather than from the row's
             // table, and the "$" suffix makes it address a worksheet.
-            sql.AppendFormat("INSERT INTO [{0}$]  (", paymentCurrencyCode);
+            sql.AppendFormat("INSERT INTO [{0}$]  (", exportSheetName);
 
             // Column names are the numbers 1, 2, 3 and so on, one for each entry in
-            // emailTemplateLookup. The value placeholders are counted from the row's columns
+            // exportColumns. The value placeholders are counted from the row's columns
             // instead, so the two counts must match.
             int columnIndex = 1;
 
-            foreach (KeyValuePair<string, string> pair in emailTemplateLookup)
+            foreach (KeyValuePair<string, string> pair in exportColumns)
             {
                 if (!first)
                     sql.Append(", ");
@@ -606,16 +606,16 @@ namespace EvriRen.Modules.LanraVexNews
         }
 
         /// <summary>
-        /// Replaces every character listed in aclToRemove with '_'. A null or empty input returns
+        /// Replaces every character listed in invalidSheetNameChars with '_'. A null or empty input returns
         /// an empty string.
         /// </summary>
         private string SanitizeName(string str)
         {
             if (!string.IsNullOrEmpty(str))
             {
-                for (int i = 0; i < aclToRemove.Length; i++)
+                for (int i = 0; i < invalidSheetNameChars.Length; i++)
                 {
-                    str = str.Replace(aclToRemove[i], '_');
+                    str = str.Replace(invalidSheetNameChars[i], '_');
                 }
                 return str;
             }

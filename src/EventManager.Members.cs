@@ -50,7 +50,7 @@ namespace EvriRen.Modules.LanraVexNews
         protected CultureInfo FormatCulture;
         protected string TotalCount;
         private bool HasActiveFilters;
-        private int ArticleId;
+        private int customFieldsTemplateGroupId;
 
         private Article openedArticle;
         private ArticleEventShortData openedArticleEventData;
@@ -66,8 +66,8 @@ namespace EvriRen.Modules.LanraVexNews
         private readonly string pathToImportsAndExports = "EventExports/";
         private readonly string schedulerFriendlyName = "Event Posts Scheduler";
         private readonly string schedulerType = "EvriRen.Modules.LanraVexNews.Events.EventPostsScheduler, EvriRen.Modules.LanraVexNews";
-        private readonly Dictionary<string, string> emailTemplateLookup = new Dictionary<string, string>();
-        private readonly char[] aclToRemove = { ':', '\\', '/', '?', '*', '[', ']' };
+        private readonly Dictionary<string, string> exportColumns = new Dictionary<string, string>();
+        private readonly char[] invalidSheetNameChars = { ':', '\\', '/', '?', '*', '[', ']' };
 
         private string dateFormat;
         private string topControlTitle, filterBy, confirmation, selectAction, reserved, totalSeats, remaining, unlimited, recurring,

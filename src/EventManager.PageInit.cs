@@ -24,8 +24,8 @@ namespace EvriRen.Modules.LanraVexNews
 
         private int articleId = 0;
         private int? recurringId;
-        private int PageNumber = 0;
-        private int DisplayMode = 0;
+        private int eventUserId = 0;
+        private int eventUserItemId = 0;
         private Dictionary<string, string> QueryParams = null;
         private int SelectedCategoryId = 0;
             protected PlaceHolder pnlDinamicTreeView;
@@ -208,17 +208,17 @@ namespace EvriRen.Modules.LanraVexNews
 
                     if (QueryParams.ContainsKey("detailid"))
                     {
-                        // The detailid value is read twice: here as PageNumber, and below as
+                        // The detailid value is read twice: here as eventUserId, and below as
                         // recurringId when an article is present. The edit-user link sends it
                         // twice: the event user first, then the occurrence when there is one.
-                        Int32.TryParse(QueryParams["detailid"].Split(',')[0], out PageNumber);
+                        Int32.TryParse(QueryParams["detailid"].Split(',')[0], out eventUserId);
                     }
 
                     if (QueryParams.ContainsKey("categoryid"))
                     {
-                        // categoryid is stored as DisplayMode. It is read again further down to
+                        // categoryid is stored as eventUserItemId. It is read again further down to
                         // build ArticleFilter.
-                        Int32.TryParse(QueryParams["categoryid"], out DisplayMode);
+                        Int32.TryParse(QueryParams["categoryid"], out eventUserItemId);
                     }
                     /* end query variable */
 

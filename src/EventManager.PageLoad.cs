@@ -45,7 +45,7 @@ namespace EvriRen.Modules.LanraVexNews
                         {
                             // TryParse leaves 0 when the value is missing or not a number. Zero is
                             // treated as "none" by the checks below.
-                            int.TryParse(QueryParams["mctl"], out PageNumber);
+                            int.TryParse(QueryParams["mctl"], out eventUserId);
                         }
 
                         if (QueryParams.ContainsKey("articleID"))
@@ -58,9 +58,9 @@ namespace EvriRen.Modules.LanraVexNews
                             switch (QueryParams["ctl"])
                             {
                                 case GeneralConstants.CONTROL_KEY_VIEW_ATTENDEE_LIST:
-                                    // Both a page number and an article id are needed before
+                                    // Both an event user id and an article id are needed before
                                     // registration data is read.
-                                    if (PageNumber != 0 && articleId != 0)
+                                    if (eventUserId != 0 && articleId != 0)
                                     {
                                         if (currentEventUser == null || registrationInfo == null)
                                         {

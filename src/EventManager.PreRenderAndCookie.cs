@@ -68,7 +68,7 @@ namespace EvriRen.Modules.LanraVexNews
 						{
 							if (cfparenthiddenfield.CustomFieldTypeID == (int)CustomFieldTypes.MultipleChoice)
 							{
-								DropDownList parentclientddl = (DropDownList)phCustomFields.FindControl(this.ArticleId + "_" + cfparenthiddenfield.CustomFieldID + "_ddlControl");
+								DropDownList parentclientddl = (DropDownList)phCustomFields.FindControl(this.customFieldsTemplateGroupId + "_" + cfparenthiddenfield.CustomFieldID + "_ddlControl");
 								if (parentclientddl != null)
 								{
 									hfParenSelectedValue.Value += parentclientddl.ClientID + "=" + cfparenthiddenfield.SelectedValue + ";";
@@ -76,7 +76,7 @@ namespace EvriRen.Modules.LanraVexNews
 							}
 							else if (cfparenthiddenfield.CustomFieldTypeID == (int)CustomFieldTypes.CheckBoxList)
 							{
-								CheckBoxList parentclientddl = (CheckBoxList)phCustomFields.FindControl(this.ArticleId + "_" + cfparenthiddenfield.CustomFieldID + "_cbl");
+								CheckBoxList parentclientddl = (CheckBoxList)phCustomFields.FindControl(this.customFieldsTemplateGroupId + "_" + cfparenthiddenfield.CustomFieldID + "_cbl");
 								if (parentclientddl != null)
 								{
 									string[] splitparentselectedvalues = cfparenthiddenfield.SelectedValues.Split("^".ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
@@ -91,17 +91,17 @@ namespace EvriRen.Modules.LanraVexNews
                     }
                 }
 
-				if (this.ArticleId != 0 && this.TriggeredByItems.Count > 0)
+				if (this.customFieldsTemplateGroupId != 0 && this.TriggeredByItems.Count > 0)
 				{
                     foreach (CFLastTriggerdByList cflasttriggerbylist in this.TriggeredByItems)
                     {
                         if (cflasttriggerbylist.CustomFieldTypeID == (int)CustomFieldTypes.MultipleChoice)
                         {
-                            hfCFLastTriggerdByList.Value += "|" + this.ArticleId + "_" + cflasttriggerbylist.TriggeredCustomFieldID + "_hfCFLastTriggerdByList|ddl_" + cflasttriggerbylist.TriggerdBySelectedValue;
+                            hfCFLastTriggerdByList.Value += "|" + this.customFieldsTemplateGroupId + "_" + cflasttriggerbylist.TriggeredCustomFieldID + "_hfCFLastTriggerdByList|ddl_" + cflasttriggerbylist.TriggerdBySelectedValue;
                         }
                         else if (cflasttriggerbylist.CustomFieldTypeID == (int)CustomFieldTypes.CheckBoxList)
                         {
-                            hfCFLastTriggerdByList.Value += "|" + this.ArticleId + "_" + cflasttriggerbylist.TriggeredCustomFieldID + "_hfCFLastTriggerdByList|cbl_" + cflasttriggerbylist.TriggerdBySelectedValues;
+                            hfCFLastTriggerdByList.Value += "|" + this.customFieldsTemplateGroupId + "_" + cflasttriggerbylist.TriggeredCustomFieldID + "_hfCFLastTriggerdByList|cbl_" + cflasttriggerbylist.TriggerdBySelectedValues;
                         }
                     }
 				}

@@ -185,7 +185,7 @@ namespace EvriRen.Modules.LanraVexNews
 
         Dictionary<string, string> currencies;
 		string selectedSortField;
-		int? pageSizeOverride = null;
+		int? timeZoneOverride = null;
 		String ArticleFilter = String.Empty;
 		DateTime? filterStartDate = null;
         private bool CanAccess = true;
@@ -212,14 +212,14 @@ namespace EvriRen.Modules.LanraVexNews
 		/// Built once for each control instance. It always has six entries, one per lookup, in the
 		/// order shown.
 		/// </summary>
-		string[] selectedEmailAddresses = new string[] { StringResources.StringLookup.GetString(16512), StringResources.StringLookup.GetString(16528), StringResources.StringLookup.GetString(8500), StringResources.StringLookup.GetString(8470), StringResources.StringLookup.GetString(16540), StringResources.StringLookup.GetString(16564) };
+		string[] profileAddressFields = new string[] { StringResources.StringLookup.GetString(16512), StringResources.StringLookup.GetString(16528), StringResources.StringLookup.GetString(8500), StringResources.StringLookup.GetString(8470), StringResources.StringLookup.GetString(16540), StringResources.StringLookup.GetString(16564) };
 
-		System.Data.DataSet attendeeDataSet = new System.Data.DataSet();
+		System.Data.DataSet sendToRolesDataSet = new System.Data.DataSet();
 
 		System.Data.DataSet addUsersRolesDataSet = new System.Data.DataSet();
 
 
-		System.Data.DataSet categoryDataSet = new System.Data.DataSet();
+		System.Data.DataSet sendToUsersDataSet = new System.Data.DataSet();
 
 		System.Data.DataSet postSettingsDataSet = new System.Data.DataSet();
 
@@ -249,10 +249,10 @@ namespace EvriRen.Modules.LanraVexNews
 
 		List<System.Web.UI.Control> StartupControls = new List<System.Web.UI.Control>();
 
-		string sendToUserNames = StringResources.StringLookup.GetString(36954);
-		string sendToEmailText = StringResources.StringLookup.GetString(37006);
-		string paymentCurrencyCode = StringResources.StringLookup.GetString(37062);
-		string salesTaxLabel = StringResources.StringLookup.GetString(37106);
+		string registrantsExportFileName = StringResources.StringLookup.GetString(36954);
+		string accessExportFileName = StringResources.StringLookup.GetString(37006);
+		string exportSheetName = StringResources.StringLookup.GetString(37062);
+		string connectionStringDataSource = StringResources.StringLookup.GetString(37106);
 
 		#endregion
 
