@@ -49,18 +49,18 @@ namespace EvriRen.Modules.LanraVexNews
         }
 
         /// <summary>
-        /// Chooses the edit link by post type: "0" edits the event and "1" edits the attendee. Any
+        /// Chooses the edit link by post type: "0" edits an invitation and "1" edits a reminder. Any
         /// other value gives "#", so the anchor stays on the page.
         /// </summary>
         protected string CreateLinkForEdit(object _Id, object _PostType)
         {
             if (_PostType.ToString() == "0")
             {
-                return BuildEditEventLink(Convert.ToInt32(_Id));
+                return BuildEditInvitationLink(Convert.ToInt32(_Id));
             }
             if (_PostType.ToString() == "1")
             {
-                return BuildEditAttendeeLink(Convert.ToInt32(_Id));
+                return BuildEditReminderLink(Convert.ToInt32(_Id));
             }
             return "#";
         }
@@ -69,7 +69,7 @@ namespace EvriRen.Modules.LanraVexNews
         /// Builds its article and recurrence segments from the articleId and recurringId members of
         /// the control, not from the bound row. Only _ID comes from the caller.
         /// </summary>
-        private String BuildEditEventLink(Int32 _ID)
+        private String BuildEditInvitationLink(Int32 _ID)
         {
             String ArLink = String.Empty;
             String RecLink = String.Empty;
@@ -92,14 +92,14 @@ namespace EvriRen.Modules.LanraVexNews
             return UrlResolve.GetUrl(TabId, ModuleId, KeyManager.EditNewsUrlKey, NewsPortalSettings().UseAdminNoSkinUrl, new List<String>
                                                                                                           {
                                                                                                               ArticleFilter,
-                                                                                                              KeyManager.EditItemUrlKey,
+                                                                                                              KeyManager.EditInvitationUrlKey,
                                                                                                               KeyManager.ItemIDUrlKey + _ID,
                                                                                                               ArLink,
                                                                                                               RecLink
                                                                                                           });
         }
 
-        private String BuildEditAttendeeLink(Int32 _ID)
+        private String BuildEditReminderLink(Int32 _ID)
         {
             String ArLink = String.Empty;
             String RecLink = String.Empty;
@@ -118,7 +118,7 @@ namespace EvriRen.Modules.LanraVexNews
             return UrlResolve.GetUrl(TabId, ModuleId, KeyManager.EditNewsUrlKey, NewsPortalSettings().UseAdminNoSkinUrl, new List<String>
                                                                                                           {
                                                                                                               ArticleFilter,
-                                                                                                              KeyManager.EditEventUrlKey,
+                                                                                                              KeyManager.EditReminderUrlKey,
                                                                                                               KeyManager.ItemIDUrlKey + _ID,
                                                                                                               ArLink,
                                                                                                               RecLink

@@ -184,10 +184,10 @@ namespace EvriRen.Modules.LanraVexNews
 
         protected void cbFilterByPermissionsByArticle_CheckedChanged(object sender, EventArgs e)
         {
-            cbFilterByPermissionsByArticleClick();
+            UpdatePermissionsByArticleFilter();
         }
 
-        protected void cbFilterByPermissionsByArticleClick()
+        protected void UpdatePermissionsByArticleFilter()
         {
             if (cbFilterByPermissionsByArticle.Checked)
             {

@@ -236,7 +236,7 @@ namespace EvriRen.Modules.LanraVexNews {
                                             // The id is valid, set the dropdown, update our filter return, and denote that filters are being modified
                                             filterSettings = true;
                                             cbFilterByPermissionsByArticle.Checked = true;
-                                            cbFilterByPermissionsByArticleClick();
+                                            UpdatePermissionsByArticleFilter();
                                             ddlFilterByPermissionsByArticle.SelectedValue = filters[EventConstants.FilterPermissionsState].ToString();
                                             filterPermissionsByEvent = filters[EventConstants.FilterPermissionsState].ToString();
                                             this.HasActiveFilters = true;

@@ -17,9 +17,9 @@ namespace EvriRen.Modules.LanraVexNews.LinkManager
         public const string RegisterPostUrlKey = "causalcommand=editUser";
         public const string EventUserIDUrlKey = "detailid=";
         public const string EventUserItemIDUrlKey = "categoryid=";
-        public const string EditItemUrlKey = "causalcommand=editPostSettings&notificationtype=newpost";
+        public const string EditInvitationUrlKey = "causalcommand=editPostSettings&notificationtype=newpost";
         /// <summary>A reminder's edit link: the hidden command the screen opens reminders for editing under.</summary>
-        public static readonly string EditEventUrlKey = "causalcommand=" + EvriRen.Modules.LanraVexNews.StringResources.StringLookup.XTeXSOS9RL(960) + "&notificationtype=newpost";
+        public static readonly string EditReminderUrlKey = "causalcommand=" + EvriRen.Modules.LanraVexNews.StringResources.StringLookup.XTeXSOS9RL(960) + "&notificationtype=newpost";
         public const string ItemIDUrlKey = "EditEventPostSettingsID=";
         public const string SendInvitationsUrlKey = "causalcommand=sendInvitations";
         public const string SendRemindersUrlKey = "causalcommand=sendReminders";
