@@ -354,7 +354,7 @@ namespace EvriRen.Modules.LanraVexNews
             gvArticleList.Sort("", System.Web.UI.WebControls.SortDirection.Descending);
 
             //Filtering
-            var intArticleWriter = UserId.ToString();
+            var strArticleWriter = UserId.ToString();
 
             // When users may edit only their own articles, a non-admin is always limited to their
             // own UserId. That limit is enforced again below after the author filter, so a chosen
@@ -363,12 +363,12 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                 {
-                    intArticleWriter = string.Empty;
+                    strArticleWriter = string.Empty;
                 }
             }
             else
             {
-                intArticleWriter = string.Empty;
+                strArticleWriter = string.Empty;
             }
 
             var strCategory = string.Empty;
@@ -408,19 +408,19 @@ namespace EvriRen.Modules.LanraVexNews
                             {
                                 if (int.TryParse(filterArray[1], out itemID))
                                 {
-                                    intArticleWriter = itemID.ToString();
+                                    strArticleWriter = itemID.ToString();
                                 }
                             }
                             else
                             {
-                                intArticleWriter = UserId.ToString();
+                                strArticleWriter = UserId.ToString();
                             }
                         }
                         else
                         {
                             if (int.TryParse(filterArray[1], out itemID))
                             {
-                                intArticleWriter = itemID.ToString();
+                                strArticleWriter = itemID.ToString();
                             }
                         }
                     }
@@ -431,7 +431,7 @@ namespace EvriRen.Modules.LanraVexNews
                             strGroup = itemID.ToString();
                             // A group filter clears the writer filter so that the two do not
                             // combine.
-                            intArticleWriter = string.Empty;
+                            strArticleWriter = string.Empty;
                         }
                     }
                 }
@@ -442,7 +442,7 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     if (!UserInfo.IsSuperUser && !UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                     {
-                        intArticleWriter = UserId.ToString();
+                        strArticleWriter = UserId.ToString();
                     }
                 }
             }
@@ -452,7 +452,7 @@ namespace EvriRen.Modules.LanraVexNews
                 strGroup = string.Empty;
                 if (!UserInfo.IsSuperUser && !UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                 {
-                    intArticleWriter = UserId.ToString();
+                    strArticleWriter = UserId.ToString();
                 }
             }
 
@@ -506,14 +506,14 @@ namespace EvriRen.Modules.LanraVexNews
                 filterCreateDate = SqlDateTime.MinValue.Value;
             }
 
-            var pageCount = 0;
+            var pageSize = 0;
             // Ten rows per page are used when the page-size choice is not a number.
-            if (!int.TryParse(ddlEventListNumberOfRows.SelectedValue, out pageCount))
+            if (!int.TryParse(ddlEventListNumberOfRows.SelectedValue, out pageSize))
             {
-                pageCount = 10;
+                pageSize = 10;
             }
 
-            ConfigureArticleQuery(strCategory, intArticleWriter, strGroup, strOrderBy, strOrderBy2, strFeatured, strPayed, strPublished, strApproved, strLogicalOperator, strPermissionsByArticle, 0, pageCount, true, filterCreateDate);
+            ConfigureArticleQuery(strCategory, strArticleWriter, strGroup, strOrderBy, strOrderBy2, strFeatured, strPayed, strPublished, strApproved, strLogicalOperator, strPermissionsByArticle, 0, pageSize, true, filterCreateDate);
 
             SaveListStateCookie(true);
             gvArticleList.Visible = true;

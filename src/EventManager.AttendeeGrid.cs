@@ -25,10 +25,10 @@ namespace EvriRen.Modules.LanraVexNews
             // Footer command handler: the footer drop-down picks one bulk action, which is applied
             // to every row whose "chkSelect" box is ticked. "Select" is the placeholder entry and
             // means no action.
-            var ddlSignInSelecedValue = (DropDownList)gvEventAttendess.FooterRow.FindControl("ddlFotterCommand");
-            if (ddlSignInSelecedValue != null && ddlSignInSelecedValue.SelectedValue != "Select")
+            var ddlFooterCommand = (DropDownList)gvEventAttendess.FooterRow.FindControl("ddlFotterCommand");
+            if (ddlFooterCommand != null && ddlFooterCommand.SelectedValue != "Select")
             {
-                switch (ddlSignInSelecedValue.SelectedValue)
+                switch (ddlFooterCommand.SelectedValue)
                 {
                     case "DeleteRegistration":
                         {
@@ -354,7 +354,7 @@ namespace EvriRen.Modules.LanraVexNews
             }
             // This line runs even when no action was chosen. If the footer drop-down was not
             // found, it throws here.
-            ddlSignInSelecedValue.Dispose();
+            ddlFooterCommand.Dispose();
             // This line is reached only when no redirect has happened: no action chosen, an
             // exception was swallowed, or event settings were missing. It reloads the filtered
             // list.
@@ -418,13 +418,13 @@ namespace EvriRen.Modules.LanraVexNews
         /// </summary>
         private string GetProfileValue(UserInfo user, string ProfilePropertyName)
         {
-            ProfilePropertyDefinition profileDefinitionPreferedTimeZone = user == null ? null : user.Profile.GetProperty(ProfilePropertyName);
-            if (profileDefinitionPreferedTimeZone == null) { return string.Empty; }
-            if (profileDefinitionPreferedTimeZone.PropertyValue == null)  // if PropertyValue==null get Defferent value from DefaultValue
+            ProfilePropertyDefinition profileProperty = user == null ? null : user.Profile.GetProperty(ProfilePropertyName);
+            if (profileProperty == null) { return string.Empty; }
+            if (profileProperty.PropertyValue == null)  // if PropertyValue==null get Defferent value from DefaultValue
             {
-                return profileDefinitionPreferedTimeZone.DefaultValue;
+                return profileProperty.DefaultValue;
             }
-            return profileDefinitionPreferedTimeZone.PropertyValue;
+            return profileProperty.PropertyValue;
         }
 
         #region Methods for User Data

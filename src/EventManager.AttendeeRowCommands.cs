@@ -172,16 +172,16 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     // The Init commands only switch panels in the row that raised the command, and
                     // no data is changed. The cast expects a LinkButton as the command source.
-                    GridViewRow grVr1 = (GridViewRow)((LinkButton)e.CommandSource).NamingContainer;
+                    GridViewRow gridRow = (GridViewRow)((LinkButton)e.CommandSource).NamingContainer;
 
-                    Panel panelOne = (Panel)grVr1.FindControl("pnlbtnApprove");
-                    if (panelOne != null) { panelOne.Visible = false; }
+                    Panel pnlButtons = (Panel)gridRow.FindControl("pnlbtnApprove");
+                    if (pnlButtons != null) { pnlButtons.Visible = false; }
 
                     // Shows the reason panel. Its reason text is read by the later
                     // rejectUserApprove command on the same row.
-                    Panel panel2 = grVr1.FindControl("pnlUserapprove") as Panel; ;
-                    panel2.Width = 750;
-                    panel2.Visible = true;
+                    Panel pnlReason = gridRow.FindControl("pnlUserapprove") as Panel; ;
+                    pnlReason.Width = 750;
+                    pnlReason.Visible = true;
                 }
 
                 if (e.CommandName == "rejectUserApprove")
@@ -357,14 +357,14 @@ namespace EvriRen.Modules.LanraVexNews
                 // actual work.
                 if (e.CommandName == "deleteButtonInit")
                 {
-                    GridViewRow grVr1 = (GridViewRow)((LinkButton)e.CommandSource).NamingContainer;
+                    GridViewRow gridRow = (GridViewRow)((LinkButton)e.CommandSource).NamingContainer;
 
-                    Panel panelOne = (Panel)grVr1.FindControl("pnlbtnApprove");
-                    if (panelOne != null) { panelOne.Visible = false; }
+                    Panel pnlButtons = (Panel)gridRow.FindControl("pnlbtnApprove");
+                    if (pnlButtons != null) { pnlButtons.Visible = false; }
 
-                    Panel panel2 = grVr1.FindControl("pnlUserdelete") as Panel;
-                    panel2.Width = 750;
-                    panel2.Visible = true;
+                    Panel pnlReason = gridRow.FindControl("pnlUserdelete") as Panel;
+                    pnlReason.Width = 750;
+                    pnlReason.Visible = true;
                 }
                 #endregion Delete Init
 

@@ -848,15 +848,15 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      if (blnDynamicEnabled)
                                      {
-                                         string childWebserviceID2 = string.Empty;
-                                         string[] arrayParentID2 = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                                         string parentElementIds = string.Empty;
+                                         string[] parentFieldIds = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                                          // For each parent, the first saved entry that has an
                                          // element ID counts as that parent's selection. It is
                                          // recorded in parentHiddenFields and in
                                          // TriggeredByItems, and appended to a ";"-terminated
                                          // list. For example, parent selections 7 and 9 give
                                          // "7;9;".
-                                         foreach (string parentAll in arrayParentID2)
+                                         foreach (string parentAll in parentFieldIds)
                                          {
                                              Func<Field, bool> funcGetddDynamic = null;
                                              funcGetddDynamic = (r => r.CustomFieldID == Convert.ToInt32(parentAll));
@@ -887,7 +887,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                      if (!TriggeredByItems.Contains(hiddenfieldTrigger))
                                                          TriggeredByItems.Add(hiddenfieldTrigger);
 
-                                                     childWebserviceID2 += listParentValues[0].FieldElementId.Value + ";";
+                                                     parentElementIds += listParentValues[0].FieldElementId.Value + ";";
                                                  }
                                              }
                                          }
@@ -896,11 +896,11 @@ namespace EvriRen.Modules.LanraVexNews
                                          // stays disabled. It then holds two placeholder items:
                                          // the one added at the start and the one added in this
                                          // branch.
-                                         if (childWebserviceID2.Length > 0)
+                                         if (parentElementIds.Length > 0)
                                          {
                                              DataSet dsdelElementChildItems =
                                                  CustomFieldsDB.GetMultiControlsElementsLocEditArticlesWithValuesByParentElementIDList(eventRegistrationID,
-                                                     Convert.ToInt32(field["FieldWebserviceID"]), childWebserviceID2); // This are PARENT Websevicese IDs
+                                                     Convert.ToInt32(field["FieldWebserviceID"]), parentElementIds); // This are PARENT Websevicese IDs
 
                                              if (dsdelElementChildItems.Tables[0].Rows.Count > 0)
                                              {
@@ -1445,7 +1445,7 @@ namespace EvriRen.Modules.LanraVexNews
                          // Set when a checkbox list has several parents. Each parent may then
                          // contribute several selected element IDs, and all of them are combined.
                          bool dynamicOptionsActivated = false; // If more than one checkbox list item field triggers one field
-                         int childWebserviceID = 0;
+                         int singleParentIdOfThisList = 0;
                          if (Convert.ToBoolean(field["CurrentEventFieldIsChild"]))
                          {
                              string[] arrayParentID = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1469,7 +1469,7 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      if (arrayParentID.Length == 1)
                                      {
-                                         childWebserviceID = Convert.ToInt32(arrayParentID[0]);
+                                         singleParentIdOfThisList = Convert.ToInt32(arrayParentID[0]);
                                      }
                                      else
                                      {
@@ -1493,16 +1493,16 @@ namespace EvriRen.Modules.LanraVexNews
                                  {
                                      if (dynamicOptionsActivated)
                                      {
-                                         // childWebserviceID2 collects every selected element ID
+                                         // parentElementIds collects every selected element ID
                                          // across all parents, each followed by ";". strIDCsv is
                                          // reset for each parent and trimmed of its last ";", and
                                          // is stored for that parent alone. For example, parent A
                                          // with 3 and 4 gives "3;4", parent B with 8 gives "8",
                                          // and the combined value is "3;4;8;".
-                                         string childWebserviceID2 = string.Empty;
+                                         string parentElementIds = string.Empty;
                                          string strIDCsv = string.Empty;
-                                         string[] arrayParentIDCSV2 = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                                         foreach (string parent in arrayParentIDCSV2)
+                                         string[] parentFieldIds = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                                         foreach (string parent in parentFieldIds)
                                          {
                                              Func<Field, bool> funcGetCblDynamic = null;
                                              funcGetCblDynamic = (r => r.CustomFieldID == Convert.ToInt32(parent));
@@ -1516,7 +1516,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                  {
                                                      if (l.FieldElementId.HasValue)
                                                      {
-                                                         childWebserviceID2 += l.FieldElementId.Value + ";";
+                                                         parentElementIds += l.FieldElementId.Value + ";";
                                                          strIDCsv += l.FieldElementId.Value + ";";
                                                      }
                                                  }
@@ -1548,11 +1548,11 @@ namespace EvriRen.Modules.LanraVexNews
                                              }
                                          }
 
-                                         if (childWebserviceID2.Length > 0)
+                                         if (parentElementIds.Length > 0)
                                          {
                                              DataSet dsSingleChildItems =
                                                  CustomFieldsDB.GetMultiControlsElementsLocEditArticlesWithValuesByParentElementIDs(eventRegistrationID,
-                                                     Convert.ToInt32(field["FieldWebserviceID"]), childWebserviceID2); // This are PARENT Websevicese IDs
+                                                     Convert.ToInt32(field["FieldWebserviceID"]), parentElementIds); // This are PARENT Websevicese IDs
 
                                              if (dsSingleChildItems.Tables[0].Rows.Count > 0)
                                              {
@@ -1623,7 +1623,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                  // This field is saved and will be user to find the current selected value for the parent
                                                  CustomFieldsParentHiddenField hiddenfieldSaved = new CustomFieldsParentHiddenField();
-                                                 hiddenfieldSaved.CustomFieldID = Convert.ToInt32(childWebserviceID);
+                                                 hiddenfieldSaved.CustomFieldID = Convert.ToInt32(singleParentIdOfThisList);
                                                  hiddenfieldSaved.SelectedValues = strIDCsv;
                                                  hiddenfieldSaved.CustomFieldTypeID = (int)CFControlType.CheckboxList;
 
@@ -1632,7 +1632,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                  // This will fill the LAST TRIGGERED BY FIELD
                                                  CFLastTriggerdByList hiddenfieldTrigger = new CFLastTriggerdByList();
-                                                 hiddenfieldTrigger.TriggerdByCustomFieldID = Convert.ToInt32(childWebserviceID);
+                                                 hiddenfieldTrigger.TriggerdByCustomFieldID = Convert.ToInt32(singleParentIdOfThisList);
                                                  hiddenfieldTrigger.TriggerdBySelectedValues = strIDCsv;
                                                  hiddenfieldTrigger.TriggeredCustomFieldID = Convert.ToInt32(field["FieldWebserviceID"]);
                                                  hiddenfieldTrigger.CustomFieldTypeID = (int)CFControlType.CheckboxList;
@@ -1789,7 +1789,7 @@ namespace EvriRen.Modules.LanraVexNews
                                      // skipped, and the numeric ones are rebuilt as "3;4;".
                                      if (lastTrggeredBy.Contains(_TemplateGroupID + "_" + field["FieldWebserviceID"].ToString() + "_hfCFLastTriggerdByList"))
                                      {
-                                         int postbackSelectedValueOfParentsSum = 0;
+                                         int postbackSelectedValueOfParent = 0;
                                          string postbackSelectedValueOfParents = string.Empty;
                                          string[] valueStrings = lastTrggeredBy.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -1804,9 +1804,9 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                  foreach (string str in valueStringFinale)
                                                  {
-                                                     if (int.TryParse(str, out postbackSelectedValueOfParentsSum))
+                                                     if (int.TryParse(str, out postbackSelectedValueOfParent))
                                                      {
-                                                         postbackSelectedValueOfParents += postbackSelectedValueOfParentsSum + ";";
+                                                         postbackSelectedValueOfParents += postbackSelectedValueOfParent + ";";
                                                      }
                                                  }
                                              }

@@ -19,11 +19,12 @@ namespace EvriRen.Modules.LanraVexNews
     public partial class EventManager : AdminModuleBase
     {
         /// <summary>
-        /// Saves each custom-field answer for one registration. Control IDs are built as i + "_" +
-        /// FieldID + a per-type suffix (LoadCustomFields), so i must be the template id the controls
-        /// were created with, or no control is found and the field is silently skipped.
+        /// Saves each custom-field answer for one registration. Control IDs are built as
+        /// templateGroupID + "_" + FieldID + a per-type suffix (LoadCustomFields), so templateGroupID
+        /// must be the template id the controls were created with, or no control is found and the
+        /// field is silently skipped.
         /// </summary>
-        private void SaveRegistrationCustomFields(DataSet dsFields, int regid, int i)
+        private void SaveRegistrationCustomFields(DataSet dsFields, int regid, int templateGroupID)
         {
             if (phCustomFields.Controls.Count < 1)
                 return;
@@ -46,14 +47,14 @@ namespace EvriRen.Modules.LanraVexNews
                     switch ((CFControlType)Convert.ToInt32(r[CFDC.ControlType]))
                     {
                         case CFControlType.TextBox:
-                            TextBox t = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox t = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (t != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, t.Text);
                             }
                             break;
                         case CFControlType.DynamicHTMLTextBox:
-                            DNNRichTextEditControl dh = (DNNRichTextEditControl)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrlRich");
+                            DNNRichTextEditControl dh = (DNNRichTextEditControl)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrlRich");
                             if (dh != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldRText(Convert.ToInt32(r[CFDC.FieldID]), regid, (dh.Value == null ? "" : dh.Value.ToString()));
@@ -64,7 +65,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // the loop goes on to the next field.
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     // A blank box deletes the stored value. Non-blank text that
@@ -88,7 +89,7 @@ namespace EvriRen.Modules.LanraVexNews
                         case CFControlType.DecimalTextBox:
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     if (wn.Text.Trim().Length == 0)
@@ -114,7 +115,7 @@ namespace EvriRen.Modules.LanraVexNews
                         case CFControlType.MoneyTextBox:
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     if (wn.Text.Trim().Length == 0)
@@ -137,7 +138,7 @@ namespace EvriRen.Modules.LanraVexNews
                             catch (Exception ex) { DataAccess.LogException(ex, "Error updating custom field. Error check value supplied or field required.", 1, PortalSettings); }
                             break;
                         case CFControlType.Url:
-                            TextBox url = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox url = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (url != null)
                             {
                                 // Writing the trimmed text back into the box means the redisplayed
@@ -157,7 +158,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.Email:
-                            TextBox email = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox email = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (email != null)
                             {
                                 email.Text = email.Text.Trim();
@@ -184,21 +185,21 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.Text:
-                            TextBox te = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox te = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (te != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, te.Text);
                             }
                             break;
                         case CFControlType.RichText:
-                            TextBox rt = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox rt = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (rt != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, rt.Text);
                             }
                             break;
                         case CFControlType.DateTimePicker:
-                            TextBox dp = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_dtDate");
+                            TextBox dp = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_dtDate");
                             if (dp != null)
                             {
                                 dp.Text = dp.Text.Trim();
@@ -226,7 +227,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         var cfattr = XDocument.Parse(r[CFDC.RegEx].ToString());
                                         if (cfattr.Root.Element("IsTimePickerEnabled") != null && Convert.ToBoolean(cfattr.Root.Element("IsTimePickerEnabled").Value))
                                         {
-                                            TextBox tptime = (TextBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_dtDateTime");
+                                            TextBox tptime = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_dtDateTime");
                                             if (tptime != null && tptime.Text.Contains(":"))
                                             {
                                                 string[] timesplit = tptime.Text.Split(new char[] { ':' });
@@ -256,7 +257,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.CheckBox:
-                            CheckBox wbc = (CheckBox)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cbBit");
+                            CheckBox wbc = (CheckBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cbBit");
                             if (wbc != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldBit(Convert.ToInt32(r[CFDC.FieldID]), regid, wbc.Checked);
@@ -267,7 +268,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // or an empty or non-numeric selection leaves the field with no stored
                             // choice.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
-                            DropDownList dd = (DropDownList)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_ddlControl");
+                            DropDownList dd = (DropDownList)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_ddlControl");
                             if (dd != null)
                             {
                                 if (!string.IsNullOrEmpty(dd.SelectedValue))
@@ -281,7 +282,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.RadioButtonsSingle:
-                            RadioButtonList rbl = (RadioButtonList)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_rblRadio");
+                            RadioButtonList rbl = (RadioButtonList)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_rblRadio");
                             // As with the dropdown, the clean runs even when the control is not
                             // found.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
@@ -298,7 +299,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.CheckBoxListMulty:
-                            CheckBoxList cbl = (CheckBoxList)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_cbl");
+                            CheckBoxList cbl = (CheckBoxList)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cbl");
                             // The list is cleared and then one row is inserted per checked item.
                             // With nothing checked, no rows remain.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
@@ -320,13 +321,13 @@ namespace EvriRen.Modules.LanraVexNews
                             // hfUploadFieldState lists the fields that hold a file as "|40;41;"
                             // (LoadCustomFields); ";" around the id keeps 2 from matching "12". A
                             // listed field ("SWTC") keeps its file unless a new one is posted.
-                            string l = hfUploadFieldState.Value.Replace("|", ";").Contains(";" + r[CFDC.FieldID].ToString() + ";") ? "SWTC" : string.Empty;
+                            string storedFileState = hfUploadFieldState.Value.Replace("|", ";").Contains(";" + r[CFDC.FieldID].ToString() + ";") ? "SWTC" : string.Empty;
                             string savepathcf = PortalSettings.HomeDirectory + "Articles/" + articleId + "/CF/";
-                            FileUpload filecf = (FileUpload)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_btnUpload");
+                            FileUpload filecf = (FileUpload)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_btnUpload");
                             // The && binds tighter than ||. This branch runs when the control is
                             // missing, or when there is no posted file and the state is not
                             // "SWTC". It removes the previous file and clears the stored name.
-                            if (filecf == null || !filecf.HasFile && l != "SWTC")
+                            if (filecf == null || !filecf.HasFile && storedFileState != "SWTC")
                             {
                                 string previousfile = EvriRen.Modules.LanraVexNews.CustomFields.CustomFieldsDB.GetEventRegistrationCustomFieldTextValue(Convert.ToInt32(r[CFDC.FieldID]), regid);
                                 // The file is deleted before the value is cleared. Delete errors
@@ -343,10 +344,10 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 EvriRen.Modules.LanraVexNews.CustomFields.CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, string.Empty);
 
-                                HtmlInputButton DownloadBtn = (HtmlInputButton)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_btnImageRemove");
-                                if (DownloadBtn != null)
+                                HtmlInputButton btnImageRemove = (HtmlInputButton)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_btnImageRemove");
+                                if (btnImageRemove != null)
                                 {
-                                    DownloadBtn.Style["display"] = "none";
+                                    btnImageRemove.Style["display"] = "none";
                                 }
                             }
                             else if (filecf.HasFile)
@@ -378,7 +379,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, fn);
 
-                                Panel DownloadDiv = (Panel)(object)phCustomFields.FindControl(i + "_" + r[CFDC.FieldID].ToString() + "_imgAndEdit");
+                                Panel DownloadDiv = (Panel)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_imgAndEdit");
                                 if (DownloadDiv != null)
                                 {
                                     DownloadDiv.Controls.Clear();
@@ -389,7 +390,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 // After a successful save, the field is listed in the hidden
                                 // field, so a later save without a new file keeps this one.
-                                if (filecf != null && filecf.HasFile && l != "SWTC")
+                                if (filecf != null && filecf.HasFile && storedFileState != "SWTC")
                                 {
                                     if (hfUploadFieldState.Value.Contains("|"))
                                     {

@@ -28,7 +28,7 @@ namespace EvriRen.Modules.LanraVexNews
                 // The panel starts hidden and is shown only after the access check passes and the
                 // navigation is built, so any early exit or exception leaves it hidden.
                 pnlMainWrapper.Visible = false;
-                var _isPermittedDenied = false;
+                var _filtersRestored = false;
 
                 if (CanAccess)
                 {
@@ -256,44 +256,44 @@ namespace EvriRen.Modules.LanraVexNews
                     // Other permitted users get no admin menu.
                     if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                     {
-                        var _indentSB = new StringBuilder();
+                        var _navigationSB = new StringBuilder();
                         var _forceMinimized = "minimized";
 
                         var _cleanText = Request.QueryString["cleanText"];
 
                         var _hasCTLKey = QueryParams.ContainsKey("ctl");
 
-                        _indentSB.AppendLine("<ul>");
+                        _navigationSB.AppendLine("<ul>");
 
                         // When an item's condition matches, the word "minimized" is written into
                         // its anchor tag. Home gets it when there is no ctl or when ctl is
                         // EditArticle.
-                        _indentSB.AppendLine("<li><a " + (_hasCTLKey == false || QueryParams["ctl"] == "EditArticle" ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter } )
+                        _navigationSB.AppendLine("<li><a " + (_hasCTLKey == false || QueryParams["ctl"] == "EditArticle" ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter } )
                                                               + ">" + LocalizeString("adminNavOptions") + "</a></li>");
 
 
 
-                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_ARTICLE ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, HtmlControlConstants.CONTROL_KEY_MODULE_CONFIG } )
+                        _navigationSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_ARTICLE ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, HtmlControlConstants.CONTROL_KEY_MODULE_CONFIG } )
                                                       + ">" + LocalizeString("adminNavManageArticles") + "</a></li>");
 
 
                         // The event settings item covers the settings, attendee list and event
                         // edit controls, and only when no article is selected.
-                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_VIEW_ATTENDEE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_EVENT_SETT) ? _forceMinimized : "") + " href=\"" + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS })
+                        _navigationSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_VIEW_ATTENDEE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_EVENT_SETT) ? _forceMinimized : "") + " href=\"" + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string>() { ArticleFilter, GeneralConstants.CONTROL_KEY_MODIFY_EVENT_SETTINGS })
                                                       + "\">" + LocalizeString("adminNavEventSettings") + "</a></li>");
 
 
-                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_STYLE || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_STYLE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_MODULE_STYLE) ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_STYLE } )
+                        _navigationSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && (QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_STYLE || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_STYLE_LIST || QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_EDIT_MODULE_STYLE) ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_STYLE } )
                                                       + ">" + LocalizeString("adminNavStyleSettings") + "</a></li>");
 
 
-                        _indentSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_LAYOUT ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_LAYOUT } )
+                        _navigationSB.AppendLine("<li><a " + (articleId == 0 && _hasCTLKey == true && QueryParams["ctl"] == GeneralConstants.CONTROL_KEY_MODULE_LAYOUT ? _forceMinimized : "") + " " + UrlResolve.GetUrl(TabId, ModuleId, "Home", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter, GeneralConstants.CONTROL_KEY_MODULE_LAYOUT } )
                                                       + ">" + LocalizeString("adminNavLayout") + "</a></li>");
 
 
-                        _indentSB.AppendLine("</ul>");
+                        _navigationSB.AppendLine("</ul>");
 
-                        liAdminNavigation.Text = _indentSB.ToString();
+                        liAdminNavigation.Text = _navigationSB.ToString();
                     }
 
                     pnlMainWrapper.Visible = true;
@@ -334,17 +334,17 @@ namespace EvriRen.Modules.LanraVexNews
                         {
                             if (QueryParams["cleanText"] == "returnFiltered")
                             {
-                                _isPermittedDenied = RestoreFiltersFromCookie(true);
+                                _filtersRestored = RestoreFiltersFromCookie(true);
                             }
                         }
                         else if (!QueryParams.ContainsKey("ctl") || QueryParams["ctl"] == "EditArticle")
                         {
-                            _isPermittedDenied = RestoreFiltersFromCookie(true);
+                            _filtersRestored = RestoreFiltersFromCookie(true);
                         }
 
                         // The default query runs unless the restored filters apply and some filter
                         // is active.
-                        if (!(_isPermittedDenied && HasActiveFilters))
+                        if (!(_filtersRestored && HasActiveFilters))
                         {
                             if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                             {

@@ -137,9 +137,9 @@ namespace EvriRen.Modules.LanraVexNews
                 this.ddlHomeCountry.Items.Clear();
                 this.ddlHomeCountry.Items.Add(new ListItem("DefaultDDLText", ""));
                 IEnumerable<ListEntryInfo> countryCollection = (new ListController()).GetListEntryInfoItems("Country");
-                foreach (ListEntryInfo countryctry in countryCollection)
+                foreach (ListEntryInfo country in countryCollection)
                 {
-                    this.ddlHomeCountry.Items.Add(new ListItem(countryctry.Text, countryctry.Value));
+                    this.ddlHomeCountry.Items.Add(new ListItem(country.Text, country.Value));
                 }
 
                 //Load ddlHomeRegion

@@ -76,13 +76,13 @@ namespace EvriRen.Modules.LanraVexNews
 							}
 							else if (cfparenthiddenfield.CustomFieldTypeID == (int)CustomFieldTypes.CheckBoxList)
 							{
-								CheckBoxList parentclientddl = (CheckBoxList)phCustomFields.FindControl(this.customFieldsTemplateGroupId + "_" + cfparenthiddenfield.CustomFieldID + "_cbl");
-								if (parentclientddl != null)
+								CheckBoxList parentclientcbl = (CheckBoxList)phCustomFields.FindControl(this.customFieldsTemplateGroupId + "_" + cfparenthiddenfield.CustomFieldID + "_cbl");
+								if (parentclientcbl != null)
 								{
 									string[] splitparentselectedvalues = cfparenthiddenfield.SelectedValues.Split("^".ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
 									if (splitparentselectedvalues.Length > 0)
 									{
-										hfParenSelectedValue.Value += parentclientddl.ClientID + "=" + cfparenthiddenfield.SelectedValues + ";";
+										hfParenSelectedValue.Value += parentclientcbl.ClientID + "=" + cfparenthiddenfield.SelectedValues + ";";
 									}
 								}
 							}

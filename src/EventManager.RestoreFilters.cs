@@ -17,14 +17,14 @@ namespace EvriRen.Modules.LanraVexNews {
         /// <summary>
         /// Attempts to load the previously stored filter information from cookies
         /// </summary>
-        /// <param name="session">Whether to read the cookie from the request (true) or from the response (false)</param>
+        /// <param name="fromRequest">Whether to read the cookie from the request (true) or from the response (false)</param>
         /// <returns>True if the values were valid and the filters were loaded, false if not</returns>
-        private bool RestoreFiltersFromCookie(bool session) {
+        private bool RestoreFiltersFromCookie(bool fromRequest) {
             bool cookiesRead = false;
             bool filterSettings = false;
             HttpCookie userSettings;
 
-            if (session) {
+            if (fromRequest) {
                 // The cookie name includes the user id, so each user on the same browser has a
                 // separate cookie. Reading from the response picks up a value set earlier in the
                 // same request that has not yet reached the client.
@@ -63,10 +63,10 @@ namespace EvriRen.Modules.LanraVexNews {
                 string filterPayedStates = string.Empty;
                 string filterGridColumns = string.Empty;
                 string orderByDirection = string.Empty;
-                string orderBy = string.Empty;
+                string orderBySecond = string.Empty;
                 string orderByDirectionSecond = string.Empty;
                 string articleFilterColumns = string.Empty;
-                string articleFilterDirection = string.Empty;
+                string articleFilterColumnsSecond = string.Empty;
                 DateTime filterStartDate = DateTime.UtcNow;
                 string filterGroups = string.Empty;
                 int numberOfRows = 10;
@@ -311,11 +311,11 @@ namespace EvriRen.Modules.LanraVexNews {
                                 #region Order By Columns 2nd Check
                                 // Check for an order by column
                                 if (filters.ContainsKey(EventConstants.FilterGridColumns2nd)) {
-                                    orderBy = filters[EventConstants.FilterGridColumns2nd];
+                                    orderBySecond = filters[EventConstants.FilterGridColumns2nd];
                                     // If the value is in the dropdown, update our filter return and denote that filters are being modified
-                                    if (ddlOrderBySecond.Items.FindByValue(orderBy) != null) {
+                                    if (ddlOrderBySecond.Items.FindByValue(orderBySecond) != null) {
                                         // The id is valid, set the dropdown, update our filter return, and denote that filters are being modified
-                                        ddlOrderBySecond.SelectedValue = orderBy;
+                                        ddlOrderBySecond.SelectedValue = orderBySecond;
 
                                         // An order needs to be present for an order by to be valid
                                         if (filters.ContainsKey(EventConstants.FilterBoolOrder2nd)) {
@@ -323,11 +323,9 @@ namespace EvriRen.Modules.LanraVexNews {
 
                                             if (ddlOrderTypeSecond.Items.FindByValue(orderByDirectionSecond) != null) {
                                                 ddlOrderTypeSecond.SelectedValue = orderByDirectionSecond;
-                                                // Here the secondary sort is placed into the
-                                                // articleFilterDirection argument, so that argument
-                                                // holds a second column and direction, not only a
-                                                // direction.
-                                                articleFilterDirection = orderBy + ArticleConstants.FilterOrderDirectionDelimiter + orderByDirectionSecond;
+                                                // The secondary sort is joined the same way as
+                                                // the first: column, direction delimiter, direction.
+                                                articleFilterColumnsSecond = orderBySecond + ArticleConstants.FilterOrderDirectionDelimiter + orderByDirectionSecond;
                                                 filterSettings = true;
                                             }
                                         }
@@ -421,7 +419,7 @@ namespace EvriRen.Modules.LanraVexNews {
                                 }
 
                                 // If no sort has been denoted (somehow) set the sort by the newest item
-                                if ((string.IsNullOrEmpty(articleFilterColumns)) && (string.IsNullOrEmpty(articleFilterDirection))) {
+                                if ((string.IsNullOrEmpty(articleFilterColumns)) && (string.IsNullOrEmpty(articleFilterColumnsSecond))) {
                                     articleFilterColumns = EventConstants.FilterNewestEvents;
                                 }
 
@@ -431,7 +429,7 @@ namespace EvriRen.Modules.LanraVexNews {
                                     // 10 rows skips 30 rows. This call runs before PageIndex is
                                     // set below, so the query is configured with the stored page,
                                     // not the one the grid may fall back to.
-                                    ConfigureArticleQuery(filterCategories, filterGroupOrAuthors, filterGroups, articleFilterColumns, articleFilterDirection, filterFeaturedStates, filterPayedStates, filterPublishStates, filterOtherSetting, filterOtherSetting2, filterPermissionsByEvent, (currentPage * numberOfRows), numberOfRows, true, filterStartDate);
+                                    ConfigureArticleQuery(filterCategories, filterGroupOrAuthors, filterGroups, articleFilterColumns, articleFilterColumnsSecond, filterFeaturedStates, filterPayedStates, filterPublishStates, filterOtherSetting, filterOtherSetting2, filterPermissionsByEvent, (currentPage * numberOfRows), numberOfRows, true, filterStartDate);
                                     // The method returns true only when the query was configured
                                     // without throwing; any exception from ConfigureArticleQuery
                                     // is swallowed and leaves the result false, even though
@@ -520,7 +518,7 @@ namespace EvriRen.Modules.LanraVexNews {
 
                                 // Attempt to load in the articles
                                 try {
-                                    ConfigureArticleQuery(filterCategories, filterGroupOrAuthors, filterGroups, articleFilterColumns, articleFilterDirection, filterFeaturedStates, filterPayedStates, filterPublishStates, filterOtherSetting, filterOtherSetting2, filterPermissionsByEvent, (currentPage * numberOfRows), numberOfRows, true, filterStartDate);
+                                    ConfigureArticleQuery(filterCategories, filterGroupOrAuthors, filterGroups, articleFilterColumns, articleFilterColumnsSecond, filterFeaturedStates, filterPayedStates, filterPublishStates, filterOtherSetting, filterOtherSetting2, filterPermissionsByEvent, (currentPage * numberOfRows), numberOfRows, true, filterStartDate);
                                     cookiesRead = true;
                                 } catch { }
 
