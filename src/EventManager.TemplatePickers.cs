@@ -130,7 +130,7 @@ namespace EvriRen.Modules.LanraVexNews
 																var fileList = Directory.GetFiles(selectedTheme, "*.htm");
 																// Only .htm files whose names pass this step's
 																// suffix filter are listed.
-																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixE).ToList();
+																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffix).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
 																				// The text is the bare file name. The value is the
@@ -176,7 +176,7 @@ namespace EvriRen.Modules.LanraVexNews
 												if (di.Exists)
 												{
 																var fileList = Directory.GetFiles(selectedTheme, "*.htm");
-																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixF).ToList();
+																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffix).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
 																				ddlrejectRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
@@ -213,7 +213,7 @@ namespace EvriRen.Modules.LanraVexNews
 												if (di.Exists)
 												{
 																var fileList = Directory.GetFiles(selectedTheme, "*.htm");
-																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixG).ToList();
+																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffix).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
 																				ddlconfirmRegistrationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
@@ -250,7 +250,7 @@ namespace EvriRen.Modules.LanraVexNews
 												if (di.Exists)
 												{
 																var fileList = Directory.GetFiles(selectedTheme, "*.htm");
-																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixH).ToList();
+																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffix).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
 																				ddlpaymentRequestEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));
@@ -287,7 +287,7 @@ namespace EvriRen.Modules.LanraVexNews
 												if (di.Exists)
 												{
 																var fileList = Directory.GetFiles(selectedTheme, "*.htm");
-																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffixI).ToList();
+																List<string> listOfThemeFiles = fileList.Where(EndsWithEitherSuffix).ToList();
 																foreach (string templateFile in listOfThemeFiles)
 																{
 																				ddlUnregisterNotificationEmailTemplate.Items.Add(new ListItem(Path.GetFileName(templateFile), templateFile.Replace('\\', '/').Substring(templateFile.Replace('\\', '/').IndexOf("/EmailNotifications/"))));

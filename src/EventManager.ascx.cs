@@ -268,42 +268,6 @@ namespace EvriRen.Modules.LanraVexNews
 		{
 			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
 		}
-		private static bool EndsWithEitherSuffixB(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixC(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixD(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixE(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixF(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixG(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixH(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixI(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
-		private static bool EndsWithEitherSuffixJ(string value)
-		{
-			return value.ToLower().EndsWith(StringResources.StringLookup.GetString(37114)) || value.ToLower().EndsWith(StringResources.StringLookup.GetString(37126));
-		}
 		/// <summary>
 		/// Compares the method name with Equals, which is exact and case sensitive, so a name that
 		/// differs only in case does not match.
