@@ -359,7 +359,7 @@ namespace EvriRen.Modules.LanraVexNews
             // When users may edit only their own articles, a non-admin is always limited to their
             // own UserId. That limit is enforced again below after the author filter, so a chosen
             // author cannot widen it. An empty writer means all writers.
-            if (((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles)
+            if (ModuleSettings().UserCanEditOnlyTheirArticles)
             {
                 if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                 {
@@ -402,7 +402,7 @@ namespace EvriRen.Modules.LanraVexNews
                 {
                     if (filterArray[0] == "User")
                     {
-                        if (((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles)
+                        if (ModuleSettings().UserCanEditOnlyTheirArticles)
                         {
                             if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                             {
@@ -438,7 +438,7 @@ namespace EvriRen.Modules.LanraVexNews
             }
             else
             {
-                if (((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles)
+                if (ModuleSettings().UserCanEditOnlyTheirArticles)
                 {
                     if (!UserInfo.IsSuperUser && !UserInfo.IsInRole(PortalSettings.AdministratorRoleName))
                     {
@@ -446,7 +446,7 @@ namespace EvriRen.Modules.LanraVexNews
                     }
                 }
             }
-            if (((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles)
+            if (ModuleSettings().UserCanEditOnlyTheirArticles)
             {
                 // Group filtering is always dropped in own-articles mode.
                 strGroup = string.Empty;

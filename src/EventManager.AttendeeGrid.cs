@@ -42,12 +42,12 @@ namespace EvriRen.Modules.LanraVexNews
                                     // RecurringID. All rows are assumed to belong to the same
                                     // event occurrence, so that one pair is used for every
                                     // selected row.
-                                    ArticleID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["ArticleID"]);
+                                    ArticleID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["ArticleID"]);
                                     // An empty RecurringID key means a non-recurring event. The
                                     // loop exits with RecurringID left null, and the event is then
                                     // addressed by ArticleID alone.
-                                    if (string.IsNullOrEmpty(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"].ToString())) { break; }
-                                    RecurringID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"]);
+                                    if (string.IsNullOrEmpty(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"].ToString())) { break; }
+                                    RecurringID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"]);
                                     break; // find RecurringID
                                 }
                                 foreach (GridViewRow row in gvEventAttendess.Rows)
@@ -100,9 +100,9 @@ namespace EvriRen.Modules.LanraVexNews
                                 Nullable<int> RecurringID = null;
                                 foreach (GridViewRow row in gvEventAttendess.Rows)
                                 {
-                                    ArticleID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["ArticleID"]);
-                                    if (string.IsNullOrEmpty(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"].ToString())) { break; }
-                                    RecurringID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"]);
+                                    ArticleID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["ArticleID"]);
+                                    if (string.IsNullOrEmpty(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"].ToString())) { break; }
+                                    RecurringID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"]);
                                     break;
                                 }
                                 foreach (GridViewRow row in gvEventAttendess.Rows)
@@ -135,7 +135,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                         if (!chkReject.Checked)
                                                         {
                                                             //User was approved
-                                                            EmailNotifications em_event_jn_approved_user = new EmailNotifications(this.PortalSettings, Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["UserID"]), this.ModuleId, this.TabId, NotificationContentType.Event);
+                                                            EmailNotifications em_event_jn_approved_user = new EmailNotifications(this.PortalSettings, Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["UserID"]), this.ModuleId, this.TabId, NotificationContentType.Event);
                                                             // Event settings are loaded only when the
                                                             // registration maps to a site user. Without one,
                                                             // aEvent stays null and the else branch below sends
@@ -230,9 +230,9 @@ namespace EvriRen.Modules.LanraVexNews
                                 Nullable<int> RecurringID = null;
                                 foreach (GridViewRow row in gvEventAttendess.Rows)
                                 {
-                                    ArticleID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["ArticleID"]);
-                                    if (string.IsNullOrEmpty(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"].ToString())) { break; }
-                                    RecurringID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"]);
+                                    ArticleID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["ArticleID"]);
+                                    if (string.IsNullOrEmpty(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"].ToString())) { break; }
+                                    RecurringID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"]);
                                     break;
                                 }
                                 foreach (GridViewRow row in gvEventAttendess.Rows)
@@ -273,9 +273,9 @@ namespace EvriRen.Modules.LanraVexNews
                                 Nullable<int> RecurringID = null;
                                 foreach (GridViewRow row in gvEventAttendess.Rows)
                                 {
-                                    ArticleID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["ArticleID"]);
-                                    if (string.IsNullOrEmpty(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"].ToString())) { break; }
-                                    RecurringID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["RecurringID"]);
+                                    ArticleID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["ArticleID"]);
+                                    if (string.IsNullOrEmpty(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"].ToString())) { break; }
+                                    RecurringID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["RecurringID"]);
                                     break; // find
                                 }
                                 // Event settings are needed before the row loop so the
@@ -294,10 +294,10 @@ namespace EvriRen.Modules.LanraVexNews
                                     CheckBox chk = (CheckBox)row.FindControl("chkSelect");
                                     if (chk != null && chk.Checked)
                                     {
-                                        var userID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["UserID"]);
+                                        var userID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["UserID"]);
                                         // This action reads the module id by key name, while the
                                         // other actions read it by index.
-                                        var ModuleID = Convert.ToInt32(((System.Collections.IDictionary)gvEventAttendess.DataKeys[row.RowIndex].Values)["ModuleID"]);
+                                        var ModuleID = Convert.ToInt32(gvEventAttendess.DataKeys[row.RowIndex].Values["ModuleID"]);
                                         var eventUsersID = Convert.ToInt32(((HiddenField)row.FindControl("hfEvUsrID_RegID")).Value);
                                         var ResultOfOperation = EventsDataDB.UnregisterEventUser(ArticleID, RecurringID, eventUsersID, ModuleID,
                                             IsDeletedStatus.EventManager, true);

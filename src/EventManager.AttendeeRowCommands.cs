@@ -316,7 +316,7 @@ namespace EvriRen.Modules.LanraVexNews
                             eventPriceOptionId = outInt;
                         }
 
-                        ArticleEvent artEv = EventsDataDB.GetArticleEventDataSettings(eventRegistrationId) as ArticleEvent;
+                        ArticleEvent artEv = EventsDataDB.GetArticleEventDataSettings(eventRegistrationId);
                         if (artEv == null) { return; }
 
                         // Same steps as the unregisterButtonInit branch above. Keep the two
@@ -387,7 +387,7 @@ namespace EvriRen.Modules.LanraVexNews
                             eventPriceOptionId = outInt;
                         }
 
-                        ArticleEvent artEv = EventsDataDB.GetArticleEventDataSettings(eventRegistrationId) as ArticleEvent;
+                        ArticleEvent artEv = EventsDataDB.GetArticleEventDataSettings(eventRegistrationId);
                         if (artEv == null) { return; }
 
                         // The mail is prepared while the registration still exists.

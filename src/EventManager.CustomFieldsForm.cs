@@ -1623,7 +1623,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                  // This field is saved and will be user to find the current selected value for the parent
                                                  CustomFieldsParentHiddenField hiddenfieldSaved = new CustomFieldsParentHiddenField();
-                                                 hiddenfieldSaved.CustomFieldID = Convert.ToInt32(singleParentIdOfThisList);
+                                                 hiddenfieldSaved.CustomFieldID = singleParentIdOfThisList;
                                                  hiddenfieldSaved.SelectedValues = strIDCsv;
                                                  hiddenfieldSaved.CustomFieldTypeID = (int)CFControlType.CheckboxList;
 
@@ -1632,7 +1632,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                                  // This will fill the LAST TRIGGERED BY FIELD
                                                  CFLastTriggerdByList hiddenfieldTrigger = new CFLastTriggerdByList();
-                                                 hiddenfieldTrigger.TriggerdByCustomFieldID = Convert.ToInt32(singleParentIdOfThisList);
+                                                 hiddenfieldTrigger.TriggerdByCustomFieldID = singleParentIdOfThisList;
                                                  hiddenfieldTrigger.TriggerdBySelectedValues = strIDCsv;
                                                  hiddenfieldTrigger.TriggeredCustomFieldID = Convert.ToInt32(field["FieldWebserviceID"]);
                                                  hiddenfieldTrigger.CustomFieldTypeID = (int)CFControlType.CheckboxList;

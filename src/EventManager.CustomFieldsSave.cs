@@ -47,14 +47,14 @@ namespace EvriRen.Modules.LanraVexNews
                     switch ((CFControlType)Convert.ToInt32(r[CFDC.ControlType]))
                     {
                         case CFControlType.TextBox:
-                            TextBox t = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox t = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (t != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, t.Text);
                             }
                             break;
                         case CFControlType.DynamicHTMLTextBox:
-                            DNNRichTextEditControl dh = (DNNRichTextEditControl)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrlRich");
+                            DNNRichTextEditControl dh = (DNNRichTextEditControl)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrlRich");
                             if (dh != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldRText(Convert.ToInt32(r[CFDC.FieldID]), regid, (dh.Value == null ? "" : dh.Value.ToString()));
@@ -65,7 +65,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // the loop goes on to the next field.
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                                TextBox wn = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     // A blank box deletes the stored value. Non-blank text that
@@ -89,7 +89,7 @@ namespace EvriRen.Modules.LanraVexNews
                         case CFControlType.DecimalTextBox:
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                                TextBox wn = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     if (wn.Text.Trim().Length == 0)
@@ -115,7 +115,7 @@ namespace EvriRen.Modules.LanraVexNews
                         case CFControlType.MoneyTextBox:
                             try
                             {
-                                TextBox wn = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                                TextBox wn = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                                 if (wn != null)
                                 {
                                     if (wn.Text.Trim().Length == 0)
@@ -138,7 +138,7 @@ namespace EvriRen.Modules.LanraVexNews
                             catch (Exception ex) { DataAccess.LogException(ex, "Error updating custom field. Error check value supplied or field required.", 1, PortalSettings); }
                             break;
                         case CFControlType.Url:
-                            TextBox url = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox url = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (url != null)
                             {
                                 // Writing the trimmed text back into the box means the redisplayed
@@ -158,7 +158,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.Email:
-                            TextBox email = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox email = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (email != null)
                             {
                                 email.Text = email.Text.Trim();
@@ -185,21 +185,21 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.Text:
-                            TextBox te = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox te = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (te != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, te.Text);
                             }
                             break;
                         case CFControlType.RichText:
-                            TextBox rt = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
+                            TextBox rt = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cntrl");
                             if (rt != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, rt.Text);
                             }
                             break;
                         case CFControlType.DateTimePicker:
-                            TextBox dp = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_dtDate");
+                            TextBox dp = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_dtDate");
                             if (dp != null)
                             {
                                 dp.Text = dp.Text.Trim();
@@ -227,7 +227,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         var cfattr = XDocument.Parse(r[CFDC.RegEx].ToString());
                                         if (cfattr.Root.Element("IsTimePickerEnabled") != null && Convert.ToBoolean(cfattr.Root.Element("IsTimePickerEnabled").Value))
                                         {
-                                            TextBox tptime = (TextBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_dtDateTime");
+                                            TextBox tptime = (TextBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_dtDateTime");
                                             if (tptime != null && tptime.Text.Contains(":"))
                                             {
                                                 string[] timesplit = tptime.Text.Split(new char[] { ':' });
@@ -257,7 +257,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.CheckBox:
-                            CheckBox wbc = (CheckBox)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cbBit");
+                            CheckBox wbc = (CheckBox)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cbBit");
                             if (wbc != null)
                             {
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldBit(Convert.ToInt32(r[CFDC.FieldID]), regid, wbc.Checked);
@@ -268,7 +268,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // or an empty or non-numeric selection leaves the field with no stored
                             // choice.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
-                            DropDownList dd = (DropDownList)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_ddlControl");
+                            DropDownList dd = (DropDownList)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_ddlControl");
                             if (dd != null)
                             {
                                 if (!string.IsNullOrEmpty(dd.SelectedValue))
@@ -282,7 +282,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.RadioButtonsSingle:
-                            RadioButtonList rbl = (RadioButtonList)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_rblRadio");
+                            RadioButtonList rbl = (RadioButtonList)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_rblRadio");
                             // As with the dropdown, the clean runs even when the control is not
                             // found.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
@@ -299,7 +299,7 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             break;
                         case CFControlType.CheckBoxListMulty:
-                            CheckBoxList cbl = (CheckBoxList)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cbl");
+                            CheckBoxList cbl = (CheckBoxList)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_cbl");
                             // The list is cleared and then one row is inserted per checked item.
                             // With nothing checked, no rows remain.
                             CustomFieldsDB.CleanEventRegistrationCustomFieldMultivaluesByArticle(Convert.ToInt32(r[CFDC.FieldID]), regid);
@@ -323,7 +323,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // listed field ("SWTC") keeps its file unless a new one is posted.
                             string storedFileState = hfUploadFieldState.Value.Replace("|", ";").Contains(";" + r[CFDC.FieldID].ToString() + ";") ? "SWTC" : string.Empty;
                             string savepathcf = PortalSettings.HomeDirectory + "Articles/" + articleId + "/CF/";
-                            FileUpload filecf = (FileUpload)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_btnUpload");
+                            FileUpload filecf = (FileUpload)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_btnUpload");
                             // The && binds tighter than ||. This branch runs when the control is
                             // missing, or when there is no posted file and the state is not
                             // "SWTC". It removes the previous file and clears the stored name.
@@ -344,7 +344,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 EvriRen.Modules.LanraVexNews.CustomFields.CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, string.Empty);
 
-                                HtmlInputButton btnImageRemove = (HtmlInputButton)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_btnImageRemove");
+                                HtmlInputButton btnImageRemove = (HtmlInputButton)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_btnImageRemove");
                                 if (btnImageRemove != null)
                                 {
                                     btnImageRemove.Style["display"] = "none";
@@ -379,7 +379,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                                 CustomFieldsDB.InsertUpdateEventRegistrationCustomFieldText(Convert.ToInt32(r[CFDC.FieldID]), regid, fn);
 
-                                Panel DownloadDiv = (Panel)(object)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_imgAndEdit");
+                                Panel DownloadDiv = (Panel)phCustomFields.FindControl(templateGroupID + "_" + r[CFDC.FieldID].ToString() + "_imgAndEdit");
                                 if (DownloadDiv != null)
                                 {
                                     DownloadDiv.Controls.Clear();

@@ -49,7 +49,7 @@ namespace EvriRen.Modules.LanraVexNews
             {
                 foreach (GridViewRow row in gvPostSettingsList.Rows)
                 {
-                    HiddenField hfPostArticleID = (HiddenField)row.FindControl("hfPostArticleID") as HiddenField;
+                    HiddenField hfPostArticleID = (HiddenField)row.FindControl("hfPostArticleID");
 
                     if (hfPostArticleID != null)
                     {
@@ -58,7 +58,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                             if (CurrentArticleInfo().RecurringID != null)
                             {
-                                HiddenField hfPostRecurringID = (HiddenField)row.FindControl("hfPostRecurringID") as HiddenField;
+                                HiddenField hfPostRecurringID = (HiddenField)row.FindControl("hfPostRecurringID");
 
                                 // An empty hidden RecurringID never matches, so rows of
                                 // non-recurring posts are skipped when a recurrence is requested.

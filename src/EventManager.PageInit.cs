@@ -172,10 +172,10 @@ namespace EvriRen.Modules.LanraVexNews
                 LocalResourceFile = LocalResourceFile.ToLowerInvariant().Replace("lanravex_news", "");
 
                 // load translated language file for ascx
-                LocalResourceFile = LocalizationHelper.GetResxFile(LocalResourceFile, ((SettingsController.NewsSettings)ModuleSettings()).CustomResxFolder);
+                LocalResourceFile = LocalizationHelper.GetResxFile(LocalResourceFile, ModuleSettings().CustomResxFolder);
                 // The registration resx path comes from the already resolved LocalResourceFile.
                 // Because of this, the statement must stay below the line before it.
-                EventRegistrationResxFile = LocalizationHelper.GetResxFile(LocalResourceFile.ToLowerInvariant().Replace("view.ascx", "EventRegistration/view.ascx"), ((SettingsController.NewsSettings)ModuleSettings()).CustomResxFolder);
+                EventRegistrationResxFile = LocalizationHelper.GetResxFile(LocalResourceFile.ToLowerInvariant().Replace("view.ascx", "EventRegistration/view.ascx"), ModuleSettings().CustomResxFolder);
 
                 // set the query string values in the local variables for later use
                 NameValueCollection query = HttpUtility.ParseQueryString(Request.QueryString.ToString());

@@ -58,7 +58,7 @@ namespace EvriRen.Modules.LanraVexNews
               
 				resourceManager.LoadDatePicker(base.ControlPath.ToLower().Replace("desktopmodules/eventsmanagement/", ""), selectedLang);
 
-				liTopAdminNavigation.Text = AdminTopButtons.GenerateHTML(PortalSettings, ModuleId, TabId, UserInfo, UserPermissions().AddEditCategories, UserPermissions().ApproveComments, false, ArticleFilter, base._ControlPath.ToLower().Replace("desktopmodules/eventsmanagement/", ""), NewsPortalSettings().UseAdminNoSkinUrl, ((SettingsController.NewsSettings)NewsPortalSettings()).CustomResxFolder);
+				liTopAdminNavigation.Text = AdminTopButtons.GenerateHTML(PortalSettings, ModuleId, TabId, UserInfo, UserPermissions().AddEditCategories, UserPermissions().ApproveComments, false, ArticleFilter, base._ControlPath.ToLower().Replace("desktopmodules/eventsmanagement/", ""), NewsPortalSettings().UseAdminNoSkinUrl, NewsPortalSettings().CustomResxFolder);
 
                 if (!IsPostBack)
                 {

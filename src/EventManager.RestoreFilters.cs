@@ -54,7 +54,7 @@ namespace EvriRen.Modules.LanraVexNews {
                 // user's id when the module limits users to their own articles and the user is
                 // neither a superuser nor an administrator; otherwise it is empty. The branches
                 // below may replace it only for superusers and administrators in that mode.
-                string filterGroupOrAuthors = ((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles ? ((UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName)) ? string.Empty : UserId.ToString()) : string.Empty;
+                string filterGroupOrAuthors = ModuleSettings().UserCanEditOnlyTheirArticles ? ((UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName)) ? string.Empty : UserId.ToString()) : string.Empty;
                 string filterPublishStates = string.Empty;
                 string filterOtherSetting = string.Empty;
                 string filterOtherSetting2 = string.Empty;
@@ -130,7 +130,7 @@ namespace EvriRen.Modules.LanraVexNews {
                                     // The author is converted to an integer below, and is a specific user or role
                                     if (userGroupArray.Length == 2) {
                                         if (userGroupArray[0] == NewsConstants.FilterValueUser) {
-                                            if (((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles) {
+                                            if (ModuleSettings().UserCanEditOnlyTheirArticles) {
                                                 if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName)) {
                                                     // There is a specific author or group, and it is a specific user
                                                     if (int.TryParse(userGroupArray[1], out storedAuthorId)) {
@@ -167,7 +167,7 @@ namespace EvriRen.Modules.LanraVexNews {
                                                 }
                                             }
                                         } else if (userGroupArray[0] == NewsConstants.FilterValueRole) {
-                                            if (((SettingsController.NewsSettings)ModuleSettings()).UserCanEditOnlyTheirArticles) {
+                                            if (ModuleSettings().UserCanEditOnlyTheirArticles) {
                                                 if (UserInfo.IsSuperUser || UserInfo.IsInRole(PortalSettings.AdministratorRoleName)) {
                                                     // There is a specific author or group, and it is not a specific user (group or online only)
                                                     if (int.TryParse(userGroupArray[1], out storedAuthorId)) {
