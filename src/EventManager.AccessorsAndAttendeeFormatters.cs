@@ -125,11 +125,10 @@ namespace EvriRen.Modules.LanraVexNews {
             // Names of four characters or fewer are treated as no image, so null, empty or very
             // short values give an empty address.
             if (oArticleImage != null && oArticleImage.ToString().Length > 4) {
-                string tmp = "EventDetails/500x500/" + oArticleID.ToString() + "_";
                 // The stored name is HTML-decoded before joining, so an encoded name such as
                 // "a&amp;b.jpg" maps to the real file "a&b.jpg"; the file is named "<id>_<name>"
                 // under EventDetails/500x500/.
-                img = PortalSettings.HomeDirectory + tmp + HttpUtility.HtmlDecode(oArticleImage.ToString());
+                img = PortalSettings.HomeDirectory + "EventDetails/500x500/" + oArticleID.ToString() + "_" + HttpUtility.HtmlDecode(oArticleImage.ToString());
             }
             return img;
         }
@@ -138,8 +137,7 @@ namespace EvriRen.Modules.LanraVexNews {
             bool isVisible = false;
             string img = "";
             if (oArticleImage != null && oArticleImage.ToString().Length > 4) {
-                string tmp = "EventDetails/500x500/" + oArticleID.ToString() + "_";
-                img = PortalSettings.HomeDirectory + tmp + HttpUtility.HtmlDecode(oArticleImage.ToString());
+                img = PortalSettings.HomeDirectory + "EventDetails/500x500/" + oArticleID.ToString() + "_" + HttpUtility.HtmlDecode(oArticleImage.ToString());
                 // The full-size path is checked first; only when it is missing is a resized copy
                 // generated, then the same path is checked again so a failed or silent resize
                 // leaves the image hidden.

@@ -335,16 +335,7 @@ namespace EvriRen.Modules.LanraVexNews
 
         protected void btnCloseAddUsersToEvent_Click(object sender, EventArgs e)
         {
-            // Child Spot
-            var childSpot = TabId;
-            var childModID = ModuleId;
-            var childParam = "adminmanage";
-            var noSkinsUrl = NewsPortalSettings().UseAdminNoSkinUrl;
-            var linkParams = new List<string> { ArticleFilter };
-
-            Redirect(UrlResolve.GetUrl(
-                childSpot, childModID, childParam, noSkinsUrl, linkParams)
-                );
+            Redirect(UrlResolve.GetUrl(TabId, ModuleId, "adminmanage", NewsPortalSettings().UseAdminNoSkinUrl, new List<string> { ArticleFilter }));
         }
 
         #region Filter Events and Sorting

@@ -495,8 +495,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                 if (!string.IsNullOrEmpty(profileDefinitionRegionID.PropertyValue))
                                                 {
                                                     int RegionID;
-                                                    bool res = int.TryParse(profileDefinitionRegionID.PropertyValue, out RegionID);
-                                                    if (res)
+                                                    if (int.TryParse(profileDefinitionRegionID.PropertyValue, out RegionID))
                                                     {
                                                         // The id is assumed to exist in the list. If
                                                         // GetListEntryInfo returns null, the exception is
@@ -521,8 +520,7 @@ namespace EvriRen.Modules.LanraVexNews
                                                 if (!string.IsNullOrEmpty(profileDefinitionCountryID.PropertyValue))
                                                 {
                                                     int CountryID;
-                                                    bool res = int.TryParse(profileDefinitionCountryID.PropertyValue, out CountryID);
-                                                    if (res)
+                                                    if (int.TryParse(profileDefinitionCountryID.PropertyValue, out CountryID))
                                                     {
                                                         tbxCountry.Text = new ListController().GetListEntryInfo(CountryID).Text;
                                                     }
@@ -609,15 +607,11 @@ namespace EvriRen.Modules.LanraVexNews
         {
             // The occurrence ("detailid", read with the event by the attendee view) is added only for
             // a recurring event, so a plain event gets a URL with no occurrence id.
-            string message = (recurringId.HasValue ? string.Concat("&detailid=", recurringId) : string.Empty);
-            int tabid = this.TabId;
-            int moduleid = this.ModuleId;
-            string ctrl = $"ViewContentByContentTypeID{KeyWord.AtSign}{KeyWord.NoSkin}";
-            bool forceURLAsNoSkin = NewsPortalSettings().UseAdminNoSkinUrl;
+            string occurrenceParameter = (recurringId.HasValue ? string.Concat("&detailid=", recurringId) : string.Empty);
              // The return URL keeps the current article filter and opens the attendee view, so the
              // user lands back on the same attendee list they came from.
-             var parameters = new List<string> { ArticleFilter, KeyManager.ManageRegistrationsUrlKey, string.Concat(KeyManager.ArticleIDUrlKey, articleId), message };
-            Redirect(LinkManager.UrlResolve.GetUrl(tabid, moduleid, ctrl, forceURLAsNoSkin, parameters));
+             var parameters = new List<string> { ArticleFilter, KeyManager.ManageRegistrationsUrlKey, string.Concat(KeyManager.ArticleIDUrlKey, articleId), occurrenceParameter };
+            Redirect(LinkManager.UrlResolve.GetUrl(TabId, ModuleId, $"ViewContentByContentTypeID{KeyWord.AtSign}{KeyWord.NoSkin}", NewsPortalSettings().UseAdminNoSkinUrl, parameters));
         }
         #endregion
 

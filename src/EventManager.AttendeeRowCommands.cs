@@ -90,8 +90,7 @@ namespace EvriRen.Modules.LanraVexNews
                         // The checkbox state picks the status written: checked gives Yes and
                         // unchecked gives No. Only a Success response goes on to mails, the role,
                         // the cache and the redirect.
-                        byte i = EventsDataDB.EventUserApproval(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, chkApproved.Checked ? ApproveStatus.Yes : ApproveStatus.No);
-                        if (i == (byte)Sylano.Response.Success)
+                        if (EventsDataDB.EventUserApproval(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, chkApproved.Checked ? ApproveStatus.Yes : ApproveStatus.No) == (byte)Sylano.Response.Success)
                         {
                             // Mails and the role grant go with an approval (a checked box). For an
                             // unchecked box the cache is still cleared and the list is reloaded.
@@ -204,8 +203,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                         // Reject is written whatever the checkbox state is. The reason mail is
                         // sent only after the database reports Success.
-                        byte i = EventsDataDB.EventUserApproval(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, ApproveStatus.Reject);
-                        if (i == (byte)Sylano.Response.Success)
+                        if (EventsDataDB.EventUserApproval(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, ApproveStatus.Reject) == (byte)Sylano.Response.Success)
                         {
                             string rejectReason = String.Empty;
                             // A missing reason box leaves the reason empty, and an empty reason is
@@ -262,8 +260,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                         // Marks the registration as Deleted with the final flag set to true. The
                         // delete command below passes NotDeleted and false instead.
-                        byte i = EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.Deleted, true);
-                        if (i == (byte)Sylano.Response.Success)
+                        if (EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.Deleted, true) == (byte)Sylano.Response.Success)
                         {
                             EmailNotifications notifications = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsUnregistered);
                             notifications.SendUnregisterUser();
@@ -321,8 +318,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                         // Same steps as the unregisterButtonInit branch above. Keep the two
                         // branches in step when either one changes.
-                        byte i = EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.Deleted, true);
-                        if (i == (byte)Sylano.Response.Success)
+                        if (EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.Deleted, true) == (byte)Sylano.Response.Success)
                         {
                             EmailNotifications ens = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsUnregistered);
                             ens.SendUnregisterUser();
@@ -394,8 +390,7 @@ namespace EvriRen.Modules.LanraVexNews
                         EmailNotifications ens = new EmailNotifications(PortalSettings, portalUserId, ModuleId, TabId, NotificationContentType.UserIsUnregistered);
                         // Uses the same data call as unregister, but with NotDeleted and false.
                         // The event's registration role is not touched here.
-                        byte i = EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.NotDeleted, false);
-                        if (i == (byte)Sylano.Response.Success)
+                        if (EventsDataDB.UnregisterEventUser(eventRegistrationId, eventPriceOptionId, currentEventRegistrationId, portalUserId, IsDeletedStatus.NotDeleted, false) == (byte)Sylano.Response.Success)
                         {
                             string rejectReason = String.Empty;
                             // The reason comes from the delete panel's own box, not from the

@@ -858,10 +858,7 @@ namespace EvriRen.Modules.LanraVexNews
                                          // "7;9;".
                                          foreach (string parentAll in parentFieldIds)
                                          {
-                                             Func<Field, bool> funcGetddDynamic = null;
-                                             funcGetddDynamic = (r => r.CustomFieldID == Convert.ToInt32(parentAll));
-
-                                             List<Field> listParentValues = eventFields.Where(funcGetddDynamic).ToList();
+                                             List<Field> listParentValues = eventFields.Where(r => r.CustomFieldID == Convert.ToInt32(parentAll)).ToList();
                                              if (listParentValues != null && listParentValues.Count > 0)
                                              {
                                                  if (listParentValues[0].FieldElementId.HasValue)
@@ -1504,11 +1501,8 @@ namespace EvriRen.Modules.LanraVexNews
                                          string[] parentFieldIds = field[CustomFieldColNames.CFParentId].ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                                          foreach (string parent in parentFieldIds)
                                          {
-                                             Func<Field, bool> funcGetCblDynamic = null;
-                                             funcGetCblDynamic = (r => r.CustomFieldID == Convert.ToInt32(parent));
-
                                              // This field is saved and will be user to find the current selected value for the parent
-                                             List<Field> listdelElementChildItems = eventFields.Where(funcGetCblDynamic).ToList();
+                                             List<Field> listdelElementChildItems = eventFields.Where(r => r.CustomFieldID == Convert.ToInt32(parent)).ToList();
                                              if (listdelElementChildItems != null && listdelElementChildItems.Count > 0)
                                              {
                                                  strIDCsv = string.Empty;

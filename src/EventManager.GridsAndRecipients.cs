@@ -115,9 +115,7 @@ namespace EvriRen.Modules.LanraVexNews
             }
             else
             {
-                var newsSettings =
-                    (SettingsController.NewsSettings) ModuleSettings();
-                if (newsSettings.UserCanEditOnlyTheirArticles)
+                if (ModuleSettings().UserCanEditOnlyTheirArticles)
                 {
                     // If user is an author only show their articles
                     cbFilterByGroupOrAuthor.Checked = true;

@@ -72,11 +72,7 @@ namespace EvriRen.Modules.LanraVexNews
                                         }
                                         // Only EventType 1 shows the attendee status row. Every
                                         // other type hides it.
-                                        var _recurringID = registrationInfo
-                                                                .ArticleEvent
-                                                                .EventType == 1;
-
-                                        if (_recurringID == true)
+                                        if (registrationInfo.ArticleEvent.EventType == 1)
                                         {
                                             rowuserStatus.Visible = true;
                                             if (ddlIsUserGoing.Items.FindByValue(registrationInfo.EventUserItem.UserStatus.ToString()) != null)
@@ -243,9 +239,7 @@ namespace EvriRen.Modules.LanraVexNews
                             // recurring id 3 gives "|42-3", and article 42 alone gives "|42".
                             ItemKey = "|" + Convert.ToString(articleId) + (recurringId != null && recurringId > 0 ? "-" + Convert.ToString(recurringId) : string.Empty);
 
-                            var _eventIdentifier = new EventIdentifier { ArticleID = articleId, RecurringID = recurringId };
-
-                            SetCurrentEventId(_eventIdentifier);
+                            SetCurrentEventId(new EventIdentifier { ArticleID = articleId, RecurringID = recurringId });
                         }
                         else
                             SetCurrentEventId(new EventIdentifier());
@@ -258,8 +252,6 @@ namespace EvriRen.Modules.LanraVexNews
                     {
                         var _navigationSB = new StringBuilder();
                         var _forceMinimized = "minimized";
-
-                        var _cleanText = Request.QueryString["cleanText"];
 
                         var _hasCTLKey = QueryParams.ContainsKey("ctl");
 
@@ -354,11 +346,9 @@ namespace EvriRen.Modules.LanraVexNews
                             }
                             else
                             {
-                                var _settings = (SettingsController.NewsSettings)ModuleSettings();
-
                                 // With this setting on, a non-admin's list is limited to their own
                                 // articles.
-                                if (_settings.UserCanEditOnlyTheirArticles)
+                                if (ModuleSettings().UserCanEditOnlyTheirArticles)
                                 {
                                     cbFilterByGroupOrAuthor.Checked = true;
 

@@ -184,55 +184,40 @@ namespace EvriRen.Modules.LanraVexNews
 			if (saveFilterData)
 			{
 
-                String tempPropertyName = String.Empty;
-                String tempPropertyNameTwo = String.Empty;
-                String tempPropertyNameThree = String.Empty;
-                String tempPropertyNameFour = String.Empty;
-                String tempPropertyValueYouWantInStringFour = String.Empty;
-                String tempPropertyNameFive = String.Empty;
-                String tempPropertyValueYouWantInStringFive = String.Empty;
-                String tempPropertyNameSix = String.Empty;
-
 				String tempdatatosave = "LanraVexnews=" + this.UserId.ToString();
 
 				if (this.cbFilterByCategory.Checked && ddlFilterCategorySelect.SelectedValue != string.Empty)
 				{
-					tempPropertyName = ddlFilterCategorySelect.SelectedValue;
-					tempdatatosave = tempdatatosave + "|Category=" + tempPropertyName;
+					tempdatatosave = tempdatatosave + "|Category=" + ddlFilterCategorySelect.SelectedValue;
                     this.HasActiveFilters = true;
 				}
                 if (this.cbFilterByGroupOrAuthor.Checked && ddlFilterByGroupOrAuthor.SelectedValue != string.Empty)
                 {
-                    tempPropertyNameFive = ddlFilterByGroupOrAuthor.SelectedValue;
-                    tempdatatosave = tempdatatosave + "|GroupOrUser=" + tempPropertyNameFive;
+                    tempdatatosave = tempdatatosave + "|GroupOrUser=" + ddlFilterByGroupOrAuthor.SelectedValue;
                     this.HasActiveFilters = true;
                 }
 				if (this.cbFilterByPublish.Checked)
 				{
-					tempPropertyNameTwo = ddlFilterByPublish.SelectedValue;
-					tempdatatosave = tempdatatosave + "|Publish=" + tempPropertyNameTwo;
+					tempdatatosave = tempdatatosave + "|Publish=" + ddlFilterByPublish.SelectedValue;
                     this.HasActiveFilters = true;
 				}
 
                 if (this.cbFilterByPermissionsByArticle.Checked)
                 {
-                    tempPropertyNameSix = ddlFilterByPermissionsByArticle.SelectedValue;
-                    tempdatatosave = tempdatatosave + "|Permissions=" + tempPropertyNameSix;
+                    tempdatatosave = tempdatatosave + "|Permissions=" + ddlFilterByPermissionsByArticle.SelectedValue;
                     this.HasActiveFilters = true;
                 }
 
 
                 if (this.cbFilterByFeatured.Checked)
 				{
-					tempPropertyNameThree = ddlFilterByFeatured.SelectedValue;
-					tempdatatosave = tempdatatosave + "|Featured=" + tempPropertyNameThree;
+					tempdatatosave = tempdatatosave + "|Featured=" + ddlFilterByFeatured.SelectedValue;
                     this.HasActiveFilters = true;
 				}
 
                 if (this.cbFilterByPayed.Checked)
                 {
-                    tempPropertyNameFour = ddlFilterByPayed.SelectedValue;
-                    tempdatatosave = tempdatatosave + "|Payed=" + tempPropertyNameFour;
+                    tempdatatosave = tempdatatosave + "|Payed=" + ddlFilterByPayed.SelectedValue;
                     this.HasActiveFilters = true;
                 }
 
@@ -240,18 +225,14 @@ namespace EvriRen.Modules.LanraVexNews
 
 				if (this.ddlOrderBy.SelectedValue != string.Empty)
 				{
-					tempPropertyNameFour = ddlOrderBy.SelectedValue;
-					tempdatatosave = tempdatatosave + "|OrderBy=" + tempPropertyNameFour;
-					tempPropertyValueYouWantInStringFour = ddlOrderType.SelectedValue;
-					tempdatatosave = tempdatatosave + "|OrderType=" + tempPropertyValueYouWantInStringFour;
+					tempdatatosave = tempdatatosave + "|OrderBy=" + ddlOrderBy.SelectedValue;
+					tempdatatosave = tempdatatosave + "|OrderType=" + ddlOrderType.SelectedValue;
                     this.HasActiveFilters = true;
 				}
 				if (this.ddlOrderBySecond.SelectedValue != string.Empty)
 				{
-					tempPropertyNameFive = ddlOrderBySecond.SelectedValue;
-					tempdatatosave = tempdatatosave + "|OrderBySecond=" + tempPropertyNameFive;
-					tempPropertyValueYouWantInStringFive = ddlOrderTypeSecond.SelectedValue;
-					tempdatatosave = tempdatatosave + "|OrderTypeSecond=" + tempPropertyValueYouWantInStringFive;
+					tempdatatosave = tempdatatosave + "|OrderBySecond=" + ddlOrderBySecond.SelectedValue;
+					tempdatatosave = tempdatatosave + "|OrderTypeSecond=" + ddlOrderTypeSecond.SelectedValue;
                     this.HasActiveFilters = true;
 				}
 
@@ -278,8 +259,7 @@ namespace EvriRen.Modules.LanraVexNews
 
                 UserCookie.Values["NewsData"] = System.Web.HttpUtility.UrlEncode(Encrypt(tempdatatosave, true));
 
-				HttpCookie tempcookiefordara = HttpContext.Current.Request.Cookies.Get("LanraVexnews" + this.UserId.ToString() + "EventManagementData");
-				if (tempcookiefordara == null)
+				if (HttpContext.Current.Request.Cookies.Get("LanraVexnews" + this.UserId.ToString() + "EventManagementData") == null)
 				{
 					Response.Cookies.Add(UserCookie);
 				}
@@ -314,8 +294,7 @@ namespace EvriRen.Modules.LanraVexNews
 				tempdatatosave = tempdatatosave + "|Page=" + gvArticleList.PageIndex.ToString();
                 UserCookie.Values["ListControlViewData"] = System.Web.HttpUtility.UrlEncode(Encrypt(tempdatatosave, true));
 
-				HttpCookie temporarycookie = HttpContext.Current.Request.Cookies.Get("LanraVexnews" + this.UserId.ToString() + "EventManagementData");
-				if (temporarycookie == null)
+				if (HttpContext.Current.Request.Cookies.Get("LanraVexnews" + this.UserId.ToString() + "EventManagementData") == null)
 				{
 					Response.Cookies.Add(UserCookie);
 				}

@@ -330,17 +330,13 @@ namespace EvriRen.Modules.LanraVexNews
                         SetCurrentEventId(eventId);
                         SaveListStateCookie(false);
 
-                        int tabID = TabId;
-                        int moduleId = ModuleId;
-                        string view = CommonCssControlNames.RegisterButton;
-                        bool useNoSkin = NewsPortalSettings().UseAdminNoSkinUrl;
                         List<string> parameters = new List<string>();
                         parameters.Add(selectedEventName);
                         parameters.Add(EditControlNames.UserAdmin);
                         parameters.Add(EditControlNames.ArticleID + articleID);
                         parameters.Add((CurrentArticleInfo().RecurringID != null) ? EditControlNames.RecurringID + CurrentArticleInfo().RecurringID : string.Empty);
 
-                        Redirect(UrlResolve.GetUrl(tabID, moduleId, view, useNoSkin, parameters));
+                        Redirect(UrlResolve.GetUrl(TabId, ModuleId, CommonCssControlNames.RegisterButton, NewsPortalSettings().UseAdminNoSkinUrl, parameters));
                     }
                     else
                     {
