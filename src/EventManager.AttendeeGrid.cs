@@ -15,6 +15,7 @@ using EvriRen.Modules.LanraVexnews.Library.SecurityProvider;
 using System.Web.Compilation;
 using DotNetNuke.Framework;
 using DotNetNuke.Services.Localization;
+using LanraVexNewsDataManager;
 #endregion
 namespace EvriRen.Modules.LanraVexNews
 {
@@ -127,10 +128,10 @@ namespace EvriRen.Modules.LanraVexNews
                                                     // here, because chkReject has already been checked
                                                     // to be clear.
                                                     var ResultOfApprove = EventsDataDB.EventUserApproval(ArticleID, RecurringID, eventUsersID, ModuleID, chkReject.Checked ? ApproveStatus.Disapproved : ApproveStatus.Approved);
-                                                    // A result of 1 means the approval took effect. Any
+                                                    // A Success result means the approval took effect. Any
                                                     // other result skips the e-mails and role changes
                                                     // for this row.
-                                                    if (ResultOfApprove == 1)
+                                                    if (ResultOfApprove == (byte)Sylano.Response.Success)
                                                     {
                                                         if (!chkReject.Checked)
                                                         {
@@ -302,8 +303,8 @@ namespace EvriRen.Modules.LanraVexNews
                                         var ResultOfOperation = EventsDataDB.UnregisterEventUser(ArticleID, RecurringID, eventUsersID, ModuleID,
                                             IsDeletedStatus.EventManager, true);
                                         // The role and the e-mail are handled only when the
-                                        // unregister call returns exactly 1.
-                                        if (ResultOfOperation == 1)
+                                        // unregister call returns Success.
+                                        if (ResultOfOperation == (byte)Sylano.Response.Success)
                                         {
                                             //Delete registration role 
                                             if (aEvent.EventRegistrationRole.HasValue)
