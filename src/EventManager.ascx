@@ -2,12 +2,12 @@
 <%--
     View of the EventManager admin control (events with registration).
     The code behind shows one of these views at a time by switching panel visibility:
-      pnlListOfEventsWithEnabledRegistration  events list (J1, J2), shown by default
-      pnlListOfAttendess                      attendees of one event (J3, J4, J11)
-      pnlUserData                             edit one registration (J5)
-      pnlAddUserToEvent                       add users to an event (J6)
-      pnlPostSettings                         e-mail postings list / editor (J7, J8) and e-mail settings (J9)
-      pnlPaymentSettings                      payment settings (J10)
+      pnlListOfEventsWithEnabledRegistration  events list, shown by default
+      pnlListOfAttendess                      attendees of one event
+      pnlUserData                             edit one registration
+      pnlAddUserToEvent                       add users to an event
+      pnlPostSettings                         e-mail postings list / editor and e-mail settings
+      pnlPaymentSettings                      payment settings
     Grid column HeaderTexts are resource keys: GridViewHelper.LocalizeHeaderColumns replaces each with "<key>.Header".
 --%>
 <asp:Literal ID="generatedHtm" runat="server" Visible="false" />
@@ -29,7 +29,7 @@
         <asp:Label ID="lblEmailSettingsInfo" runat="server" EnableViewState="false" />
     </div>
 
-    <%-- ===================== J1, J2: events with registration ===================== --%>
+    <%-- ===================== events with registration ===================== --%>
     <asp:Panel ID="pnlListOfEventsWithEnabledRegistration" runat="server">
         <h3>Events with registration</h3>
 
@@ -269,7 +269,7 @@
         </asp:Panel>
     </asp:Panel>
 
-    <%-- ===================== J3, J4, J11: attendees of one event ===================== --%>
+    <%-- ===================== attendees of one event ===================== --%>
     <asp:Panel ID="pnlListOfAttendess" runat="server" Visible="false">
         <h3>Attendees</h3>
         <div class="listOptions">
@@ -404,7 +404,7 @@
         </asp:GridView>
     </asp:Panel>
 
-    <%-- ===================== J5: edit one registration ===================== --%>
+    <%-- ===================== edit one registration ===================== --%>
     <asp:Panel ID="pnlUserData" runat="server" Visible="false">
         <h3>Registration data</h3>
         <table class="form">
@@ -530,7 +530,7 @@
         </p>
     </asp:Panel>
 
-    <%-- ===================== J6: add users to an event ===================== --%>
+    <%-- ===================== add users to an event ===================== --%>
     <asp:Panel ID="pnlAddUserToEvent" runat="server" Visible="false">
         <h3>Add users to the event</h3>
         <p><asp:Literal ID="liRegistrationInfo" runat="server" /></p>
@@ -584,7 +584,7 @@
         </p>
     </asp:Panel>
 
-    <%-- ===================== J7, J8, J9: e-mail postings and e-mail settings ===================== --%>
+    <%-- ===================== e-mail postings and e-mail settings ===================== --%>
     <%-- The user-name picker serves both the add-users screen and the posting editor. --%>
     <% if (pnlAddUserToEvent.Visible || pnlAddPostSettings.Visible) { %>
     <p class="userPicker">
@@ -596,7 +596,7 @@
 
     <asp:Panel ID="pnlPostSettings" runat="server" Visible="false">
 
-        <%-- J7: list of postings (invitations / reminders) --%>
+        <%-- list of postings (invitations / reminders) --%>
         <asp:Panel ID="pnlPostSettingsList" runat="server" Visible="false">
             <h3>E-mail postings</h3>
             <p><asp:HyperLink ID="hlAddNewPostSettings" runat="server" Text="Add a posting" /></p>
@@ -659,7 +659,7 @@
             </asp:GridView>
         </asp:Panel>
 
-        <%-- J7, J8: add or edit a posting --%>
+        <%-- add or edit a posting --%>
         <asp:Panel ID="pnlAddPostSettings" runat="server" Visible="false">
             <h3>Posting</h3>
             <table class="form">
@@ -766,7 +766,7 @@
             </p>
         </asp:Panel>
 
-        <%-- J9: registration e-mails and options --%>
+        <%-- registration e-mails and options --%>
         <asp:Panel ID="pnlEmailSettings" runat="server" Visible="false">
             <h3>E-mail settings</h3>
             <h4>Where to open the content, per category</h4>
@@ -980,7 +980,7 @@
         </asp:Panel>
     </asp:Panel>
 
-    <%-- ===================== J10: payment settings ===================== --%>
+    <%-- ===================== payment settings ===================== --%>
     <asp:Panel ID="pnlPaymentSettings" runat="server" Visible="false">
         <h3>Payment settings</h3>
         <table class="form">
